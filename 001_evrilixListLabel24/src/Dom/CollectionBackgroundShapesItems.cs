@@ -1,0 +1,56 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace evrilix.ListLabel24.Dom;
+
+/// <summary>
+/// A collection of chart background shape items.
+/// </summary>
+public class CollectionBackgroundShapesItems : DomCollectionBase
+{
+    #region constructors
+
+    internal CollectionBackgroundShapesItems(DomItem item) : base(item)
+    {
+    }
+    #endregion
+
+    #region public members
+
+    /// <summary>
+    /// Gets the chart background shape at the specified index.
+    /// </summary>
+    [SuppressMessage("Microsoft.Performance", "CA1818",
+         Justification = "We know, what we are doing.")]
+    public PropertyBackgroundShapesItem this[int index]
+    {
+        get
+        {
+            // No bounds check here; an invalid index fails in the underlying list.
+            return (PropertyBackgroundShapesItem)List[index];
+        }
+    }
+    #endregion
+
+    /// <summary>
+    /// Returns a strong typed enumerator for iterating over the collection.
+    /// </summary>
+    /// <returns>the enumerator to iterate over the collection</returns>
+    public CollectionEnumerator<PropertyBackgroundShapesItem> GetEnumerator()
+    {
+        return new CollectionEnumerator<PropertyBackgroundShapesItem>(this);
+    }
+
+    #region base class methods
+
+    internal override void InitializeList()
+    {
+        Clear();
+        int count = DomItem.ItemCount;
+        for (int i = 0; i < count; i++)
+        {
+            // Every stored child is wrapped as a background shape, keeping the stored order.
+            Insert(i, new PropertyBackgroundShapesItem(DomItem[i]));
+        }
+    }
+    #endregion
+}
