@@ -930,7 +930,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
         }
 
         // check if you forgot to add the export options!
-        if (!(this.Core.Options is ExportPrintJobOptions) && !(this.Core.Options is TriggeredPrintJobOptions) && this.IsRunningInWebApp() && printMode == LlPrintMode.Export && this.ExportOptions.Count == 0 && this.DefinePrintOptions == null)
+        if (!(this.Core.Options is ExportPrintJobOptions) && !(this.Core.Options is TriggeredPrintJobOptions) && IsRunningInWebApp() && printMode == LlPrintMode.Export && this.ExportOptions.Count == 0 && this.DefinePrintOptions == null)
         {
             throw new LL_NoDestination_Exception("No destination error - make sure to add \"Export.File\", \"Export.Target\" and \"Export.Path\" to the ExportOptions enumeration!");
         }
@@ -955,7 +955,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
         }
 
         var fileNamePendingPrint = projectFile ?? string.Empty;
-        if (showFileSelect && !this.IsRunningInWebApp())
+        if (showFileSelect && !IsRunningInWebApp())
         {
             this.Core.LlSelectFileDlgTitleEx(this.Core.GetActiveWindow(), dialogTitle, projectType, ref fileNamePendingPrint);
             if (this.SaveFilename != null)
@@ -967,7 +967,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
         // Store the name for print() or pending
         this.Core.FileNamePendingPrint = fileNamePendingPrint;
         // In a web app no file dialog is shown, so a project file must already be set.
-        if (this.IsRunningInWebApp() && string.IsNullOrEmpty(fileNamePendingPrint))
+        if (IsRunningInWebApp() && string.IsNullOrEmpty(fileNamePendingPrint))
         {
             throw new LL_CfgNotFound_Exception("Make sure to set the AutoProjectFile property to the project of your choice!");
         }

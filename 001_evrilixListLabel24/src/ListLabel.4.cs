@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using evrilix.ListLabel24.DataProviders;
 using evrilix.ListLabel24.DesignerExtensions;
-using evrilix.ListLabel24.LoggingHelper;
+using static evrilix.ListLabel24.LoggingHelper;
 
 namespace evrilix.ListLabel24
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.CodeDom;
 using System.Reflection;
+using evrilix.ListLabel24.ListLabelCodeDom;
 
 namespace evrilix.ListLabel24.Dom
 {

@@ -1,0 +1,265 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+
+namespace evrilix.ListLabel24.DataProviders
+{
+    /// <summary>
+    /// Provides the data of a JSON document. Arrays are tables and their elements rows; the scalar members of
+    /// an element are its columns (nested objects become "a.b" columns when <see cref="FlattenStructure"/> is
+    /// on and they hold no arrays). An array or nested object inside an element is a child table, named after
+    /// the member, with a relation from the element's table. A document that is an array, or an object with
+    /// scalar members, is the table <see cref="RootTableName"/>; an object with only arrays and objects gives
+    /// one table per member.
+    /// </summary>
+    public sealed class JsonDataProvider : IDataProvider
+    {
+        private readonly JsonData _document;
+        private string _rootTableName = "Root";
+        private bool _flattenStructure = true;
+        private List<ITable> _tables;
+        private List<ITableRelation> _relations;
+        private Dictionary<string, List<JsonData>> _tableRows;
+
+        public JsonDataProvider(string json)
+        {
+            _document = JsonMapper.ToObject(json);
+        }
+
+        /// <summary>Reads the document from <paramref name="reader"/> and closes it.</summary>
+        public JsonDataProvider(TextReader reader)
+        {
+            using (reader)
+                _document = JsonMapper.ToObject(reader);
+        }
+
+        /// <summary>The name of the table the document itself forms ("Root" by default).</summary>
+        public string RootTableName
+        {
+            get { return _rootTableName; }
+            set { _rootTableName = value; Reset(); }
+        }
+
+        /// <summary>Whether nested objects without arrays become columns of their row (on by default).</summary>
+        public bool FlattenStructure
+        {
+            get { return _flattenStructure; }
+            set { _flattenStructure = value; Reset(); }
+        }
+
+        /// <summary>The column name of the value of an array element that is not an object.</summary>
+        public string ArrayValueName { get; } = "Value";
+
+        private void Reset()
+        {
+            _tables = null;
+            _relations = null;
+            _tableRows = null;
+        }
+
+        /// <summary>Whether <paramref name="data"/> is an object that becomes columns of its row: flattening is on and it holds no arrays at any depth.</summary>
+        internal bool IsFlattableR(JsonData data)
+        {
+            if (!FlattenStructure || data == null || !data.IsObject)
+                return false;
+            foreach (DictionaryEntry member in (IDictionary)data)
+            {
+                var value = (JsonData)member.Value;
+                if (value == null)
+                    continue;
+                if (value.IsArray || (value.IsObject && !IsFlattableR(value)))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>Whether a member value forms a child table of its row.</summary>
+        private bool IsTableMember(JsonData value)
+        {
+            return value != null && (value.IsArray || (value.IsObject && !IsFlattableR(value)));
+        }
+
+        private void Init()
+        {
+            if (_tables != null)
+                return;
+
+            _tableRows = new Dictionary<string, List<JsonData>>();
+            _relations = new List<ITableRelation>();
+            var tableOrder = new List<string>();
+
+            if (_document.IsArray)
+            {
+                Visit(RootTableName, RowsOf(_document), tableOrder);
+            }
+            else if (_document.IsObject)
+            {
+                bool rootHasColumns = false;
+                foreach (DictionaryEntry member in (IDictionary)_document)
+                {
+                    if (!IsTableMember((JsonData)member.Value))
+                        rootHasColumns = true;
+                }
+
+                if (rootHasColumns)
+                {
+                    Visit(RootTableName, new[] { _document }, tableOrder);
+                }
+                else
+                {
+                    foreach (DictionaryEntry member in (IDictionary)_document)
+                        Visit((string)member.Key, RowsOf((JsonData)member.Value), tableOrder);
+                }
+            }
+            else
+            {
+                // a single value: one row with one column
+                Visit(RootTableName, new[] { _document }, tableOrder);
+            }
+
+            var tables = new List<ITable>();
+            foreach (string name in tableOrder)
+                tables.Add(new JsonTable(name, _tableRows[name], this));
+            _tables = tables;
+        }
+
+        /// <summary>The rows an array or object member gives: the elements of an array (without nested arrays), or the object itself.</summary>
+        private static IEnumerable<JsonData> RowsOf(JsonData data)
+        {
+            if (data == null)
+                yield break;
+            if (data.IsArray)
+            {
+                foreach (JsonData element in (IList)data)
+                {
+                    if (element == null || !element.IsArray)
+                        yield return element;
+                }
+            }
+            else
+            {
+                yield return data;
+            }
+        }
+
+        private void Visit(string tableName, IEnumerable<JsonData> rows, List<string> tableOrder)
+        {
+            List<JsonData> list;
+            if (!_tableRows.TryGetValue(tableName, out list))
+            {
+                list = new List<JsonData>();
+                _tableRows.Add(tableName, list);
+                tableOrder.Add(tableName);
+            }
+
+            foreach (JsonData row in rows)
+            {
+                list.Add(row);
+                if (row == null || !row.IsObject)
+                    continue;
+                foreach (DictionaryEntry member in (IDictionary)row)
+                {
+                    var value = (JsonData)member.Value;
+                    if (!IsTableMember(value))
+                        continue;
+                    string childName = (string)member.Key;
+                    string relationName = tableName + "2" + childName;
+                    if (!_relations.Exists(r => r.RelationName == relationName))
+                        _relations.Add(new ODataTableRelation(relationName, tableName, childName, string.Empty, string.Empty));
+                    Visit(childName, RowsOf(value), tableOrder);
+                }
+            }
+        }
+
+        bool IDataProvider.SupportsAnyBaseTable => true;
+
+        ReadOnlyCollection<ITable> IDataProvider.Tables
+        {
+            get { Init(); return _tables.AsReadOnly(); }
+        }
+
+        ReadOnlyCollection<ITableRelation> IDataProvider.Relations
+        {
+            get { Init(); return _relations.AsReadOnly(); }
+        }
+
+        ITable IDataProvider.GetTable(string tableName)
+        {
+            Init();
+            List<JsonData> rows;
+            return _tableRows.TryGetValue(tableName, out rows) ? new JsonTable(tableName, rows, this) : null;
+        }
+
+        ITableRelation IDataProvider.GetRelation(string relationName)
+        {
+            Init();
+            return _relations.Find(r => r.RelationName == relationName);
+        }
+    }
+
+    /// <summary>A table of a JSON document: an array (or a single object) whose elements are rows.</summary>
+    internal sealed class JsonTable : InMemoryTable
+    {
+        private readonly List<JsonData> _rows;
+        private readonly JsonDataProvider _provider;
+
+        /// <summary>The table a member of a row forms: the elements of an array, an object as single row, or none for null.</summary>
+        public JsonTable(string tableName, JsonData data, JsonDataProvider provider)
+            : base(tableName)
+        {
+            _provider = provider;
+            _rows = new List<JsonData>();
+            if (data == null)
+                return;
+            if (data.IsArray)
+            {
+                foreach (JsonData element in (IList)data)
+                {
+                    if (element == null || !element.IsArray)
+                        _rows.Add(element);
+                }
+            }
+            else
+            {
+                _rows.Add(data);
+            }
+        }
+
+        public JsonTable(string tableName, List<JsonData> rows, JsonDataProvider provider)
+            : base(tableName)
+        {
+            _rows = rows;
+            _provider = provider;
+        }
+
+        protected override IEnumerable<ITableRow> GetRows()
+        {
+            foreach (JsonData row in _rows)
+                yield return new JsonTableRow(row, TableName, _provider);
+        }
+
+        /// <summary>A row over an object with the first value of every member found in the rows.</summary>
+        protected override ITableRow CreateSchemaRow()
+        {
+            var merged = new JsonData();
+            merged.SetJsonType(LitJson.JsonType.Object);
+            bool anyObject = false;
+            foreach (JsonData row in _rows)
+            {
+                if (row == null || !row.IsObject)
+                    continue;
+                anyObject = true;
+                foreach (DictionaryEntry member in (IDictionary)row)
+                {
+                    if (!((IDictionary)merged).Contains(member.Key))
+                        merged[(string)member.Key] = (JsonData)member.Value;
+                }
+            }
+            if (!anyObject && _rows.Count > 0)
+                return new JsonTableRow(_rows[0] ?? merged, TableName, _provider);
+            return new JsonTableRow(merged, TableName, _provider);
+        }
+    }
+}

@@ -1,0 +1,265 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml;
+
+namespace evrilix.ListLabel24.DataProviders
+{
+    /// <summary>
+    /// Provides the data of an XML document. Elements are rows; their attributes are columns. A child element
+    /// is a column when it holds only text (<see cref="FlattenNodesWithNoAttributes"/>) or, flattened into
+    /// "child.column" columns, when it occurs once and holds no repeated elements (<see cref="FlattenStructure"/>);
+    /// otherwise the child elements of that name form a child table with a relation from the parent's table.
+    /// Text directly inside an element with attributes or children is the column "Text", that of a text-only
+    /// row the column "Value". The document element is a table if it has columns; otherwise its child tables
+    /// are the top-level tables.
+    /// </summary>
+    public sealed class XmlDataProvider : IDataProvider
+    {
+        private readonly XmlDocument _document;
+        private bool _flattenStructure;
+        private bool _flattenNodesWithNoAttributes;
+        private List<ITable> _tables;
+        private List<ITableRelation> _relations;
+        private Dictionary<string, List<XmlElement>> _tableRows;
+
+        public XmlDataProvider(XmlDocument document)
+        {
+            _document = document ?? throw new ArgumentNullException(nameof(document));
+        }
+
+        /// <summary>Whether child elements that occur once and hold no repeated elements become columns of their row.</summary>
+        public bool FlattenStructure
+        {
+            get { return _flattenStructure; }
+            set { _flattenStructure = value; _tables = null; }
+        }
+
+        /// <summary>Whether child elements with text only (no attributes, no children) become columns of their row.</summary>
+        public bool FlattenNodesWithNoAttributes
+        {
+            get { return _flattenNodesWithNoAttributes; }
+            set { _flattenNodesWithNoAttributes = value; _tables = null; }
+        }
+
+        private static IEnumerable<XmlElement> ChildElements(XmlElement element) => element.ChildNodes.OfType<XmlElement>();
+
+        private static bool IsTextOnly(XmlElement element) => element.Attributes.Count == 0 && !ChildElements(element).Any();
+
+        private static string DirectText(XmlElement element)
+        {
+            string text = string.Concat(element.ChildNodes.OfType<XmlNode>().Where(n => n is XmlText || n is XmlCDataSection).Select(n => n.Value)).Trim();
+            return text.Length == 0 ? null : text;
+        }
+
+        /// <summary>Whether a child element becomes columns of its parent's row rather than a child table.</summary>
+        internal bool IsColumnElement(XmlElement child, bool repeated)
+        {
+            if (repeated)
+                return false;
+            if (IsTextOnly(child))
+                return FlattenNodesWithNoAttributes;
+            return FlattenStructure && IsFlattable(child);
+        }
+
+        private bool IsFlattable(XmlElement element)
+        {
+            foreach (var group in ChildElements(element).GroupBy(e => e.LocalName))
+            {
+                if (!IsColumnElement(group.First(), group.Count() > 1))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>The columns of a row element, in document order.</summary>
+        internal List<ITableColumn> GetColumns(XmlElement element, string prefix, bool isRow)
+        {
+            var columns = new List<ITableColumn>();
+            foreach (XmlAttribute attribute in element.Attributes)
+            {
+                if (attribute.Prefix == "xmlns" || attribute.Name == "xmlns")
+                    continue;
+                columns.Add(new TableColumn(prefix + attribute.LocalName, typeof(string), attribute.Value));
+            }
+
+            string text = DirectText(element);
+            var children = ChildElements(element).ToList();
+            if (text != null)
+            {
+                if (isRow && columns.Count == 0 && children.Count == 0)
+                    columns.Add(new TableColumn(prefix + "Value", typeof(string), text));
+                else
+                    columns.Add(new TableColumn(prefix + "Text", typeof(string), text));
+            }
+
+            foreach (var group in children.GroupBy(e => e.LocalName))
+            {
+                XmlElement child = group.First();
+                if (!IsColumnElement(child, group.Count() > 1))
+                    continue;
+                if (IsTextOnly(child))
+                    columns.Add(new TableColumn(prefix + child.LocalName, typeof(string), child.InnerText));
+                else
+                    columns.AddRange(GetColumns(child, prefix + child.LocalName + ".", false));
+            }
+            return columns;
+        }
+
+        /// <summary>The child elements of a row element that form child tables, grouped by name.</summary>
+        internal IEnumerable<IGrouping<string, XmlElement>> GetChildTables(XmlElement element)
+        {
+            foreach (var group in ChildElements(element).GroupBy(e => e.LocalName))
+            {
+                if (!IsColumnElement(group.First(), group.Count() > 1))
+                    yield return group;
+            }
+        }
+
+        private void Init()
+        {
+            if (_tables != null)
+                return;
+
+            _tableRows = new Dictionary<string, List<XmlElement>>();
+            _relations = new List<ITableRelation>();
+            var order = new List<string>();
+
+            XmlElement root = _document.DocumentElement;
+            if (root != null)
+            {
+                if (GetColumns(root, string.Empty, true).Count > 0)
+                {
+                    Visit(root.LocalName, new[] { root }, order);
+                }
+                else
+                {
+                    foreach (var group in GetChildTables(root))
+                        Visit(group.Key, group, order);
+                }
+            }
+
+            _tables = order.Select(name => (ITable)new XmlTable(name, _tableRows[name], this)).ToList();
+        }
+
+        private void Visit(string tableName, IEnumerable<XmlElement> rows, List<string> order)
+        {
+            List<XmlElement> list;
+            if (!_tableRows.TryGetValue(tableName, out list))
+            {
+                list = new List<XmlElement>();
+                _tableRows.Add(tableName, list);
+                order.Add(tableName);
+            }
+
+            foreach (XmlElement row in rows)
+            {
+                list.Add(row);
+                foreach (var group in GetChildTables(row))
+                {
+                    string relationName = tableName + "2" + group.Key;
+                    if (!_relations.Exists(r => r.RelationName == relationName))
+                        _relations.Add(new ODataTableRelation(relationName, tableName, group.Key, string.Empty, string.Empty));
+                    Visit(group.Key, group, order);
+                }
+            }
+        }
+
+        bool IDataProvider.SupportsAnyBaseTable => true;
+
+        ReadOnlyCollection<ITable> IDataProvider.Tables
+        {
+            get { Init(); return _tables.AsReadOnly(); }
+        }
+
+        ReadOnlyCollection<ITableRelation> IDataProvider.Relations
+        {
+            get { Init(); return _relations.AsReadOnly(); }
+        }
+
+        ITable IDataProvider.GetTable(string tableName)
+        {
+            Init();
+            List<XmlElement> rows;
+            return _tableRows.TryGetValue(tableName, out rows) ? new XmlTable(tableName, rows, this) : null;
+        }
+
+        ITableRelation IDataProvider.GetRelation(string relationName)
+        {
+            Init();
+            return _relations.Find(r => r.RelationName == relationName);
+        }
+    }
+
+    /// <summary>A table of an XML document: elements of one name.</summary>
+    internal sealed class XmlTable : InMemoryTable
+    {
+        private readonly List<XmlElement> _rows;
+        private readonly XmlDataProvider _provider;
+
+        public XmlTable(string tableName, List<XmlElement> rows, XmlDataProvider provider)
+            : base(tableName)
+        {
+            _rows = rows;
+            _provider = provider;
+        }
+
+        protected override IEnumerable<ITableRow> GetRows()
+        {
+            foreach (XmlElement row in _rows)
+                yield return new XmlTableRow(row, TableName, _provider);
+        }
+
+        /// <summary>A row with every column found in any row, without values.</summary>
+        protected override ITableRow CreateSchemaRow()
+        {
+            var columns = new List<ITableColumn>();
+            var names = new HashSet<string>();
+            foreach (XmlElement row in _rows)
+            {
+                foreach (ITableColumn column in _provider.GetColumns(row, string.Empty, true))
+                {
+                    if (names.Add(column.ColumnName))
+                        columns.Add(new TableColumn(column.ColumnName, column.DataType, DBNull.Value));
+                }
+            }
+            return new XmlTableRow(null, TableName, _provider, columns);
+        }
+    }
+
+    /// <summary>A row of an XML table: one element.</summary>
+    internal sealed class XmlTableRow : ITableRow
+    {
+        private readonly XmlElement _element;
+        private readonly XmlDataProvider _provider;
+        private ReadOnlyCollection<ITableColumn> _columns;
+
+        public XmlTableRow(XmlElement element, string tableName, XmlDataProvider provider, List<ITableColumn> columns = null)
+        {
+            _element = element;
+            TableName = tableName;
+            _provider = provider;
+            _columns = columns?.AsReadOnly();
+        }
+
+        public bool SupportsGetParentRow => false;
+        public string TableName { get; }
+
+        public ReadOnlyCollection<ITableColumn> Columns => _columns ?? (_columns = _provider.GetColumns(_element, string.Empty, true).AsReadOnly());
+
+        /// <summary>The child elements named after the relation's child table.</summary>
+        public ITable GetChildTable(ITableRelation relation)
+        {
+            if (_element == null)
+                return null;
+            var rows = _provider.GetChildTables(_element).Where(g => g.Key == relation.ChildTableName).SelectMany(g => g).ToList();
+            return new XmlTable(relation.ChildTableName, rows, _provider);
+        }
+
+        public ITableRow GetParentRow(ITableRelation relation)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

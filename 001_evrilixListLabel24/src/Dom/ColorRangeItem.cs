@@ -1,0 +1,13 @@
+namespace evrilix.ListLabel24.Dom
+{
+  /// <summary>
+  /// A value range with its color.
+  /// </summary>
+  public class ColorRangeItem : DomItem
+  {
+    internal ColorRangeItem(DomItem item)
+      : base(item.Parent, item.Handle)
+    {
+    }
+  }
+}

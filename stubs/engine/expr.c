@@ -1,0 +1,532 @@
+/*
+ * expr.c - expressions: parser, evaluator and the expression calls.
+ *
+ * Part of the plain stand-in for the native report engine (see ll24.h), which is not rebuilt here.
+ * Grammar:
+ *   comparison := additive (('=' | '<>' | '<' | '>' | '<=' | '>=') additive)?
+ *   additive   := term (('+' | '-') term)*
+ *   term       := unary (('*' | '/') unary)*
+ *   unary      := '-' unary | primary
+ *   primary    := number | 'text' | "text" | True | False | identifier | identifier '(' args ')'
+ *               | '(' comparison ')'
+ * Identifiers (letters, digits, '_', '.', '@', ':'; first a letter or '_') name variables, and
+ * fields when the expression includes fields. No functions are known yet.
+ */
+#include "engine.h"
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <math.h>
+#include <locale.h>
+
+enum { E_NUM, E_STR, E_BOOL, E_ID, E_NEG, E_BIN };
+enum { OP_ADD = 1, OP_SUB, OP_MUL, OP_DIV, OP_EQ, OP_NE, OP_LT, OP_GT, OP_LE, OP_GE };
+
+typedef struct ENode { int kind, op; double num; char *s; struct ENode *a, *b; } ENode;
+
+struct Expr { ENode *root; int fields; struct Expr *next; };
+
+typedef struct { const char *p, *start; char *error; } Parser;
+
+/* numbers are read and written in the "C" locale whatever the host process set */
+static locale_t g_c;
+static pthread_once_t g_cOnce = PTHREAD_ONCE_INIT;
+static void c_init(void) { g_c = newlocale(LC_NUMERIC_MASK, "C", (locale_t)0); }
+static double c_strtod(const char *s, char **end) { pthread_once(&g_cOnce, c_init); return strtod_l(s, end, g_c); }
+
+static ENode *enode(int kind)
+{
+	ENode *n = calloc(1, sizeof *n);
+	n->kind = kind;
+	return n;
+}
+
+static void enode_free(ENode *n)
+{
+	if (!n)
+		return;
+	enode_free(n->a);
+	enode_free(n->b);
+	free(n->s);
+	free(n);
+}
+
+static void fail(Parser *ps, const char *fmt, const char *arg)
+{
+	if (ps->error)
+		return;
+	char *msg = NULL;
+	if (asprintf(&msg, fmt, arg) >= 0)
+		ps->error = msg;
+}
+
+static void skip(Parser *ps) { while (*ps->p == ' ' || *ps->p == '\t' || *ps->p == '\r' || *ps->p == '\n') ps->p++; }
+
+static int id_start(unsigned char c) { return (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || c == '_' || c >= 0x80; }
+static int id_char(unsigned char c) { return id_start(c) || (c >= '0' && c <= '9') || c == '.' || c == '@' || c == ':'; }
+
+static ENode *parse_comparison(Parser *ps);
+
+static ENode *parse_primary(Parser *ps)
+{
+	skip(ps);
+	const char *p = ps->p;
+	if ((*p >= '0' && *p <= '9') || (*p == '.' && p[1] >= '0' && p[1] <= '9'))
+	{
+		const char *e = p;
+		while (*e >= '0' && *e <= '9')
+			e++;
+		if (*e == '.' && e[1] >= '0' && e[1] <= '9')
+			for (e++; *e >= '0' && *e <= '9'; e++)
+				;
+		char *digits = strndup(p, e - p);
+		ENode *n = enode(E_NUM);
+		n->num = c_strtod(digits, NULL);
+		free(digits);
+		ps->p = e;
+		return n;
+	}
+	if (*p == '\'' || *p == '"')
+	{
+		const char *close = strchr(p + 1, *p);
+		if (!close)
+		{
+			fail(ps, "unterminated text %s", p);
+			return NULL;
+		}
+		ENode *n = enode(E_STR);
+		n->s = strndup(p + 1, close - p - 1);
+		ps->p = close + 1;
+		return n;
+	}
+	if (*p == '(')
+	{
+		ps->p++;
+		ENode *n = parse_comparison(ps);
+		skip(ps);
+		if (*ps->p != ')')
+		{
+			fail(ps, "missing ')' at '%s'", ps->p);
+			enode_free(n);
+			return NULL;
+		}
+		ps->p++;
+		return n;
+	}
+	if (id_start((unsigned char)*p))
+	{
+		const char *e = p;
+		while (id_char((unsigned char)*e))
+			e++;
+		char *name = strndup(p, e - p);
+		ps->p = e;
+		skip(ps);
+		if (*ps->p == '(')
+		{
+			fail(ps, "unknown function %s", name);
+			free(name);
+			return NULL;
+		}
+		int boolean = strcmp(name, "True") == 0 || strcmp(name, "False") == 0;
+		ENode *n = enode(boolean ? E_BOOL : E_ID);
+		if (boolean)
+		{
+			n->num = name[0] == 'T';
+			free(name);
+		}
+		else
+			n->s = name;
+		return n;
+	}
+	if (!*p)
+		fail(ps, "unexpected end of expression%s", "");
+	else
+		fail(ps, "unexpected character at '%s'", p);
+	return NULL;
+}
+
+static ENode *parse_unary(Parser *ps)
+{
+	skip(ps);
+	if (*ps->p == '-')
+	{
+		ps->p++;
+		ENode *a = parse_unary(ps);
+		if (!a)
+			return NULL;
+		ENode *n = enode(E_NEG);
+		n->a = a;
+		return n;
+	}
+	return parse_primary(ps);
+}
+
+static ENode *binary(int op, ENode *a, ENode *b)
+{
+	if (!a || !b)
+	{
+		enode_free(a);
+		enode_free(b);
+		return NULL;
+	}
+	ENode *n = enode(E_BIN);
+	n->op = op;
+	n->a = a;
+	n->b = b;
+	return n;
+}
+
+static ENode *parse_term(Parser *ps)
+{
+	ENode *n = parse_unary(ps);
+	for (skip(ps); n && (*ps->p == '*' || *ps->p == '/'); skip(ps))
+	{
+		int op = *ps->p++ == '*' ? OP_MUL : OP_DIV;
+		n = binary(op, n, parse_unary(ps));
+	}
+	return n;
+}
+
+static ENode *parse_additive(Parser *ps)
+{
+	ENode *n = parse_term(ps);
+	for (skip(ps); n && (*ps->p == '+' || *ps->p == '-'); skip(ps))
+	{
+		int op = *ps->p++ == '+' ? OP_ADD : OP_SUB;
+		n = binary(op, n, parse_term(ps));
+	}
+	return n;
+}
+
+static ENode *parse_comparison(Parser *ps)
+{
+	ENode *n = parse_additive(ps);
+	skip(ps);
+	const char *p = ps->p;
+	int op = 0, len = 1;
+	if (p[0] == '<' && p[1] == '>') op = OP_NE, len = 2;
+	else if (p[0] == '<' && p[1] == '=') op = OP_LE, len = 2;
+	else if (p[0] == '>' && p[1] == '=') op = OP_GE, len = 2;
+	else if (p[0] == '<') op = OP_LT;
+	else if (p[0] == '>') op = OP_GT;
+	else if (p[0] == '=') op = OP_EQ;
+	if (!op || !n)
+		return n;
+	ps->p += len;
+	return binary(op, n, parse_additive(ps));
+}
+
+Expr *expr_parse(const char *text, int fields, char **error)
+{
+	Parser ps = { text ? text : "", text ? text : "", NULL };
+	ENode *root = parse_comparison(&ps);
+	skip(&ps);
+	if (root && *ps.p)
+		fail(&ps, "unexpected '%s'", ps.p);
+	if (ps.error)
+	{
+		enode_free(root);
+		if (error)
+			*error = ps.error;
+		else
+			free(ps.error);
+		return NULL;
+	}
+	Expr *e = calloc(1, sizeof *e);
+	e->root = root;
+	e->fields = fields;
+	return e;
+}
+
+void expr_free(Expr *e)
+{
+	if (e)
+	{
+		enode_free(e->root);
+		free(e);
+	}
+}
+
+/* ---- evaluation ---- */
+static Value vnum(double d) { return (Value){ LL_TYPE_NUMERIC, d, NULL }; }
+static Value vbool(int b) { return (Value){ LL_TYPE_BOOLEAN, b ? 1 : 0, NULL }; }
+static Value vtext(char *s, int type) { return (Value){ type, 0, s }; }
+
+void value_free(Value *v) { free(v->text); v->text = NULL; }
+
+char *value_text(const Value *v)
+{
+	if (v->type == LL_TYPE_BOOLEAN)
+		return strdup(v->num ? "True" : "False");
+	if (v->type == LL_TYPE_NUMERIC)
+	{
+		char s[64];
+		pthread_once(&g_cOnce, c_init);
+		locale_t old = uselocale(g_c);
+		snprintf(s, sizeof s, "%.15g", v->num == 0 ? 0.0 : v->num);
+		uselocale(old);
+		return strdup(s);
+	}
+	return xstrdup(v->text);
+}
+
+static int is_number_text(const char *s, double *d)
+{
+	char *end;
+	while (*s == ' ')
+		s++;
+	if (!*s)
+		return 0;
+	if (s[0] == '0' && (s[1] == 'x' || s[1] == 'X'))
+		return 0;
+	*d = c_strtod(s, &end);
+	while (*end == ' ')
+		end++;
+	return !*end && isfinite(*d);
+}
+
+static double value_num(const Value *v)
+{
+	double d = 0;
+	if (v->type == LL_TYPE_NUMERIC || v->type == LL_TYPE_BOOLEAN)
+		return v->num;
+	return is_number_text(v->text ? v->text : "", &d) ? d : 0;
+}
+
+static Value lookup(Job *j, const char *name, int fields)
+{
+	Def *d = def_find(&j->vars, name);
+	if (!d && fields)
+		d = def_find(&j->fields, name);
+	if (!d)
+		return vtext(strdup(""), LL_TYPE_TEXT);
+	double num;
+	if (d->type == LL_TYPE_NUMERIC && is_number_text(d->contents, &num))
+		return vnum(num);
+	if (d->type == LL_TYPE_BOOLEAN)
+		return vbool(strcasecmp(d->contents, "true") == 0 || (is_number_text(d->contents, &num) && num != 0));
+	return vtext(xstrdup(d->contents), d->type == LL_TYPE_DATE ? LL_TYPE_DATE : LL_TYPE_TEXT);
+}
+
+static int numeric(const Value *v) { return v->type == LL_TYPE_NUMERIC || v->type == LL_TYPE_BOOLEAN; }
+
+static Value eval(Job *j, ENode *n, int fields)
+{
+	switch (n->kind)
+	{
+	case E_NUM: return vnum(n->num);
+	case E_STR: return vtext(strdup(n->s), LL_TYPE_TEXT);
+	case E_BOOL: return vbool(n->num != 0);
+	case E_ID: return lookup(j, n->s, fields);
+	case E_NEG:
+	{
+		Value a = eval(j, n->a, fields);
+		double d = value_num(&a);
+		value_free(&a);
+		return vnum(-d);
+	}
+	}
+	Value a = eval(j, n->a, fields), b = eval(j, n->b, fields), r;
+	if (n->op == OP_ADD && !(a.type == LL_TYPE_NUMERIC && b.type == LL_TYPE_NUMERIC))
+	{
+		char *x = value_text(&a), *y = value_text(&b);
+		Buf s = { 0 };
+		buf_add(&s, x);
+		buf_add(&s, y);
+		free(x);
+		free(y);
+		r = vtext(buf_take(&s), LL_TYPE_TEXT);
+	}
+	else if (n->op <= OP_DIV)
+	{
+		double x = value_num(&a), y = value_num(&b);
+		r = vnum(n->op == OP_ADD ? x + y : n->op == OP_SUB ? x - y : n->op == OP_MUL ? x * y : y != 0 ? x / y : 0);
+	}
+	else
+	{
+		int c;
+		if (numeric(&a) && numeric(&b))
+		{
+			double x = value_num(&a), y = value_num(&b);
+			c = x < y ? -1 : x > y;
+		}
+		else
+		{
+			char *x = value_text(&a), *y = value_text(&b);
+			c = strcmp(x, y);
+			free(x);
+			free(y);
+		}
+		r = vbool(n->op == OP_EQ ? c == 0 : n->op == OP_NE ? c != 0 : n->op == OP_LT ? c < 0
+			: n->op == OP_GT ? c > 0 : n->op == OP_LE ? c <= 0 : c >= 0);
+	}
+	value_free(&a);
+	value_free(&b);
+	return r;
+}
+
+Value expr_eval(Job *j, Expr *e) { return eval(j, e->root, e->fields); }
+
+char *eval_text(Job *j, const char *text, int *type)
+{
+	char *error = NULL;
+	Expr *e = expr_parse(text, 1, &error);
+	if (!e)
+	{
+		eng_debug("expression error in '%s': %s", text, error);
+		free(error);
+		if (type)
+			*type = LL_TYPE_TEXT;
+		return strdup("");
+	}
+	Value v = expr_eval(j, e);
+	char *s = value_text(&v);
+	if (type)
+		*type = v.type;
+	value_free(&v);
+	expr_free(e);
+	return s;
+}
+
+int eval_condition(Job *j, const char *text)
+{
+	if (empty(text))
+		return 1;
+	char *s = eval_text(j, text, NULL);
+	int r = strcmp(s, "False") != 0;
+	free(s);
+	return r;
+}
+
+static void idents(ENode *n, char ***names, int *count)
+{
+	if (!n)
+		return;
+	if (n->kind == E_ID)
+	{
+		for (int i = 0; i < *count; i++)
+			if (strcmp((*names)[i], n->s) == 0)
+				return;
+		*names = realloc(*names, (*count + 1) * sizeof **names);
+		(*names)[(*count)++] = strdup(n->s);
+	}
+	idents(n->a, names, count);
+	idents(n->b, names, count);
+}
+
+void expr_idents(Expr *e, char ***names, int *count) { idents(e->root, names, count); }
+
+/* ---- expression calls ---- */
+void exprs_free(Job *j)
+{
+	while (j->exprs)
+	{
+		Expr *e = j->exprs;
+		j->exprs = e->next;
+		expr_free(e);
+	}
+}
+
+HLLEXPR LlExprParse(int hJob, const char *expression, int includeFields)
+{
+	eng_lock();
+	Job *j = job_find(hJob);
+	Expr *e = NULL;
+	if (j)
+	{
+		char *error = NULL;
+		e = expr_parse(expression, includeFields, &error);
+		free(j->exprError);
+		j->exprError = error;
+		if (e)
+		{
+			e->next = j->exprs;
+			j->exprs = e;
+		}
+	}
+	eng_unlock();
+	return e;
+}
+
+static Expr *job_expr(Job *j, HLLEXPR handle)
+{
+	for (Expr *e = j->exprs; e; e = e->next)
+		if (e == handle)
+			return e;
+	return NULL;
+}
+
+int LlExprType(int hJob, HLLEXPR expression)
+{
+	JOB_BEGIN(hJob);
+	Expr *e = job_expr(j, expression);
+	if (!e)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	Value v = expr_eval(j, e);
+	value_free(&v);
+	JOB_RETURN(v.type);
+}
+
+int LlExprEvaluate(int hJob, HLLEXPR expression, const char **result)
+{
+	JOB_BEGIN(hJob);
+	Expr *e = job_expr(j, expression);
+	if (!e || !result)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	Value v = expr_eval(j, e);
+	*result = scratch_take(j, S_EXPR, value_text(&v));
+	value_free(&v);
+	JOB_RETURN(0);
+}
+
+void LlExprFree(int hJob, HLLEXPR expression)
+{
+	eng_lock();
+	Job *j = job_find(hJob);
+	for (Expr **p = j ? &j->exprs : NULL; p && *p; p = &(*p)->next)
+		if (*p == expression)
+		{
+			Expr *e = *p;
+			*p = e->next;
+			expr_free(e);
+			break;
+		}
+	eng_unlock();
+}
+
+int LlExprError(int hJob, const char **text)
+{
+	JOB_BEGIN(hJob);
+	if (!text)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	*text = j->exprError ? j->exprError : "";
+	JOB_RETURN(0);
+}
+
+int LlExprGetUsedVars(int hJob, const char *expression, int includeFields, const char **names)
+{
+	JOB_BEGIN(hJob);
+	if (!names)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	char *error = NULL;
+	Expr *e = expr_parse(expression, includeFields, &error);
+	if (!e)
+	{
+		free(j->exprError);
+		j->exprError = error;
+		JOB_RETURN(LL_ERR_BADEXPRESSION);
+	}
+	char **ids = NULL;
+	int count = 0;
+	expr_idents(e, &ids, &count);
+	expr_free(e);
+	Buf b = { 0 };
+	for (int i = 0; i < count; i++)
+	{
+		buf_printf(&b, i ? "\t%s" : "%s", ids[i]);
+		free(ids[i]);
+	}
+	free(ids);
+	*names = scratch_take(j, S_USEDVARS, buf_take(&b));
+	JOB_RETURN(count);
+}

@@ -1,0 +1,867 @@
+/*
+ * print.c - default project, printing, output files and the designer.
+ *
+ * Part of the plain stand-in for the native report engine (see ll24.h), which is not rebuilt here.
+ * There is no renderer: a page is a list of text lines. A table line is one output line whose
+ * cells (the evaluated field contents) are joined with tabs and indented by two spaces per nesting
+ * level; a label is one line per paragraph followed by an empty line. LlPrintEnd writes all pages,
+ * separated by a line holding only "\f", as plain text whatever the target.
+ */
+#include "engine.h"
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <unistd.h>
+
+typedef struct { char **v; int n; } Lines;
+typedef struct { char **lines; int n, labels; } Page;
+typedef struct { Node *table, *parent; int level, index, header; } Frame;  /* parent NULL: a root table */
+
+struct Print
+{
+	int type, mode;
+	Node *root;
+	char *file;
+	int saveDefault;                    /* built here: saved to file at LlPrintEnd */
+	Page *pages; int npages;
+	int pending;                        /* page break requested by -998 */
+	int body;                           /* table lines on the current page */
+	int pageLines, labelsPerPage;
+	Node **roots; int nroots;
+	Frame *stack; int nstack;
+	char **used; int nused;             /* identifiers the project's expressions use */
+	char **prefixes; int nprefixes;     /* wildcard contents "T.*": every identifier starting "T." */
+	int usesAll;                        /* wildcard "*" */
+};
+
+static void lines_add(Lines *l, char *line)
+{
+	l->v = realloc(l->v, (l->n + 1) * sizeof *l->v);
+	l->v[l->n++] = line;
+}
+
+static void lines_free(Lines *l)
+{
+	for (int i = 0; i < l->n; i++)
+		free(l->v[i]);
+	free(l->v);
+	l->v = NULL;
+	l->n = 0;
+}
+
+/* "*" or "T.*", optionally followed by "#header": *prefix is "" or "T." (malloc'ed) */
+static int wildcard(const char *contents, char **prefix, int *header)
+{
+	size_t n = strlen(contents);
+	*header = n > 7 && strcmp(contents + n - 7, "#header") == 0;
+	if (*header)
+		n -= 7;
+	if (n == 0 || contents[n - 1] != '*' || (n > 1 && (n < 3 || contents[n - 2] != '.')))
+		return 0;
+	for (size_t i = 0; i + 2 < n; i++)
+		if (strchr(" +-*/<>=()'\"", contents[i]))
+			return 0;
+	*prefix = strndup(contents, n - 1);
+	return 1;
+}
+
+/* ---- default project ---- */
+static void add_lines(Node *table, const char *name)
+{
+	char data[strlen(name) + 16], header[strlen(name) + 24];
+	snprintf(data, sizeof data, "%s%s*", name, *name ? "." : "");
+	snprintf(header, sizeof header, "%s#header", data);
+	Node *lines = node_child(table, "Lines");
+	node_set(node_add(node_child(node_add(node_child(lines, "Header"), "Line"), "Fields"), "Text"), "Contents", header);
+	node_set(node_add(node_child(node_add(node_child(lines, "Data"), "Line"), "Fields"), "Text"), "Contents", data);
+}
+
+static void add_table(Job *j, Node *subItems, const char *name, const char *relationId, int *path, int depth)
+{
+	Node *t = node_add(subItems, "Table");
+	node_set(t, "TableID", name);
+	if (relationId)
+		node_set(t, "RelationID", relationId);
+	add_lines(t, name);
+	for (int r = 0; r < j->nrels; r++)
+	{
+		int seen = strcmp(j->rels[r].parent, name) != 0;
+		for (int k = 0; k < depth && !seen; k++)
+			seen = path[k] == r;
+		if (seen)
+			continue;
+		path[depth] = r;
+		add_table(j, node_child(t, "SubItems"), j->rels[r].child, j->rels[r].id, path, depth + 1);
+	}
+}
+
+Node *default_project(Job *j, int type)
+{
+	Node *root = node_new("Project");
+	node_set(root, "ProjectType", project_type_name(type));
+	Node *objects = node_child(root, "Objects");
+	if (type != LL_PROJECT_LIST)
+	{
+		Node *text = node_add(objects, "Text");
+		node_set(node_add(node_child(text, "Paragraphs"), "Paragraph"), "Contents", "*");
+		return root;
+	}
+	Node *subItems = node_child(node_add(objects, "ReportContainer"), "SubItems");
+	int *path = calloc(j->nrels + 1, sizeof *path), declared = 0;
+	for (int t = 0; t < j->ntables; t++)
+		declared += strcmp(j->tables[t].name, "LLStaticTable") != 0;
+	if (!declared)
+		add_table(j, subItems, "", NULL, path, 0);       /* event-driven printing */
+	else if (j->master)
+	{
+		for (int r = 0; r < j->nrels; r++)
+			if (strcmp(j->rels[r].parent, j->master) == 0)
+			{
+				path[0] = r;
+				add_table(j, subItems, j->rels[r].child, j->rels[r].id, path, 1);
+			}
+	}
+	else
+	{
+		for (int t = 0; t < j->ntables; t++)
+		{
+			const char *name = j->tables[t].name;
+			int child = strcmp(name, "LLStaticTable") == 0;
+			for (int r = 0; r < j->nrels && !child; r++)
+				child = strcmp(j->rels[r].child, name) == 0;
+			if (!child)
+				add_table(j, subItems, name, NULL, path, 0);
+		}
+	}
+	free(path);
+	return root;
+}
+
+/* ---- identifiers used by the project (LlPrintIsVariableOrFieldUsed) ---- */
+static void collect_used(Print *p, Node *n)
+{
+	for (int i = 0; i < n->nprops; i++)
+	{
+		if (strcmp(n->props[i].name, "Contents") != 0 && strcmp(n->props[i].name, "Condition") != 0)
+			continue;
+		char *prefix;
+		int header;
+		if (wildcard(n->props[i].value, &prefix, &header))
+		{
+			if (!*prefix)
+				p->usesAll = 1;
+			p->prefixes = realloc(p->prefixes, (p->nprefixes + 1) * sizeof *p->prefixes);
+			p->prefixes[p->nprefixes++] = prefix;
+			continue;
+		}
+		Expr *e = expr_parse(n->props[i].value, 1, NULL);
+		if (e)
+			expr_idents(e, &p->used, &p->nused);
+		expr_free(e);
+	}
+	for (int i = 0; i < n->nnamed; i++)
+		collect_used(p, n->named[i].node);
+	for (int i = 0; i < n->nitems; i++)
+		collect_used(p, n->items[i]);
+}
+
+int LlPrintIsVariableOrFieldUsed(int hJob, const char *name)
+{
+	JOB_BEGIN(hJob);
+	Print *p = j->print;
+	if (!name)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	if (!p || p->usesAll)
+		JOB_RETURN(1);
+	size_t len = strlen(name);
+	int wild = len && name[len - 1] == '*';
+	char *q = strndup(name, wild ? len - 1 : len);
+	int used = 0;
+	for (int i = 0; i < p->nused && !used; i++)
+		used = wild ? starts_with(p->used[i], q) : strcmp(p->used[i], q) == 0;
+	for (int i = 0; i < p->nprefixes && !used; i++)
+		used = starts_with(q, p->prefixes[i]) || (wild && starts_with(p->prefixes[i], q));
+	free(q);
+	JOB_RETURN(used);
+}
+
+/* ---- pages ---- */
+static Page *page(Print *p) { return &p->pages[p->npages - 1]; }
+
+static void emit(Print *p, char *line)
+{
+	Page *pg = page(p);
+	pg->lines = realloc(pg->lines, (pg->n + 1) * sizeof *pg->lines);
+	pg->lines[pg->n++] = line;
+}
+
+/* cells of a wildcard: contents (or, for a header, names) of the fields or variables it covers */
+static void expand(DefList *defs, const char *prefix, int header, void (*add)(void *, const char *), void *ctx)
+{
+	for (int i = 0; i < defs->n; i++)
+	{
+		const char *name = defs->v[i].name, *rest = name + strlen(prefix);
+		if (*prefix && (!starts_with(name, prefix) || strpbrk(rest, "@:")))
+			continue;
+		add(ctx, header ? rest : defs->v[i].contents);
+	}
+}
+
+static void add_line(void *lines, const char *text) { lines_add(lines, xstrdup(text)); }
+
+/* the page's or label's text objects: one line per paragraph */
+static void print_texts(Job *j, Print *p)
+{
+	Node *objects = node_find(p->root, "Objects");
+	for (int i = 0; objects && i < objects->nitems; i++)
+	{
+		Node *text = objects->items[i], *paras = node_find(text, "Paragraphs");
+		if (strcmp(text->type, "Text") != 0 || !paras || !eval_condition(j, node_get(text, "Condition")))
+			continue;
+		for (int k = 0; k < paras->nitems; k++)
+		{
+			Node *para = paras->items[k];
+			const char *contents = node_get(para, "Contents");
+			char *prefix;
+			int header;
+			if (!eval_condition(j, node_get(para, "Condition")))
+				continue;
+			if (wildcard(contents, &prefix, &header))
+			{
+				Lines l = { 0 };
+				expand(&j->vars, prefix, header, add_line, &l);
+				for (int m = 0; m < l.n; m++)
+					emit(p, l.v[m]);
+				free(l.v);
+				free(prefix);
+			}
+			else
+				emit(p, eval_text(j, contents, NULL));
+		}
+	}
+}
+
+static void start_page(Job *j, Print *p)
+{
+	p->pages = realloc(p->pages, (p->npages + 1) * sizeof *p->pages);
+	p->pages[p->npages++] = (Page){ NULL, 0, 0 };
+	p->pending = 0;
+	p->body = 0;
+	for (int i = 0; i < p->nstack; i++)
+		p->stack[i].header = 0;         /* headers of open tables again on the new page */
+	if (p->type == LL_PROJECT_LIST)
+		print_texts(j, p);
+}
+
+typedef struct { Buf b; int cells; } Row;
+
+static void add_cell(void *ctx, const char *text)
+{
+	Row *r = ctx;
+	if (r->cells++)
+		buf_addc(&r->b, '\t');
+	buf_add(&r->b, text);
+}
+
+/* the output lines of one part ("Header", "Data", "Footer") of a table */
+static void table_lines(Job *j, Node *table, const char *part, int level, Lines *out)
+{
+	Node *lines = node_find(table, "Lines"), *list = lines ? node_find(lines, part) : NULL;
+	for (int i = 0; list && i < list->nitems; i++)
+	{
+		Node *line = list->items[i], *fields = node_find(line, "Fields");
+		if (!fields || !eval_condition(j, node_get(line, "Condition")))
+			continue;
+		Row row = { { 0 }, 0 };
+		for (int k = 0; k < level; k++)
+			buf_add(&row.b, "  ");
+		for (int f = 0; f < fields->nitems; f++)
+		{
+			Node *field = fields->items[f];
+			const char *contents = node_get(field, "Contents");
+			char *prefix;
+			int header;
+			if (!eval_condition(j, node_get(field, "Condition")))
+				continue;
+			if (wildcard(contents, &prefix, &header))
+			{
+				expand(&j->fields, prefix, header, add_cell, &row);
+				free(prefix);
+			}
+			else
+			{
+				char *text = eval_text(j, contents, NULL);
+				add_cell(&row, text);
+				free(text);
+			}
+		}
+		if (row.cells)
+			lines_add(out, buf_take(&row.b));
+		else
+			free(row.b.s);
+	}
+}
+
+/* the index of the next sub-table (a SubItems table with a RelationID) after index, or -1 */
+static int next_sub(Node *table, int index)
+{
+	Node *subs = node_find(table, "SubItems");
+	for (int i = index + 1; subs && i < subs->nitems; i++)
+		if (strcmp(subs->items[i]->type, "Table") == 0 && *node_get(subs->items[i], "RelationID"))
+			return i;
+	return -1;
+}
+
+static void push(Print *p, Node *table, Node *parent, int level, int index)
+{
+	p->stack = realloc(p->stack, (p->nstack + 1) * sizeof *p->stack);
+	p->stack[p->nstack++] = (Frame){ table, parent, level, index, 0 };
+}
+
+static void reset_tables(Print *p)
+{
+	p->nstack = 0;
+	if (p->nroots)
+		push(p, p->roots[0], NULL, 0, 0);
+}
+
+/* commits the lines when they fit on the page (or the page holds no table line yet) */
+static int put_lines(Print *p, Lines *out)
+{
+	if (out->n > p->pageLines - page(p)->n && p->body > 0)
+	{
+		p->pending = 1;
+		lines_free(out);
+		return 0;
+	}
+	for (int i = 0; i < out->n; i++)
+		emit(p, out->v[i]);
+	p->body += out->n;
+	free(out->v);
+	return 1;
+}
+
+static void collect_roots(Print *p)
+{
+	Node *objects = node_find(p->root, "Objects");
+	for (int i = 0; objects && i < objects->nitems; i++)
+	{
+		Node *subs = strcmp(objects->items[i]->type, "ReportContainer") == 0 ? node_find(objects->items[i], "SubItems") : NULL;
+		for (int k = 0; subs && k < subs->nitems; k++)
+			if (strcmp(subs->items[k]->type, "Table") == 0)
+			{
+				p->roots = realloc(p->roots, (p->nroots + 1) * sizeof *p->roots);
+				p->roots[p->nroots++] = subs->items[k];
+			}
+	}
+}
+
+void print_free(Job *j)
+{
+	Print *p = j->print;
+	if (!p)
+		return;
+	for (int i = 0; i < p->npages; i++)
+	{
+		for (int k = 0; k < p->pages[i].n; k++)
+			free(p->pages[i].lines[k]);
+		free(p->pages[i].lines);
+	}
+	for (int i = 0; i < p->nused; i++) free(p->used[i]);
+	for (int i = 0; i < p->nprefixes; i++) free(p->prefixes[i]);
+	free(p->used); free(p->prefixes); free(p->pages); free(p->roots); free(p->stack); free(p->file);
+	node_free(p->root);
+	free(p);
+	j->print = NULL;
+}
+
+/* ---- print calls ---- */
+int LlPrintWithBoxStart(int hJob, int projectType, const char *projectFile, int printMode, int boxType, void *hWnd, const char *title)
+{
+	JOB_BEGIN(hJob);
+	(void)boxType; (void)hWnd; (void)title;
+	if (j->print)
+		JOB_RETURN(LL_ERR_PRINTING);
+	if (empty(projectFile))
+		JOB_RETURN(LL_ERR_PARAMETER);
+	eng_debug("LlPrintWithBoxStart(job %d, '%s')", hJob, projectFile);
+	int type = projectType & LL_PROJECT_LISTPROJECTTYPEMASK, save = 0;
+	Node *root;
+	if (file_exists(projectFile))
+	{
+		int r = node_load(projectFile, &root);
+		if (r < 0)
+			JOB_RETURN(r);
+		if (type != LL_PROJECT_UNKNOWN && project_type_of(root) != type)
+		{
+			node_free(root);
+			JOB_RETURN(LL_ERR_PARAMETER);
+		}
+		type = project_type_of(root);
+	}
+	else
+	{
+		if (type == LL_PROJECT_UNKNOWN)
+			type = LL_PROJECT_LIST;
+		root = default_project(j, type);
+		save = 1;
+	}
+	Print *p = j->print = calloc(1, sizeof *p);
+	p->type = type;
+	p->mode = printMode;
+	p->root = root;
+	p->file = xstrdup(projectFile);
+	p->saveDefault = save;
+	p->pageLines = atoi(node_get(root, "PageLines"));
+	p->labelsPerPage = atoi(node_get(root, "LabelsPerPage"));
+	if (p->pageLines <= 0) p->pageLines = 60;
+	if (p->labelsPerPage <= 0) p->labelsPerPage = 10;
+	collect_roots(p);
+	collect_used(p, root);
+	reset_tables(p);
+	*intopt(&j->popts, &j->npopts, LL_PRNOPT_DIALOG_DESTINATION, 1) =
+		printMode == LL_PRINTMODE_EXPORT ? 1 : printMode == LL_PRINTMODE_NORMAL ? 0 : 2;
+	JOB_RETURN(0);
+}
+
+int LlPrint(int hJob)
+{
+	JOB_BEGIN(hJob);
+	Print *p = j->print;
+	if (!p)
+		JOB_RETURN(LL_ERR_NOTYETPRINTING);
+	if (p->type == LL_PROJECT_LIST)
+	{
+		if (!p->npages || p->pending)
+			start_page(j, p);
+		JOB_RETURN(0);
+	}
+	if (!p->npages)
+		start_page(j, p);
+	else if (page(p)->labels >= p->labelsPerPage)
+	{
+		start_page(j, p);
+		JOB_RETURN(LL_ERR_REPEATDATA);
+	}
+	print_texts(j, p);
+	emit(p, xstrdup(""));
+	page(p)->labels++;
+	JOB_RETURN(0);
+}
+
+int LlPrintFields(int hJob)
+{
+	JOB_BEGIN(hJob);
+	Print *p = j->print;
+	if (!p)
+		JOB_RETURN(LL_ERR_NOTYETPRINTING);
+	if (!p->nstack)
+		JOB_RETURN(0);
+	if (!p->npages || p->pending)
+		start_page(j, p);
+	Lines out = { 0 };
+	for (int i = 0; i < p->nstack; i++)
+		if (!p->stack[i].header)
+			table_lines(j, p->stack[i].table, "Header", p->stack[i].level, &out);
+	Frame *f = &p->stack[p->nstack - 1];
+	table_lines(j, f->table, "Data", f->level, &out);
+	if (!put_lines(p, &out))
+		JOB_RETURN(LL_ERR_REPEATDATA);
+	for (int i = 0; i < p->nstack; i++)
+		p->stack[i].header = 1;
+	int sub = next_sub(f->table, -1);
+	if (sub < 0)
+		JOB_RETURN(0);
+	push(p, node_find(f->table, "SubItems")->items[sub], f->table, f->level + 1, sub);
+	JOB_RETURN(LL_ERR_TABLECHANGE);
+}
+
+int LlPrintFieldsEnd(int hJob)
+{
+	JOB_BEGIN(hJob);
+	Print *p = j->print;
+	if (!p)
+		JOB_RETURN(LL_ERR_NOTYETPRINTING);
+	if (!p->nstack)
+		JOB_RETURN(0);
+	if (!p->npages || p->pending)
+		start_page(j, p);
+	Frame f = p->stack[p->nstack - 1];
+	Lines out = { 0 };
+	table_lines(j, f.table, "Footer", f.level, &out);
+	if (!put_lines(p, &out))
+		JOB_RETURN(LL_ERR_REPEATDATA);
+	p->nstack--;
+	if (f.parent)
+	{
+		int sub = next_sub(f.parent, f.index);
+		if (sub < 0)
+			JOB_RETURN(0);
+		push(p, node_find(f.parent, "SubItems")->items[sub], f.parent, f.level, sub);
+		JOB_RETURN(LL_ERR_TABLECHANGE);
+	}
+	if (f.index + 1 >= p->nroots)
+		JOB_RETURN(0);
+	push(p, p->roots[f.index + 1], NULL, 0, f.index + 1);
+	JOB_RETURN(LL_ERR_TABLECHANGE);
+}
+
+int LlPrintResetProjectState(int hJob)
+{
+	JOB_BEGIN(hJob);
+	if (!j->print)
+		JOB_RETURN(LL_ERR_NOTYETPRINTING);
+	reset_tables(j->print);
+	JOB_RETURN(0);
+}
+
+/* ---- output ---- */
+static char *dir_of(const char *path)
+{
+	const char *slash = strrchr(path, '/');
+	return slash ? strndup(path, slash == path ? 1 : slash - path) : strdup("");
+}
+
+static const char *base_of(const char *path)
+{
+	const char *slash = strrchr(path, '/');
+	return slash ? slash + 1 : path;
+}
+
+static char *join(const char *dir, const char *name)
+{
+	char *s = NULL;
+	if (empty(dir) || name[0] == '/')
+		return strdup(name);
+	size_t n = strlen(dir);
+	if (asprintf(&s, "%s%s%s", dir, dir[n - 1] == '/' ? "" : "/", name) < 0)
+		return NULL;
+	return s;
+}
+
+static char *change_ext(const char *path, const char *ext)
+{
+	const char *base = base_of(path), *dot = strrchr(base, '.');
+	size_t n = dot && dot != base ? (size_t)(dot - path) : strlen(path);
+	char *s = malloc(n + strlen(ext) + 1);
+	memcpy(s, path, n);
+	strcpy(s + n, ext);
+	return s;
+}
+
+static char *printer_name(Job *j)
+{
+	const char *name = job_prnoptstr(j, LL_PRNOPTSTR_PRINTERNAME);
+	return xstrdup(*name ? name : "printer");
+}
+
+static char *output_path(Job *j, Print *p)
+{
+	char *path = NULL;
+	if (p->mode == LL_PRINTMODE_EXPORT)
+	{
+		const char *dir = job_xparam(j, "Export.Path"), *file = job_xparam(j, "Export.File");
+		char *pdir = dir_of(p->file), *name = *file ? xstrdup(file) : change_ext(base_of(p->file), ".txt");
+		path = join(*dir ? dir : pdir, name);
+		free(pdir);
+		free(name);
+	}
+	else if (p->mode == LL_PRINTMODE_PREVIEW || p->mode == LL_PRINTMODE_PREVIEWCONTROL)
+	{
+		const char *option = job_stropt(j, LL_OPTIONSTR_PREVIEWFILENAME);
+		char *file = *option ? xstrdup(option) : change_ext(p->file, ".ll");
+		path = empty(j->previewPath) ? xstrdup(file) : join(j->previewPath, base_of(file));
+		free(file);
+	}
+	else
+	{
+		const char *tmp = getenv("TMPDIR");
+		char *printer = printer_name(j);
+		for (char *c = printer; *c; c++)
+			if (*c == '/')
+				*c = '_';
+		if (asprintf(&path, "%s/%s-%d-%d.txt", empty(tmp) ? "/tmp" : tmp, printer, j->handle, ++j->outputCount) < 0)
+			path = NULL;
+		free(printer);
+	}
+	return path;
+}
+
+int LlPrintEnd(int hJob, int pages)
+{
+	JOB_BEGIN(hJob);
+	(void)pages;
+	Print *p = j->print;
+	if (!p)
+		JOB_RETURN(LL_ERR_NOTYETPRINTING);
+	Buf out = { 0 };
+	buf_add(&out, "");
+	for (int i = 0; i < p->npages; i++)
+	{
+		if (i)
+			buf_add(&out, "\f\n");
+		for (int k = 0; k < p->pages[i].n; k++)
+			buf_printf(&out, "%s\n", p->pages[i].lines[k]);
+	}
+	char *path = output_path(j, p);
+	FILE *f = path ? fopen(path, "wb") : NULL;
+	int ok = f && fwrite(out.s, 1, out.n, f) == out.n;
+	if (f && fclose(f) != 0)
+		ok = 0;
+	eng_debug("LlPrintEnd(job %d) -> '%s' (%d pages)%s", hJob, path ? path : "", p->npages, ok ? "" : " failed");
+	free(out.s);
+	free(path);
+	int r = ok ? 0 : LL_ERR_CANNOTCREATETEMPFILE;
+	if (p->saveDefault)
+	{
+		int s = node_save(p->root, p->file);
+		if (r == 0)
+			r = s;
+	}
+	print_free(j);
+	JOB_RETURN(r);
+}
+
+int LlPrintAbort(int hJob)
+{
+	JOB_BEGIN(hJob);
+	if (!j->print)
+		JOB_RETURN(LL_ERR_NOTYETPRINTING);
+	eng_debug("LlPrintAbort(job %d)", hJob);
+	print_free(j);
+	JOB_RETURN(0);
+}
+
+/* ---- print options ---- */
+int LlPrintSetOption(int hJob, int option, int value)
+{
+	JOB_BEGIN(hJob);
+	*intopt(&j->popts, &j->npopts, option, 1) = value;
+	JOB_RETURN(0);
+}
+
+int LlPrintGetOption(int hJob, int option)
+{
+	JOB_BEGIN(hJob);
+	if (option == LL_PRNOPT_PAGEINDEX)
+		JOB_RETURN(j->print ? j->print->npages : 0);
+	intptr_t *v = intopt(&j->popts, &j->npopts, option, 0);
+	if (v)
+		JOB_RETURN((int)*v);
+	JOB_RETURN(option == LL_PRNOPT_COPIES || option == LL_PRNOPT_COPIES_SUPPORTED ? 1
+		: option == LL_PRNOPT_LASTPAGE ? 0x7fffffff : 0);
+}
+
+int LlPrintSetOptionString(int hJob, int option, const char *value)
+{
+	JOB_BEGIN(hJob);
+	set_str(stropt(&j->psopts, &j->npsopts, option, 1), value);
+	JOB_RETURN(0);
+}
+
+int LlPrintGetOptionString(int hJob, int option, const char **value)
+{
+	JOB_BEGIN(hJob);
+	if (!value)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	*value = scratch(j, S_PRNOPTSTR, job_prnoptstr(j, option));
+	JOB_RETURN(0);
+}
+
+int LlPrintGetPrinterInfo(int hJob, const char **printerName, const char **port)
+{
+	JOB_BEGIN(hJob);
+	if (printerName)
+		*printerName = scratch_take(j, S_PRINTER, printer_name(j));
+	if (port)
+		*port = scratch(j, S_PORT, job_prnoptstr(j, LL_PRNOPTSTR_EXPORT));
+	JOB_RETURN(0);
+}
+
+int LlPrintOptionsDialog(int hJob, void *hWnd, const char *text) { JOB_BEGIN(hJob); (void)hWnd; (void)text; JOB_RETURN(0); }
+int LlPrintSetBoxText(int hJob, const char *text, int percent) { JOB_BEGIN(hJob); (void)text; (void)percent; JOB_RETURN(0); }
+int LlPrintDeclareChartRow(int hJob, int flags) { JOB_BEGIN(hJob); (void)flags; JOB_RETURN(0); }
+
+/* ---- tables of the running print job ---- */
+int LlPrintDbGetRootTableCount(int hJob)
+{
+	JOB_BEGIN(hJob);
+	JOB_RETURN(j->print ? j->print->nroots : 0);
+}
+
+static int current_table(int hJob, int slot, const char *property, const char **value)
+{
+	JOB_BEGIN(hJob);
+	if (!value)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	Print *p = j->print;
+	Node *t = p && p->nstack ? p->stack[p->nstack - 1].table : NULL;
+	*value = scratch(j, slot, t ? node_get(t, property) : "");
+	JOB_RETURN(0);
+}
+
+int LlPrintDbGetCurrentTable(int hJob, const char **t) { return current_table(hJob, S_TABLE, "TableID", t); }
+int LlPrintDbGetCurrentTableRelation(int hJob, const char **r) { return current_table(hJob, S_RELATION, "RelationID", r); }
+int LlPrintDbGetCurrentTableSortOrder(int hJob, const char **s) { return current_table(hJob, S_SORTORDER, "SortOrderID", s); }
+int LlPrintDbGetCurrentTableFilter(int hJob, const char **f) { return current_table(hJob, S_FILTER, "Filter", f); }
+
+/* ---- export parameters and preview ---- */
+int LlXSetParameter(int hJob, int extensionType, const char *extensionName, const char *key, const char *value)
+{
+	JOB_BEGIN(hJob);
+	(void)extensionType; (void)extensionName;   /* kept per job whatever the target */
+	if (empty(key))
+		JOB_RETURN(LL_ERR_PARAMETER);
+	for (int i = 0; i < j->nxparams; i++)
+		if (strcmp(j->xparams[i].name, key) == 0)
+		{
+			set_str(&j->xparams[i].value, value);
+			JOB_RETURN(0);
+		}
+	j->xparams = realloc(j->xparams, (j->nxparams + 1) * sizeof *j->xparams);
+	j->xparams[j->nxparams++] = (Prop){ xstrdup(key), xstrdup(value) };
+	JOB_RETURN(0);
+}
+
+int LlXGetParameter(int hJob, int extensionType, const char *extensionName, const char *key, const char **value)
+{
+	JOB_BEGIN(hJob);
+	(void)extensionType; (void)extensionName;
+	if (empty(key) || !value)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	*value = scratch(j, S_XPARAM, job_xparam(j, key));
+	JOB_RETURN(0);
+}
+
+int LlPreviewSetTempPath(int hJob, const char *path)
+{
+	JOB_BEGIN(hJob);
+	set_str(&j->previewPath, path);
+	JOB_RETURN(0);
+}
+
+static char *preview_file(const char *file, const char *path)
+{
+	return empty(path) ? xstrdup(file) : join(path, base_of(file));
+}
+
+int LlPreviewDisplay(int hJob, const char *file, const char *path, void *hWnd)
+{
+	JOB_BEGIN(hJob);
+	(void)hWnd;   /* the viewer is a window: not here */
+	if (empty(file))
+		JOB_RETURN(LL_ERR_PARAMETER);
+	char *f = preview_file(file, path);
+	int exists = file_exists(f);
+	free(f);
+	JOB_RETURN(exists ? 0 : LL_ERR_CFGNOTFOUND);
+}
+
+int LlPreviewDeleteFiles(int hJob, const char *file, const char *path)
+{
+	JOB_BEGIN(hJob);
+	if (empty(file))
+		JOB_RETURN(LL_ERR_PARAMETER);
+	char *f = preview_file(file, path);
+	unlink(f);
+	free(f);
+	JOB_RETURN(0);
+}
+
+int LlTriggerExport(int hJob, int sessionHandle, const char *reportId, const char *exportFormat, int flags)
+{
+	JOB_BEGIN(hJob);
+	(void)sessionHandle; (void)reportId; (void)exportFormat; (void)flags;
+	JOB_RETURN(LL_ERR_INVALIDOPERATION);
+}
+
+/* ---- designer ---- */
+int LlSelectFileDlgTitleEx(int hJob, void *hWnd, const char *title, int projectType, const char *file, const char **chosenFile)
+{
+	JOB_BEGIN(hJob);
+	(void)hWnd; (void)title; (void)projectType;   /* no dialog: the given file is the choice */
+	if (!chosenFile)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	if (empty(file))
+		JOB_RETURN(LL_ERR_USERABORTED);
+	*chosenFile = scratch(j, S_CHOSEN, file);
+	JOB_RETURN(0);
+}
+
+/* a NUL-terminated UTF-16LE copy of a UTF-8 string */
+static uint16_t *utf16(const char *s)
+{
+	const unsigned char *u = (const unsigned char *)s;
+	uint16_t *w = malloc((strlen(s) * 2 + 1) * sizeof *w), *o = w;
+	while (*u)
+	{
+		uint32_t c = *u++;
+		int more = c >= 0xf0 ? 3 : c >= 0xe0 ? 2 : c >= 0xc0 ? 1 : 0;
+		c &= more == 3 ? 0x07 : more == 2 ? 0x0f : more == 1 ? 0x1f : 0x7f;
+		for (; more && (*u & 0xc0) == 0x80; more--)
+			c = (c << 6) | (*u++ & 0x3f);
+		if (c >= 0x10000)
+		{
+			c -= 0x10000;
+			*o++ = (uint16_t)(0xd800 | (c >> 10));
+			*o++ = (uint16_t)(0xdc00 | (c & 0x3ff));
+		}
+		else
+			*o++ = (uint16_t)c;
+	}
+	*o = 0;
+	return w;
+}
+
+int LlDefineLayout(int hJob, void *hWnd, const char *title, int projectType, const char *file)
+{
+	JOB_BEGIN(hJob);
+	(void)hWnd; (void)title;   /* the designer is a whole program: not here */
+	if (empty(file))
+		JOB_RETURN(LL_ERR_PARAMETER);
+	eng_debug("LlDefineLayout(job %d, '%s')", hJob, file);
+	int type = projectType & LL_PROJECT_LISTPROJECTTYPEMASK, created = 0;
+	Node *root;
+	if (file_exists(file))
+	{
+		int r = node_load(file, &root);
+		if (r < 0)
+			JOB_RETURN(r);
+		if (type != LL_PROJECT_UNKNOWN && project_type_of(root) != type)
+		{
+			node_free(root);
+			JOB_RETURN(LL_ERR_PARAMETER);
+		}
+	}
+	else
+	{
+		root = default_project(j, type == LL_PROJECT_UNKNOWN ? LL_PROJECT_LIST : type);
+		int r = node_save(root, file);
+		if (r < 0)
+		{
+			node_free(root);
+			JOB_RETURN(r);
+		}
+		created = 1;
+	}
+	/* the designer's project is the job's open project while the designer runs */
+	Node *oldProject = j->project;
+	char *oldFile = j->projectFile;
+	j->project = root;
+	j->projectFile = xstrdup(file);
+	if (created)
+	{
+		uint16_t *name = utf16(file);
+		notify(j, LL_NTFYSAVEFILENAME, (intptr_t)name);
+		free(name);
+	}
+	/* what the host changes through the DOM while the project is loaded is kept, as a user who saves */
+	unsigned changes = dom_changes();
+	notify(j, LL_NTFYDESIGNERPROJECTLOAD, 0);
+	int saved = dom_changes() != changes ? node_save(j->project, file) : 0;
+	node_free(j->project);
+	free(j->projectFile);
+	j->project = oldProject;
+	j->projectFile = oldFile;
+	JOB_RETURN(saved < 0 ? saved : 0);
+}
