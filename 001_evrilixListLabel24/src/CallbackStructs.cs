@@ -206,6 +206,10 @@ namespace evrilix.ListLabel24
 		public IntPtr tooltipText;
 		public IntPtr hWnd;
 		public IntPtr attachInfo;
+		/// <summary>UTF-16 project file (or repository id) of the report to print.</summary>
+		public IntPtr projectFileName;
+		/// <summary>UTF-16 export format of a triggered export job; empty for a drilldown report.</summary>
+		public IntPtr exportFormat;
 	}
 
 	/// <summary>NtfyExpressionToHostExpression: a part of a filter expression to translate for the data source.</summary>

@@ -217,6 +217,12 @@ namespace evrilix.ListLabel24
 
 		public IntPtr AttachInfo { get { return _data.attachInfo; } }
 
+		/// <summary>The project file (or repository id) of the report to print</summary>
+		public string ProjectFileName { get { return Marshal.PtrToStringUni(_data.projectFileName); } }
+
+		/// <summary>The export format of a triggered export job; empty for a drilldown report</summary>
+		public string ExportFormat { get { return Marshal.PtrToStringUni(_data.exportFormat); } }
+
 		/// <summary>The answer to the engine</summary>
 		public int ReturnValue { get; set; }
 	}

@@ -339,6 +339,56 @@ namespace evrilix.ListLabel24
 		}
 		#endregion
 
+		/// <summary>
+		/// Starts (function 1) or ends (function 2) a job the engine hands over: a triggered export when a
+		/// TriggerPrint registered its report, a drilldown report into the preview otherwise.
+		/// </summary>
+		internal void RunDrilldownJob(DrilldownJobEventArgs e)
+		{
+			string reportId = e.ProjectFileName;
+			if (e.Function == 2)
+			{
+				lock (drillDownWorker)
+					drillDownWorker.Remove(e.JobId);
+				TriggeredPrintJobInfos.Remove(reportId);
+				e.ReturnValue = 1;
+				return;
+			}
+
+			DrilldownPrintJobOptions options;
+			if (TriggeredPrintJobInfos.TryGetValue(reportId, out TriggeredPrintJobInfo info))
+			{
+				options = new TriggeredPrintJobOptions { ReportId = reportId, ExportFormat = e.ExportFormat, ExportPath = info.ExportPath, ExportFile = info.ExportFile, Destination = LlPrintMode.Export };
+			}
+			else
+			{
+				options = new DrilldownPrintJobOptions { Destination = LlPrintMode.PreviewControl };
+				if (!string.IsNullOrEmpty(e.ChildKey))
+					options.FilterString = string.Format("{0} = '{1}'", e.ChildKey, e.KeyValue.Replace("'", "''"));
+			}
+			options.JobId = e.JobId;
+			options.ProjectFile = reportId;
+			options.BoxType = LlBoxType.None;
+			options.DataSource = GetDataProvider();
+			options.TableName = e.TableName;
+			options.RelationName = e.RelationName;
+			options.ParentTableName = e.ParentTableName;
+			options.ParentKey = e.ParentKey;
+			options.ChildKey = e.ChildKey;
+			options.KeyValue = e.KeyValue;
+			options.PreviewFileName = e.PreviewFileName;
+			options.TooltipText = e.TooltipText;
+			options.UserParameter = e.UserParameter;
+			options.WindowHandle = e.WindowHandle;
+			options.AttachInfo = e.AttachInfo;
+
+			var worker = new ListLabelDrilldownWorker(this, options);
+			lock (drillDownWorker)
+				drillDownWorker[e.JobId] = worker;
+			worker.Run();
+			e.ReturnValue = 1;
+		}
+
 		#region IDesignerFunctionEnumeration, IDesignerObjectEnumeration
 		int IDesignerFunctionEnumeration.GetFirst(out IDesignerFunction item)
 		{

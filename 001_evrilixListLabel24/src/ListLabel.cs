@@ -179,7 +179,7 @@ namespace evrilix.ListLabel24
 				{
 					currentTable = DisposableTable.GetDisposableTable(dataSource.GetTable(DataMember));
 
-					if (currentTable.SupportsCount)
+					if (currentTable != null && currentTable.SupportsCount)
 					{
 						lRecordCount = currentTable.Count;
 					}

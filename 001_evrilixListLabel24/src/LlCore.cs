@@ -504,10 +504,10 @@ namespace evrilix.ListLabel24
 			throw new NotImplementedException("Native aggregate expressions come with a later issue (PLAN job 5).");
 		}
 
-		/// <summary>Runs or ends a drilldown report the preview asks for (PLAN job 8).</summary>
+		/// <summary>Runs or ends a drilldown report or a triggered export the engine asks for.</summary>
 		internal void OnDrilldownJob(ListLabel sender, DrilldownJobEventArgs e)
 		{
-			throw new NotImplementedException("Drilldown jobs come with a later issue (PLAN job 8).");
+			sender.RunDrilldownJob(e);
 		}
 
 		/// <summary>Returns the cached result of a native aggregate call, computing it on the first request.</summary>

@@ -76,6 +76,15 @@ static void add_lines(Node *table, const char *name)
 	node_set(node_add(node_child(node_add(node_child(lines, "Data"), "Line"), "Fields"), "Text"), "Contents", data);
 }
 
+/* a table that may be printed as a list: declared, not the static table, not only for 1:1 relations */
+static int printable(Job *j, const char *name)
+{
+	for (int t = 0; t < j->ntables; t++)
+		if (strcmp(j->tables[t].name, name) == 0)
+			return strcmp(name, "LLStaticTable") != 0 && !(j->tables[t].options & LL_TABLEOPT_ONLYFOR1TO1RELATIONS);
+	return 0;
+}
+
 static void add_table(Job *j, Node *subItems, const char *name, const char *relationId, int *path, int depth)
 {
 	Node *t = node_add(subItems, "Table");
@@ -85,7 +94,7 @@ static void add_table(Job *j, Node *subItems, const char *name, const char *rela
 	add_lines(t, name);
 	for (int r = 0; r < j->nrels; r++)
 	{
-		int seen = strcmp(j->rels[r].parent, name) != 0;
+		int seen = strcmp(j->rels[r].parent, name) != 0 || !printable(j, j->rels[r].child);
 		for (int k = 0; k < depth && !seen; k++)
 			seen = path[k] == r;
 		if (seen)
@@ -109,7 +118,7 @@ Node *default_project(Job *j, int type)
 	Node *subItems = node_child(node_add(objects, "ReportContainer"), "SubItems");
 	int *path = calloc(j->nrels + 1, sizeof *path), declared = 0;
 	for (int t = 0; t < j->ntables; t++)
-		declared += strcmp(j->tables[t].name, "LLStaticTable") != 0;
+		declared += printable(j, j->tables[t].name);
 	if (!declared)
 		add_table(j, subItems, "", NULL, path, 0);       /* event-driven printing */
 	else if (j->master)
@@ -125,10 +134,11 @@ Node *default_project(Job *j, int type)
 	{
 		for (int t = 0; t < j->ntables; t++)
 		{
+			/* the roots: printable tables that are no child of another printable table */
 			const char *name = j->tables[t].name;
-			int child = strcmp(name, "LLStaticTable") == 0;
+			int child = !printable(j, name);
 			for (int r = 0; r < j->nrels && !child; r++)
-				child = strcmp(j->rels[r].child, name) == 0;
+				child = strcmp(j->rels[r].child, name) == 0 && printable(j, j->rels[r].parent);
 			if (!child)
 				add_table(j, subItems, name, NULL, path, 0);
 		}
@@ -768,11 +778,36 @@ int LlPreviewDeleteFiles(int hJob, const char *file, const char *path)
 	JOB_RETURN(0);
 }
 
+static uint16_t *utf16(const char *s);
+
+/* the data of LL_NTFYDRILLDOWNJOB (LlDrilldownJobInfo in CallbackStructs.cs); strings are UTF-16 */
+typedef struct
+{
+	int function, jobId, userParameter;
+	uint16_t *tableName, *relationName, *parentTableName, *parentKey, *childKey, *keyValue, *previewFileName, *tooltipText;
+	void *hWnd, *attachInfo;
+	uint16_t *projectFileName, *exportFormat;
+} DrilldownJobInfo;
+
+/* A triggered export is a job the engine hands to the host like a drilldown report: the host prints
+   the report (reportId) and exports it; then the job is finalized. */
 int LlTriggerExport(int hJob, int sessionHandle, const char *reportId, const char *exportFormat, int flags)
 {
+	static int lastJobId;
 	JOB_BEGIN(hJob);
-	(void)sessionHandle; (void)reportId; (void)exportFormat; (void)flags;
-	JOB_RETURN(LL_ERR_INVALIDOPERATION);
+	(void)flags;
+	if (empty(reportId) || empty(exportFormat))
+		JOB_RETURN(LL_ERR_PARAMETER);
+	uint16_t *none = utf16("");
+	DrilldownJobInfo info = { 1, ++lastJobId, sessionHandle, none, none, none, none, none, none, none, none,
+		0, 0, utf16(reportId), utf16(exportFormat) };
+	intptr_t started = notify(j, LL_NTFYDRILLDOWNJOB, (intptr_t)&info);
+	info.function = 2;
+	notify(j, LL_NTFYDRILLDOWNJOB, (intptr_t)&info);
+	free(none);
+	free(info.projectFileName);
+	free(info.exportFormat);
+	JOB_RETURN(started ? 0 : LL_ERR_INVALIDOPERATION);
 }
 
 /* ---- designer ---- */
