@@ -415,8 +415,8 @@ int LlDomGetProject(int hJob, HLLDOMOBJ *domObject)
 	JOB_BEGIN(hJob);
 	if (!domObject)
 		JOB_RETURN(LL_ERR_PARAMETER);
-	*domObject = j->project;
-	JOB_RETURN(j->project ? 0 : LL_ERR_NOPROJECT);
+	*domObject = j->project ? j->project : print_root(j);
+	JOB_RETURN(*domObject ? 0 : LL_ERR_NOPROJECT);
 }
 
 int LlDomGetObjectType(HLLDOMOBJ domObject, const char **type)

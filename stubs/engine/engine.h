@@ -108,6 +108,7 @@ const char *job_xparam(Job *j, const char *key);
 Def *def_find(DefList *l, const char *name);
 void eng_debug(const char *fmt, ...);
 intptr_t notify(Job *j, int msg, intptr_t lParam);
+Node *print_root(Job *j);                              /* the printed project, NULL when not printing */
 void print_free(Job *j);
 void exprs_free(Job *j);
 

@@ -312,12 +312,25 @@ static void table_lines(Job *j, Node *table, const char *part, int level, Lines 
 	}
 }
 
+/* a project table is printed when the host declared its data (a table without TableID holds the fields
+   of event-driven printing); the tables of other data are left out */
+static int has_data(Job *j, Node *table)
+{
+	const char *id = node_get(table, "TableID");
+	if (!*id)
+		return 1;
+	for (int t = 0; t < j->ntables; t++)
+		if (strcmp(j->tables[t].name, id) == 0)
+			return 1;
+	return 0;
+}
+
 /* the index of the next sub-table (a SubItems table with a RelationID) after index, or -1 */
-static int next_sub(Node *table, int index)
+static int next_sub(Job *j, Node *table, int index)
 {
 	Node *subs = node_find(table, "SubItems");
 	for (int i = index + 1; subs && i < subs->nitems; i++)
-		if (strcmp(subs->items[i]->type, "Table") == 0 && *node_get(subs->items[i], "RelationID"))
+		if (strcmp(subs->items[i]->type, "Table") == 0 && *node_get(subs->items[i], "RelationID") && has_data(j, subs->items[i]))
 			return i;
 	return -1;
 }
@@ -351,14 +364,14 @@ static int put_lines(Print *p, Lines *out)
 	return 1;
 }
 
-static void collect_roots(Print *p)
+static void collect_roots(Job *j, Print *p)
 {
 	Node *objects = node_find(p->root, "Objects");
 	for (int i = 0; objects && i < objects->nitems; i++)
 	{
 		Node *subs = strcmp(objects->items[i]->type, "ReportContainer") == 0 ? node_find(objects->items[i], "SubItems") : NULL;
 		for (int k = 0; subs && k < subs->nitems; k++)
-			if (strcmp(subs->items[k]->type, "Table") == 0)
+			if (strcmp(subs->items[k]->type, "Table") == 0 && has_data(j, subs->items[k]))
 			{
 				p->roots = realloc(p->roots, (p->nroots + 1) * sizeof *p->roots);
 				p->roots[p->nroots++] = subs->items[k];
@@ -384,6 +397,53 @@ void print_free(Job *j)
 	free(p);
 	j->print = NULL;
 }
+
+/* ---- report parameters ---- */
+/* The values of the project's report parameters: CurrentContents when set, else the value of the
+   DefaultValues formula. Each one is defined as the variable named by the parameter's Identifier, and the
+   stream handed to the host has one line per parameter: '&' + name, a tab, the value (\t, \n and \\
+   escaped). */
+static char *collect_report_parameters(Job *j, Node *root)
+{
+	Node *list = node_find(root, "ReportParameters");
+	Buf b = { 0 };
+	for (int i = 0; list && i < list->nitems; i++)
+	{
+		Node *rp = list->items[i];
+		const char *id = node_get(rp, "Identifier"), *current = node_get(rp, "CurrentContents");
+		if (!*id)
+			continue;
+		int type = LL_TYPE_TEXT;
+		Node *defaults = node_find(rp, "DefaultValues");
+		char *value = *current || !defaults ? xstrdup(current) : eval_text(j, node_get(defaults, "Data"), &type);
+		LlDefineVariableExt(j->handle, id, value, type);
+		buf_printf(&b, "&%s\t", id[0] == '@' ? id + 1 : id);
+		for (const char *c = value; *c; c++)
+			buf_add(&b, *c == '\t' ? "\\t" : *c == '\n' ? "\\n" : *c == '\\' ? "\\\\" : (char[]){ *c, 0 });
+		buf_addc(&b, '\n');
+		free(value);
+	}
+	return buf_take(&b);
+}
+
+/* hands the parameters to the host when it asked for them; after CheckConsistency (1) they are read again */
+static void report_parameters(Job *j, Node *root)
+{
+	intptr_t *wanted = intopt(&j->opts, &j->nopts, LL_OPTION_REPORTPARAMETERNOTIFICATIONS, 0);
+	if (!wanted || !*wanted || !node_find(root, "ReportParameters") || !node_find(root, "ReportParameters")->nitems)
+		return;
+	struct { char *streamRPContents; } collected = { collect_report_parameters(j, root) };
+	if (notify(j, LL_NTFYREPORTPARAMETERSCOLLECTED, (intptr_t)&collected) == 1)
+	{
+		free(collected.streamRPContents);
+		collected.streamRPContents = collect_report_parameters(j, root);
+	}
+	notify(j, LL_NTFYREPORTPARAMETERSFINISH, (intptr_t)&collected);
+	free(collected.streamRPContents);
+}
+
+/* the project the DOM reaches while a print job runs without a project opened through LlProjectOpen */
+Node *print_root(Job *j) { return j->print ? j->print->root : NULL; }
 
 /* ---- print calls ---- */
 int LlPrintWithBoxStart(int hJob, int projectType, const char *projectFile, int printMode, int boxType, void *hWnd, const char *title)
@@ -426,7 +486,8 @@ int LlPrintWithBoxStart(int hJob, int projectType, const char *projectFile, int 
 	p->labelsPerPage = atoi(node_get(root, "LabelsPerPage"));
 	if (p->pageLines <= 0) p->pageLines = 60;
 	if (p->labelsPerPage <= 0) p->labelsPerPage = 10;
-	collect_roots(p);
+	report_parameters(j, root);
+	collect_roots(j, p);
 	collect_used(p, root);
 	reset_tables(p);
 	*intopt(&j->popts, &j->npopts, LL_PRNOPT_DIALOG_DESTINATION, 1) =
@@ -479,7 +540,7 @@ int LlPrintFields(int hJob)
 		JOB_RETURN(LL_ERR_REPEATDATA);
 	for (int i = 0; i < p->nstack; i++)
 		p->stack[i].header = 1;
-	int sub = next_sub(f->table, -1);
+	int sub = next_sub(j, f->table, -1);
 	if (sub < 0)
 		JOB_RETURN(0);
 	push(p, node_find(f->table, "SubItems")->items[sub], f->table, f->level + 1, sub);
@@ -504,7 +565,7 @@ int LlPrintFieldsEnd(int hJob)
 	p->nstack--;
 	if (f.parent)
 	{
-		int sub = next_sub(f.parent, f.index);
+		int sub = next_sub(j, f.parent, f.index);
 		if (sub < 0)
 			JOB_RETURN(0);
 		push(p, node_find(f.parent, "SubItems")->items[sub], f.parent, f.level, sub);

@@ -1,5 +1,6 @@
 using System.Data;
 using System.IO;
+using evrilix.ListLabel24.Dom;
 using Xunit;
 
 namespace evrilix.ListLabel24.Tests
@@ -36,6 +37,46 @@ namespace evrilix.ListLabel24.Tests
 
 			string text = Export(ds);
 			Assert.Equal("Country\tNo\nDE\t1\n  Country\tNo\tName\n  DE\t1\tDirk\nDE\t2\n  Country\tNo\tName\n  DE\t2\tDora\nFR\t1\n  Country\tNo\tName\n  FR\t1\tFred\n", text);
+		}
+	
+		/// <summary>Prints the default project of the data after <paramref name="edit"/> changed it.</summary>
+		private static string ExportEdited(object dataSource, System.Action<ProjectList> edit)
+		{
+			string folder = TestData.NewFolder();
+			string file = Path.Combine(folder, "report.lst");
+			using (var ll = TestData.Exporting(dataSource, folder))
+			{
+				ll.Design(LlProject.List, file);
+				using (var project = new ProjectList(ll))
+				{
+					project.Open(file);
+					edit(project);
+					project.Save();
+				}
+				ll.Print(LlProject.List, file, false, LlPrintMode.Export);
+			}
+			return File.ReadAllText(Path.Combine(folder, "out.txt"));
+		}
+
+		private static SubItemTable FirstTable(ProjectList project) => (SubItemTable)((ObjectReportContainer)project.Objects[0]).SubItems[0];
+
+		[Fact]
+		public void TheSortOrderOfTheProjectsTableSortsItsRows()
+		{
+			string text = ExportEdited(TestData.CustomersWithOrders().Tables["Customers"], project => FirstTable(project).SortOrderId = "Name DESC");
+			Assert.Equal("CustomerID\tName\n2\tBeta\n1\tAlpha\n", text);
+		}
+
+		[Fact]
+		public void FullPagesAndSubTablesAreRetriedWithoutLosingOrRepeatingRows()
+		{
+			// 4 lines a page: rows that do not fit (-998) go to the next page under the repeated headers,
+			// each customer's orders are a sub-table (-996)
+			string text = ExportEdited(TestData.CustomersWithOrders(), project => project.SetProperty("PageLines", "4"));
+			Assert.Equal(string.Join("\n",
+				"CustomerID\tName", "1\tAlpha", "  OrderID\tCustomerID\tTotal", "  10\t1\t99.5", "\f",
+				"CustomerID\tName", "  OrderID\tCustomerID\tTotal", "  11\t1\t12", "2\tBeta", "\f",
+				"CustomerID\tName", "  OrderID\tCustomerID\tTotal", "  20\t2\t7.25") + "\n", text);
 		}
 	}
 }
