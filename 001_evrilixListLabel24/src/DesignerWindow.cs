@@ -4,14 +4,14 @@ using System.Windows.Forms;
 namespace evrilix.ListLabel24
 {
 	/// <summary>
-	/// The designer window a notification comes from, as owner for dialogs that event handlers show.
-	/// Only the handle is wrapped; after Dispose (the end of the notification) it is zero.
+	/// The designer window a notification comes from, as owner for dialogs that event handlers show. It
+	/// wraps the given (or the active) window; without one it creates a hidden window of its own, which
+	/// Dispose destroys (a wrapped window is only released).
 	/// </summary>
-	internal sealed class DesignerWindow : IWin32Window, IDisposable
+	internal class DesignerWindow : NativeWindow, IDisposable
 	{
-		private IntPtr _handle;
+		private readonly bool _ownsHandle;
 
-		/// <summary>The active window, which is the designer while it sends a notification.</summary>
 		public DesignerWindow()
 			: this(GetActiveWindow())
 		{
@@ -19,17 +19,21 @@ namespace evrilix.ListLabel24
 
 		public DesignerWindow(IntPtr handle)
 		{
-			_handle = handle;
-		}
-
-		public IntPtr Handle
-		{
-			get { return _handle; }
+			_ownsHandle = handle == IntPtr.Zero;
+			if (_ownsHandle)
+				CreateHandle(new CreateParams());
+			else
+				AssignHandle(handle);
 		}
 
 		public void Dispose()
 		{
-			_handle = IntPtr.Zero;
+			if (Handle == IntPtr.Zero)
+				return;
+			if (_ownsHandle)
+				DestroyHandle();
+			else
+				ReleaseHandle();
 		}
 
 		/// <summary>The application's active window; zero without one (forms are only asked when one is open).</summary>
@@ -44,26 +48,8 @@ namespace evrilix.ListLabel24
 
 	/// <summary>
 	/// The preview window a notification comes from, as owner for dialogs that event handlers show.
-	/// Only the handle is wrapped; after Dispose (the end of the notification) it is zero.
 	/// </summary>
-	internal sealed class ViewerWindow : IWin32Window, IDisposable
+	internal sealed class ViewerWindow : DesignerWindow
 	{
-		private IntPtr _handle;
-
-		/// <summary>The active window, which is the preview while it sends a notification.</summary>
-		public ViewerWindow()
-		{
-			_handle = DesignerWindow.GetActiveWindow();
-		}
-
-		public IntPtr Handle
-		{
-			get { return _handle; }
-		}
-
-		public void Dispose()
-		{
-			_handle = IntPtr.Zero;
-		}
 	}
 }

@@ -94,7 +94,6 @@ namespace evrilix.ListLabel24
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintSetOption(int hJob, int option, int value);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintGetOption(int hJob, int option);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintSetOptionString(int hJob, int option, [MarshalAs(Utf8)] string value);
-		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintGetOptionString(int hJob, int option, out IntPtr value);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintSetBoxText(int hJob, [MarshalAs(Utf8)] string text, int percent);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintGetPrinterInfo(int hJob, out IntPtr printerName, out IntPtr port);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintOptionsDialog(int hJob, IntPtr hWnd, [MarshalAs(Utf8)] string text);
@@ -105,7 +104,6 @@ namespace evrilix.ListLabel24
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintDbGetCurrentTableFilter(int hJob, out IntPtr filter);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPrintDeclareChartRow(int hJob, int flags);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlXSetParameter(int hJob, int extensionType, [MarshalAs(Utf8)] string extensionName, [MarshalAs(Utf8)] string key, [MarshalAs(Utf8)] string value);
-		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlXGetParameter(int hJob, int extensionType, [MarshalAs(Utf8)] string extensionName, [MarshalAs(Utf8)] string key, out IntPtr value);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPreviewSetTempPath(int hJob, [MarshalAs(Utf8)] string path);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPreviewDisplay(int hJob, [MarshalAs(Utf8)] string file, [MarshalAs(Utf8)] string path, IntPtr hWnd);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlPreviewDeleteFiles(int hJob, [MarshalAs(Utf8)] string file, [MarshalAs(Utf8)] string path);

@@ -68,8 +68,8 @@ typedef struct { int lcid, type; char *key, *value; } DictEntry;
 typedef struct Print Print;
 typedef struct Expr Expr;
 
-enum { S_OPTSTR, S_LOADSTRING, S_PRNOPTSTR, S_PRINTER, S_PORT, S_TABLE, S_RELATION, S_SORTORDER,
-	S_FILTER, S_XPARAM, S_EXPR, S_USEDVARS, S_USEDTABLES, S_CHOSEN, S_COUNT };
+enum { S_OPTSTR, S_LOADSTRING, S_PRINTER, S_PORT, S_TABLE, S_RELATION, S_SORTORDER,
+	S_FILTER, S_EXPR, S_USEDVARS, S_USEDTABLES, S_CHOSEN, S_COUNT };
 
 typedef struct Job
 {

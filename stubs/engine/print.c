@@ -730,15 +730,6 @@ int LlPrintSetOptionString(int hJob, int option, const char *value)
 	JOB_RETURN(0);
 }
 
-int LlPrintGetOptionString(int hJob, int option, const char **value)
-{
-	JOB_BEGIN(hJob);
-	if (!value)
-		JOB_RETURN(LL_ERR_PARAMETER);
-	*value = scratch(j, S_PRNOPTSTR, job_prnoptstr(j, option));
-	JOB_RETURN(0);
-}
-
 int LlPrintGetPrinterInfo(int hJob, const char **printerName, const char **port)
 {
 	JOB_BEGIN(hJob);
@@ -791,16 +782,6 @@ int LlXSetParameter(int hJob, int extensionType, const char *extensionName, cons
 		}
 	j->xparams = realloc(j->xparams, (j->nxparams + 1) * sizeof *j->xparams);
 	j->xparams[j->nxparams++] = (Prop){ xstrdup(key), xstrdup(value) };
-	JOB_RETURN(0);
-}
-
-int LlXGetParameter(int hJob, int extensionType, const char *extensionName, const char *key, const char **value)
-{
-	JOB_BEGIN(hJob);
-	(void)extensionType; (void)extensionName;
-	if (empty(key) || !value)
-		JOB_RETURN(LL_ERR_PARAMETER);
-	*value = scratch(j, S_XPARAM, job_xparam(j, key));
 	JOB_RETURN(0);
 }
 

@@ -59,10 +59,9 @@ public class CollectionDrillDownLinks : DomCollectionBase
     /// Returns a strong typed enumerator for iterating over the collection.
     /// </summary>
     /// <returns>the enumerator to iterate over the collection</returns>
-    public CollectionEnumerator<DrillDownLink> GetEnumerator()
+    public CollectionEnumerator<DrillDownLinkBase> GetEnumerator()
     {
-        // The enumerator casts to DrillDownLink, which applies to plain links only.
-        return new CollectionEnumerator<DrillDownLink>(this);
+        return new CollectionEnumerator<DrillDownLinkBase>(this);
     }
 
     #region internal base class methods
@@ -90,7 +89,7 @@ public class CollectionDrillDownLinks : DomCollectionBase
             DomItem item = NewItem(i, childNode.InternalObjectType);
             // The drill-down type is copied before the wrappers are built, because InitializeList
             // uses it to pick the wrapper class.
-            item.SetProperty("DrilldownType", childNode.GetProperty("DrilldownType"));
+            item.SetProperty("DrillDownType", childNode.GetProperty("DrillDownType"));
         }
 
         // The wrappers are rebuilt so that GetItem(i) returns the class that matches the type just

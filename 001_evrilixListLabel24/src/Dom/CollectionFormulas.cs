@@ -54,14 +54,13 @@ public class CollectionFormulas : DomCollectionBase
     #region internal base class methods
 
     /// <summary>
-    /// Emits one Add call per formula in the current order. Because Add puts each formula first,
-    /// replaying the generated calls would give the reverse order.
+    /// Emits one Add call per formula, last formula first, because Add puts each formula first.
     /// </summary>
     internal override void GenerateCode(CodeMemberMethod method, string prefix, ref Hashtable objectNames)
     {
-        foreach (string formula in this)
+        for (int i = Count - 1; i >= 0; i--)
         {
-            CodeExpression[] codeVariable = { new CodePrimitiveExpression(formula) };
+            CodeExpression[] codeVariable = { new CodePrimitiveExpression(this[i]) };
             CodeMethodInvokeExpression codeMethod = new CodeMethodInvokeExpression(
                 new CodeTypeReferenceExpression(prefix), "Add", codeVariable);
             method.Statements.Add(codeMethod);

@@ -64,8 +64,6 @@ public class CollectionPropertyShapeAxis : DomCollectionBase
             }
         }
 
-        // Inside this class, Clear does nothing, so this rebuild appends wrappers to those already
-        // present.
         InitializeList();
 
         // Copies over the first source.Count elements; any further target elements are left
@@ -80,7 +78,7 @@ public class CollectionPropertyShapeAxis : DomCollectionBase
 
     internal override void InitializeList()
     {
-        Clear();
+        InnerList.Clear();
         // Each stored node is wrapped as a shape axis element.
         int count = DomItem.ItemCount;
         for (int i = 0; i < count; i++)

@@ -176,8 +176,7 @@ public class CollectionRegions : DomCollectionBase
 
     internal override void InitializeList()
     {
-        // Here the Clear declared in this class runs, so this rebuild keeps the last region.
-        Clear();
+        InnerList.Clear();
         int count = this.DomItem.ItemCount;
         for (int i = 0; i < count; i++)
         {

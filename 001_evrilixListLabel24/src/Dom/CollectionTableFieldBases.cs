@@ -163,14 +163,12 @@ public class CollectionTableFieldBases : DomCollectionBase
     }
 
     /// <summary>
-    /// Returns an enumerator over the table field base elements of the collection.
+    /// Adds a data graphic to the table.
     /// </summary>
-    /// <returns>the enumerator over the table field base elements</returns>
-    public CollectionEnumerator<TableFieldBase> AddNewDataGraphic()
+    /// <returns>the created data graphic</returns>
+    public TableFieldDataGraphic AddNewDataGraphic()
     {
-        // Despite its name, this method creates no element; it only returns an enumerator over the
-        // existing fields.
-        return new CollectionEnumerator<TableFieldBase>(this);
+        return new TableFieldDataGraphic(this);
     }
     #endregion
 

@@ -44,6 +44,7 @@ namespace evrilix.ListLabel24.Dom
             DomItem item = drillDownLinkCollection.NewItem(index, objectType.ToString());
             domHandle = item.Handle;
             internalParentComponent = item.Parent;
+            DrillDownType = objectType.ToString();
             drillDownLinkCollection.Insert(index, this);
         }
 
@@ -78,17 +79,12 @@ namespace evrilix.ListLabel24.Dom
     /// </summary>
     public class DrillDownLink : DrillDownLinkBase
     {
-        /// <summary>
-        /// Wrapping an existing item writes DrillDownType "0", overwriting whatever type the stored
-        /// item had.
-        /// </summary>
         internal DrillDownLink(DomItem item) : base(item)
         {
-            SetProperty("DrillDownType", "0");
         }
 
         /// <summary>
-        /// New links are created with object type 0, which matches the type written when wrapping.
+        /// New links are created with object type and DrillDownType 0.
         /// </summary>
         public DrillDownLink(CollectionDrillDownLinks drillDownLinkCollection) : base(drillDownLinkCollection, 0)
         {

@@ -731,8 +731,8 @@ namespace evrilix.ListLabel24.Dom
         
         /// <summary>
         /// Fills the plain code holder with the codes for a chart type. SubTypeIndex is set only
-        /// for funnels and donuts and stays null otherwise, which the overload below uses to decide
-        /// whether to write it.
+        /// for funnels, pies and donuts and stays null otherwise, which the overload below uses to
+        /// decide whether to write it.
         /// </summary>
         public static void AdjustChartDefinitionSettings(LlChartType chartType, ChartDefinitions definition)
         {
@@ -844,11 +844,10 @@ namespace evrilix.ListLabel24.Dom
 
                 case LlChartType.Pie2D:
                     {
-                        // Pie leaves SubTypeIndex null, so on an existing engine whose
-                        // SubTypeIndex is "1" it would still read back as a donut.
                         definition.ChartType = "0";
                         definition.DataMode = "0";
                         definition.Flat = true;
+                        definition.SubTypeIndex = "0";
                         break;
                     }
 
@@ -857,6 +856,7 @@ namespace evrilix.ListLabel24.Dom
                         definition.ChartType = "0";
                         definition.DataMode = "0";
                         definition.Flat = false;
+                        definition.SubTypeIndex = "0";
                         break;
                     }
 

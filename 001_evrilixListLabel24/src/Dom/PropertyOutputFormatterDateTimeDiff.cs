@@ -11,18 +11,15 @@ namespace evrilix.ListLabel24.Dom
 
     }
 
-    /// <summary>
-    /// The public name is FormatType, but it reads and writes the "FormatTemplate" property.
-    /// </summary>
     public string FormatType
     {
       get
       {
-        return GetProperty(FormatterType + ".FormatTemplate");
+        return GetProperty(FormatterType + ".FormatType");
       }
       set
       {
-        SetProperty(FormatterType + ".FormatTemplate", value);
+        SetProperty(FormatterType + ".FormatType", value);
       }
     }
   }

@@ -92,6 +92,10 @@ namespace evrilix.ListLabel24.Dom
         internal TableFieldDataGraphic(DomItem item) : base(string.Empty, item)
         {
         }
+
+        public TableFieldDataGraphic(CollectionTableFieldBases fieldCollection) : base(fieldCollection, "LLDataGraphic")
+        {
+        }
     }
 
     /// <summary>
