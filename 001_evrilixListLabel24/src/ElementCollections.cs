@@ -63,25 +63,12 @@ namespace evrilix.ListLabel24.Helpers
 			if (type == null)
 				return LlFieldType.Text;
 			type = Nullable.GetUnderlyingType(type) ?? type;
-			switch (Type.GetTypeCode(type))
-			{
-				case TypeCode.Boolean:
-					return LlFieldType.Boolean;
-				case TypeCode.DateTime:
-					return LlFieldType.Date;
-				case TypeCode.Byte:
-				case TypeCode.SByte:
-				case TypeCode.Int16:
-				case TypeCode.UInt16:
-				case TypeCode.Int32:
-				case TypeCode.UInt32:
-				case TypeCode.Int64:
-				case TypeCode.UInt64:
-				case TypeCode.Single:
-				case TypeCode.Double:
-				case TypeCode.Decimal:
-					return LlFieldType.Numeric;
-			}
+			if (type == typeof(bool))
+				return LlFieldType.Boolean;
+			if (type == typeof(DateTime))
+				return LlFieldType.Date;
+			if (SortDescriptionHelper.IsNumericType(type))
+				return LlFieldType.Numeric;
 			if (type == typeof(byte[]) || typeof(Image).IsAssignableFrom(type))
 				return LlFieldType.Drawing;
 			return LlFieldType.Text;

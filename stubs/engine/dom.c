@@ -302,6 +302,18 @@ int project_type_of(Node *root)
 	return strcmp(t, "Label") == 0 ? LL_PROJECT_LABEL : strcmp(t, "Card") == 0 ? LL_PROJECT_CARD : LL_PROJECT_LIST;
 }
 
+/* loads a project file; a type other than LL_PROJECT_UNKNOWN must match the file's type */
+int project_load(const char *file, int type, Node **root)
+{
+	int r = node_load(file, root);
+	if (r >= 0 && type != LL_PROJECT_UNKNOWN && project_type_of(*root) != type)
+	{
+		node_free(*root);
+		r = LL_ERR_PARAMETER;
+	}
+	return r;
+}
+
 const char *project_type_name(int type)
 {
 	return type == LL_PROJECT_LABEL ? "Label" : type == LL_PROJECT_CARD ? "Card" : "List";
@@ -322,14 +334,9 @@ int LlProjectOpen(int hJob, int projectType, const char *file, int openMode)
 	}
 	else
 	{
-		int r = node_load(file, &root);
+		int r = project_load(file, type, &root);
 		if (r < 0)
 			JOB_RETURN(r);
-		if (type != LL_PROJECT_UNKNOWN && project_type_of(root) != type)
-		{
-			node_free(root);
-			JOB_RETURN(LL_ERR_PARAMETER);
-		}
 	}
 	eng_debug("LlProjectOpen(job %d, '%s', %s)", hJob, file, (openMode & 0x1) ? "create" : "load");
 	node_free(j->project);

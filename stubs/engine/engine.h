@@ -54,6 +54,7 @@ const char *node_get(Node *n, const char *name);        /* value, default or "" 
 int node_load(const char *file, Node **root);           /* 0 or LL_ERR_* */
 int node_save(Node *root, const char *file);
 int project_type_of(Node *root);                        /* LL_PROJECT_LIST/LABEL/CARD */
+int project_load(const char *file, int type, Node **root); /* LL_ERR_PARAMETER when the type differs */
 const char *project_type_name(int type);
 
 /* ---- jobs (job.c) ---- */

@@ -459,14 +459,9 @@ int LlPrintWithBoxStart(int hJob, int projectType, const char *projectFile, int 
 	Node *root;
 	if (file_exists(projectFile))
 	{
-		int r = node_load(projectFile, &root);
+		int r = project_load(projectFile, type, &root);
 		if (r < 0)
 			JOB_RETURN(r);
-		if (type != LL_PROJECT_UNKNOWN && project_type_of(root) != type)
-		{
-			node_free(root);
-			JOB_RETURN(LL_ERR_PARAMETER);
-		}
 		type = project_type_of(root);
 	}
 	else
@@ -901,14 +896,9 @@ int LlDefineLayout(int hJob, void *hWnd, const char *title, int projectType, con
 	Node *root;
 	if (file_exists(file))
 	{
-		int r = node_load(file, &root);
+		int r = project_load(file, type, &root);
 		if (r < 0)
 			JOB_RETURN(r);
-		if (type != LL_PROJECT_UNKNOWN && project_type_of(root) != type)
-		{
-			node_free(root);
-			JOB_RETURN(LL_ERR_PARAMETER);
-		}
 	}
 	else
 	{

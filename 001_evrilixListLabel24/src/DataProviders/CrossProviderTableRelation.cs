@@ -180,30 +180,11 @@ namespace evrilix.ListLabel24.DataProviders
                 return false;
             if (a.Equals(b))
                 return true;
-            if (IsNumber(a) && IsNumber(b))
+            if (SortDescriptionHelper.IsNumber(a) && SortDescriptionHelper.IsNumber(b))
                 return Convert.ToDecimal(a) == Convert.ToDecimal(b);
             return string.Equals(Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture), Convert.ToString(b, System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal);
         }
 
-        private static bool IsNumber(object value)
-        {
-            switch (Type.GetTypeCode(value.GetType()))
-            {
-                case TypeCode.Byte:
-                case TypeCode.SByte:
-                case TypeCode.Int16:
-                case TypeCode.UInt16:
-                case TypeCode.Int32:
-                case TypeCode.UInt32:
-                case TypeCode.Int64:
-                case TypeCode.UInt64:
-                case TypeCode.Single:
-                case TypeCode.Double:
-                case TypeCode.Decimal:
-                    return true;
-            }
-            return false;
-        }
 
         /// <summary>The rows of a child table whose key equals a parent key.</summary>
         private sealed class KeyFilteredTable : ITable, IDisposable

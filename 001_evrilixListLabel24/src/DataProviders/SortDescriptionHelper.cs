@@ -72,9 +72,12 @@ namespace evrilix.ListLabel24.DataProviders
             return Comparer.DefaultInvariant.Compare(Convert.ToString(a, CultureInfo.InvariantCulture), Convert.ToString(b, CultureInfo.InvariantCulture));
         }
 
-        private static bool IsNumber(object value)
+        internal static bool IsNumber(object value) => IsNumericType(value.GetType());
+
+        /// <summary>True for the .NET number types.</summary>
+        internal static bool IsNumericType(Type type)
         {
-            switch (Type.GetTypeCode(value.GetType()))
+            switch (Type.GetTypeCode(type))
             {
                 case TypeCode.Byte:
                 case TypeCode.SByte:
