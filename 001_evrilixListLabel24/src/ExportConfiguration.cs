@@ -39,9 +39,7 @@ namespace evrilix.ListLabel24
 	{
 		ExportTarget,
 		ExportPath,
-		ExportFile,
-		ExportQuiet,
-		ExportShowResult
+		ExportFile
 	}
 
 	/// <summary>Converts export formats to the engine's target names and file extensions.</summary>
@@ -106,9 +104,7 @@ namespace evrilix.ListLabel24
 			{
 				case LlExportOption.ExportTarget: return "Export.Target";
 				case LlExportOption.ExportPath: return "Export.Path";
-				case LlExportOption.ExportFile: return "Export.File";
-				case LlExportOption.ExportQuiet: return "Export.Quiet";
-				default: return "Export.ShowResult";
+				default: return "Export.File";
 			}
 		}
 	}
@@ -141,15 +137,11 @@ namespace evrilix.ListLabel24
 			set => this[ExportEnumHelper.GetString(option)] = value;
 		}
 
-		public void Add(string key, string value) => _options[key] = value;
-
 		public void Add(LlExportOption option, string value) => this[option] = value;
 
 		public bool Contains(string key) => _options.ContainsKey(key);
 
 		public bool Contains(LlExportOption option) => Contains(ExportEnumHelper.GetString(option));
-
-		public void Clear() => _options.Clear();
 	}
 
 	/// <summary>
