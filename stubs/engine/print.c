@@ -445,6 +445,23 @@ static void report_parameters(Job *j, Node *root)
 /* the project the DOM reaches while a print job runs without a project opened through LlProjectOpen */
 Node *print_root(Job *j) { return j->print ? j->print->root : NULL; }
 
+/* loads the project file, or builds the default project when there is none (then returns 1);
+   *type becomes the project's type (a list when it was unknown) */
+static int load_or_default(Job *j, const char *file, int *type, Node **root)
+{
+	if (file_exists(file))
+	{
+		int r = project_load(file, *type, root);
+		if (r >= 0)
+			*type = project_type_of(*root);
+		return r < 0 ? r : 0;
+	}
+	if (*type == LL_PROJECT_UNKNOWN)
+		*type = LL_PROJECT_LIST;
+	*root = default_project(j, *type);
+	return 1;
+}
+
 /* ---- print calls ---- */
 int LlPrintWithBoxStart(int hJob, int projectType, const char *projectFile, int printMode, int boxType, void *hWnd, const char *title)
 {
@@ -455,22 +472,11 @@ int LlPrintWithBoxStart(int hJob, int projectType, const char *projectFile, int 
 	if (empty(projectFile))
 		JOB_RETURN(LL_ERR_PARAMETER);
 	eng_debug("LlPrintWithBoxStart(job %d, '%s')", hJob, projectFile);
-	int type = projectType & LL_PROJECT_LISTPROJECTTYPEMASK, save = 0;
+	int type = projectType & LL_PROJECT_LISTPROJECTTYPEMASK;
 	Node *root;
-	if (file_exists(projectFile))
-	{
-		int r = project_load(projectFile, type, &root);
-		if (r < 0)
-			JOB_RETURN(r);
-		type = project_type_of(root);
-	}
-	else
-	{
-		if (type == LL_PROJECT_UNKNOWN)
-			type = LL_PROJECT_LIST;
-		root = default_project(j, type);
-		save = 1;
-	}
+	int save = load_or_default(j, projectFile, &type, &root);
+	if (save < 0)
+		JOB_RETURN(save);
 	Print *p = j->print = calloc(1, sizeof *p);
 	p->type = type;
 	p->mode = printMode;
@@ -892,24 +898,19 @@ int LlDefineLayout(int hJob, void *hWnd, const char *title, int projectType, con
 	if (empty(file))
 		JOB_RETURN(LL_ERR_PARAMETER);
 	eng_debug("LlDefineLayout(job %d, '%s')", hJob, file);
-	int type = projectType & LL_PROJECT_LISTPROJECTTYPEMASK, created = 0;
+	int type = projectType & LL_PROJECT_LISTPROJECTTYPEMASK;
 	Node *root;
-	if (file_exists(file))
+	int created = load_or_default(j, file, &type, &root);
+	if (created < 0)
+		JOB_RETURN(created);
+	if (created)
 	{
-		int r = project_load(file, type, &root);
-		if (r < 0)
-			JOB_RETURN(r);
-	}
-	else
-	{
-		root = default_project(j, type == LL_PROJECT_UNKNOWN ? LL_PROJECT_LIST : type);
 		int r = node_save(root, file);
 		if (r < 0)
 		{
 			node_free(root);
 			JOB_RETURN(r);
 		}
-		created = 1;
 	}
 	/* the designer's project is the job's open project while the designer runs */
 	Node *oldProject = j->project;

@@ -14,14 +14,11 @@ namespace evrilix.ListLabel24.DataProviders
     /// scalar members, is the table <see cref="RootTableName"/>; an object with only arrays and objects gives
     /// one table per member.
     /// </summary>
-    public sealed class JsonDataProvider : IDataProvider
+    public sealed class JsonDataProvider : DocumentDataProvider<JsonData>
     {
         private readonly JsonData _document;
         private string _rootTableName = "Root";
         private bool _flattenStructure = true;
-        private List<ITable> _tables;
-        private List<ITableRelation> _relations;
-        private Dictionary<string, List<JsonData>> _tableRows;
 
         public JsonDataProvider(string json)
         {
@@ -52,13 +49,6 @@ namespace evrilix.ListLabel24.DataProviders
         /// <summary>The column name of the value of an array element that is not an object.</summary>
         public string ArrayValueName { get; } = "Value";
 
-        private void Reset()
-        {
-            _tables = null;
-            _relations = null;
-            _tableRows = null;
-        }
-
         /// <summary>Whether <paramref name="data"/> is an object that becomes columns of its row: flattening is on and it holds no arrays at any depth.</summary>
         internal bool IsFlattableR(JsonData data)
         {
@@ -81,18 +71,11 @@ namespace evrilix.ListLabel24.DataProviders
             return value != null && (value.IsArray || (value.IsObject && !IsFlattableR(value)));
         }
 
-        private void Init()
+        internal override void CollectTables()
         {
-            if (_tables != null)
-                return;
-
-            _tableRows = new Dictionary<string, List<JsonData>>();
-            _relations = new List<ITableRelation>();
-            var tableOrder = new List<string>();
-
             if (_document.IsArray)
             {
-                Visit(RootTableName, RowsOf(_document), tableOrder);
+                AddRows(RootTableName, RowsOf(_document));
             }
             else if (_document.IsObject)
             {
@@ -105,24 +88,19 @@ namespace evrilix.ListLabel24.DataProviders
 
                 if (rootHasColumns)
                 {
-                    Visit(RootTableName, new[] { _document }, tableOrder);
+                    AddRows(RootTableName, new[] { _document });
                 }
                 else
                 {
                     foreach (DictionaryEntry member in (IDictionary)_document)
-                        Visit((string)member.Key, RowsOf((JsonData)member.Value), tableOrder);
+                        AddRows((string)member.Key, RowsOf((JsonData)member.Value));
                 }
             }
             else
             {
                 // a single value: one row with one column
-                Visit(RootTableName, new[] { _document }, tableOrder);
+                AddRows(RootTableName, new[] { _document });
             }
-
-            var tables = new List<ITable>();
-            foreach (string name in tableOrder)
-                tables.Add(new JsonTable(name, _tableRows[name], this));
-            _tables = tables;
         }
 
         /// <summary>The rows an array or object member gives: the elements of an array (without nested arrays), or the object itself.</summary>
@@ -144,59 +122,19 @@ namespace evrilix.ListLabel24.DataProviders
             }
         }
 
-        private void Visit(string tableName, IEnumerable<JsonData> rows, List<string> tableOrder)
+        internal override IEnumerable<KeyValuePair<string, IEnumerable<JsonData>>> ChildTablesOf(JsonData row)
         {
-            List<JsonData> list;
-            if (!_tableRows.TryGetValue(tableName, out list))
+            if (row == null || !row.IsObject)
+                yield break;
+            foreach (DictionaryEntry member in (IDictionary)row)
             {
-                list = new List<JsonData>();
-                _tableRows.Add(tableName, list);
-                tableOrder.Add(tableName);
-            }
-
-            foreach (JsonData row in rows)
-            {
-                list.Add(row);
-                if (row == null || !row.IsObject)
-                    continue;
-                foreach (DictionaryEntry member in (IDictionary)row)
-                {
-                    var value = (JsonData)member.Value;
-                    if (!IsTableMember(value))
-                        continue;
-                    string childName = (string)member.Key;
-                    string relationName = tableName + "2" + childName;
-                    if (!_relations.Exists(r => r.RelationName == relationName))
-                        _relations.Add(new ODataTableRelation(relationName, tableName, childName, string.Empty, string.Empty));
-                    Visit(childName, RowsOf(value), tableOrder);
-                }
+                var value = (JsonData)member.Value;
+                if (IsTableMember(value))
+                    yield return new KeyValuePair<string, IEnumerable<JsonData>>((string)member.Key, RowsOf(value));
             }
         }
 
-        bool IDataProvider.SupportsAnyBaseTable => true;
-
-        ReadOnlyCollection<ITable> IDataProvider.Tables
-        {
-            get { Init(); return _tables.AsReadOnly(); }
-        }
-
-        ReadOnlyCollection<ITableRelation> IDataProvider.Relations
-        {
-            get { Init(); return _relations.AsReadOnly(); }
-        }
-
-        ITable IDataProvider.GetTable(string tableName)
-        {
-            Init();
-            List<JsonData> rows;
-            return _tableRows.TryGetValue(tableName, out rows) ? new JsonTable(tableName, rows, this) : null;
-        }
-
-        ITableRelation IDataProvider.GetRelation(string relationName)
-        {
-            Init();
-            return _relations.Find(r => r.RelationName == relationName);
-        }
+        internal override ITable CreateTable(string tableName, List<JsonData> rows) => new JsonTable(tableName, rows, this);
     }
 
     /// <summary>A table of a JSON document: an array (or a single object) whose elements are rows.</summary>

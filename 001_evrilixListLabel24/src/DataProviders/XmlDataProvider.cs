@@ -15,14 +15,11 @@ namespace evrilix.ListLabel24.DataProviders
     /// row the column "Value". The document element is a table if it has columns; otherwise its child tables
     /// are the top-level tables.
     /// </summary>
-    public sealed class XmlDataProvider : IDataProvider
+    public sealed class XmlDataProvider : DocumentDataProvider<XmlElement>
     {
         private readonly XmlDocument _document;
         private bool _flattenStructure;
         private bool _flattenNodesWithNoAttributes;
-        private List<ITable> _tables;
-        private List<ITableRelation> _relations;
-        private Dictionary<string, List<XmlElement>> _tableRows;
 
         public XmlDataProvider(XmlDocument document)
         {
@@ -33,14 +30,14 @@ namespace evrilix.ListLabel24.DataProviders
         public bool FlattenStructure
         {
             get { return _flattenStructure; }
-            set { _flattenStructure = value; _tables = null; }
+            set { _flattenStructure = value; Reset(); }
         }
 
         /// <summary>Whether child elements with text only (no attributes, no children) become columns of their row.</summary>
         public bool FlattenNodesWithNoAttributes
         {
             get { return _flattenNodesWithNoAttributes; }
-            set { _flattenNodesWithNoAttributes = value; _tables = null; }
+            set { _flattenNodesWithNoAttributes = value; Reset(); }
         }
 
         private static IEnumerable<XmlElement> ChildElements(XmlElement element) => element.ChildNodes.OfType<XmlElement>();
@@ -117,79 +114,28 @@ namespace evrilix.ListLabel24.DataProviders
             }
         }
 
-        private void Init()
+        internal override void CollectTables()
         {
-            if (_tables != null)
-                return;
-
-            _tableRows = new Dictionary<string, List<XmlElement>>();
-            _relations = new List<ITableRelation>();
-            var order = new List<string>();
-
             XmlElement root = _document.DocumentElement;
-            if (root != null)
+            if (root == null)
+                return;
+            if (GetColumns(root, string.Empty, true).Count > 0)
             {
-                if (GetColumns(root, string.Empty, true).Count > 0)
-                {
-                    Visit(root.LocalName, new[] { root }, order);
-                }
-                else
-                {
-                    foreach (var group in GetChildTables(root))
-                        Visit(group.Key, group, order);
-                }
+                AddRows(root.LocalName, new[] { root });
             }
-
-            _tables = order.Select(name => (ITable)new XmlTable(name, _tableRows[name], this)).ToList();
-        }
-
-        private void Visit(string tableName, IEnumerable<XmlElement> rows, List<string> order)
-        {
-            List<XmlElement> list;
-            if (!_tableRows.TryGetValue(tableName, out list))
+            else
             {
-                list = new List<XmlElement>();
-                _tableRows.Add(tableName, list);
-                order.Add(tableName);
-            }
-
-            foreach (XmlElement row in rows)
-            {
-                list.Add(row);
-                foreach (var group in GetChildTables(row))
-                {
-                    string relationName = tableName + "2" + group.Key;
-                    if (!_relations.Exists(r => r.RelationName == relationName))
-                        _relations.Add(new ODataTableRelation(relationName, tableName, group.Key, string.Empty, string.Empty));
-                    Visit(group.Key, group, order);
-                }
+                foreach (var group in GetChildTables(root))
+                    AddRows(group.Key, group);
             }
         }
 
-        bool IDataProvider.SupportsAnyBaseTable => true;
-
-        ReadOnlyCollection<ITable> IDataProvider.Tables
+        internal override IEnumerable<KeyValuePair<string, IEnumerable<XmlElement>>> ChildTablesOf(XmlElement row)
         {
-            get { Init(); return _tables.AsReadOnly(); }
+            return GetChildTables(row).Select(group => new KeyValuePair<string, IEnumerable<XmlElement>>(group.Key, group));
         }
 
-        ReadOnlyCollection<ITableRelation> IDataProvider.Relations
-        {
-            get { Init(); return _relations.AsReadOnly(); }
-        }
-
-        ITable IDataProvider.GetTable(string tableName)
-        {
-            Init();
-            List<XmlElement> rows;
-            return _tableRows.TryGetValue(tableName, out rows) ? new XmlTable(tableName, rows, this) : null;
-        }
-
-        ITableRelation IDataProvider.GetRelation(string relationName)
-        {
-            Init();
-            return _relations.Find(r => r.RelationName == relationName);
-        }
+        internal override ITable CreateTable(string tableName, List<XmlElement> rows) => new XmlTable(tableName, rows, this);
     }
 
     /// <summary>A table of an XML document: elements of one name.</summary>
