@@ -18,6 +18,18 @@ namespace evrilix.ListLabel24
 		public int MenuId { get; set; }
 
 		/// <summary>
+		/// Text of the action's menu item
+		/// </summary>
+		[DefaultValue(""), Description("Text of the action's menu item"), Category("Designer")]
+		public string MenuText { get; set; } = string.Empty;
+
+		/// <summary>
+		/// The menu that holds the item, such as "Extras"
+		/// </summary>
+		[DefaultValue(""), Description("The menu that holds the item"), Category("Designer")]
+		public string MenuHierarchy { get; set; } = string.Empty;
+
+		/// <summary>
 		/// Occurs when the action was chosen in the designer
 		/// </summary>
 		[Description("Occurs when the action was chosen in the designer"), Browsable(true)]

@@ -76,6 +76,14 @@ namespace evrilix.ListLabel24
 			List.Remove(value);
 		}
 
+		/// <summary>Hands the actions to the designer of the job; the actions an earlier run added are removed first.</summary>
+		internal void AddTo(LlCore core)
+		{
+			core.LlDesignerAddAction(0, 0, string.Empty, string.Empty, string.Empty, 0, IntPtr.Zero);
+			foreach (DesignerAction action in this)
+				core.LlDesignerAddAction(action.MenuId, 0, action.MenuText, action.MenuHierarchy, string.Empty, 0, IntPtr.Zero);
+		}
+
 		/// <summary>
 		/// Wraps the collection's inner enumerator. Changing the collection during enumeration makes
 		/// MoveNext throw InvalidOperationException.

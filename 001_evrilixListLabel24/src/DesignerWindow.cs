@@ -5,12 +5,12 @@ namespace evrilix.ListLabel24
 {
 	/// <summary>
 	/// The designer window a notification comes from, as owner for dialogs that event handlers show. It
-	/// wraps the given (or the active) window; without one it creates a hidden window of its own, which
-	/// Dispose destroys (a wrapped window is only released).
+	/// wraps the given (or the active) window; without one it creates a hidden window of its own (a parentless
+	/// control), which Dispose destroys; a wrapped window is left as it is.
 	/// </summary>
-	internal class DesignerWindow : NativeWindow, IDisposable
+	internal class DesignerWindow : IWin32Window, IDisposable
 	{
-		private readonly bool _ownsHandle;
+		private Control _ownWindow;
 
 		public DesignerWindow()
 			: this(GetActiveWindow())
@@ -19,21 +19,21 @@ namespace evrilix.ListLabel24
 
 		public DesignerWindow(IntPtr handle)
 		{
-			_ownsHandle = handle == IntPtr.Zero;
-			if (_ownsHandle)
-				CreateHandle(new CreateParams());
-			else
-				AssignHandle(handle);
+			if (handle == IntPtr.Zero)
+			{
+				_ownWindow = new Control();
+				handle = _ownWindow.Handle;
+			}
+			Handle = handle;
 		}
+
+		public IntPtr Handle { get; private set; }
 
 		public void Dispose()
 		{
-			if (Handle == IntPtr.Zero)
-				return;
-			if (_ownsHandle)
-				DestroyHandle();
-			else
-				ReleaseHandle();
+			_ownWindow?.Dispose();
+			_ownWindow = null;
+			Handle = IntPtr.Zero;
 		}
 
 		/// <summary>The application's active window; zero without one (forms are only asked when one is open).</summary>

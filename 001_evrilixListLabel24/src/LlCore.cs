@@ -446,6 +446,7 @@ namespace evrilix.ListLabel24
 			_parent.UpdateLLXBase(true);
 			try
 			{
+				_parent.DesignerActions.AddTo(this);
 				LLException.CheckReturn(NativeMethods.LlDefineLayout(Handle, hWnd, title, (int)projectType, projectFile));
 			}
 			finally

@@ -66,6 +66,7 @@ typedef struct { char *name, *display; int options; } DbTable;
 typedef struct { char *child, *parent, *id, *childCols, *parentCols; } DbRelation;
 typedef struct { char *table, *id, *display; } DbSortOrder;
 typedef struct { int lcid, type; char *key, *value; } DictEntry;
+typedef struct { int id, enabled; char *text, *hierarchy; } Action;   /* a designer action (ui.c) */
 typedef struct Print Print;
 typedef struct Expr Expr;
 
@@ -93,6 +94,7 @@ typedef struct Job
 	int outputCount;                     /* printer output files written so far */
 	Expr *exprs;                         /* parsed expressions not yet freed */
 	char *exprError;
+	Action *actions; int nactions;       /* the designer's actions, its menu */
 	char *scratch[S_COUNT];
 } Job;
 
@@ -129,6 +131,11 @@ void expr_idents(Expr *e, char ***names, int *count);         /* adds unique ide
 
 /* ---- printing and designer (print.c) ---- */
 Node *default_project(Job *j, int type);
+
+/* ---- designer menu and actions, viewer buttons (ui.c) ---- */
+void designer_session(Job *j);   /* builds the menu, then runs what LL24_STANDIN_ACTIONS says a person does */
+void viewer_session(Job *j);
+void actions_free(Job *j);
 
 #pragma GCC visibility pop
 #endif

@@ -274,6 +274,7 @@ void LlJobClose(int hJob)
 		eng_debug("LlJobClose(job %d)", hJob);
 		print_free(j);
 		exprs_free(j);
+		actions_free(j);
 		node_free(j->project);
 		free(j->projectFile);
 		defs_clear(&j->vars); defs_clear(&j->fields); defs_clear(&j->chartFields);
@@ -553,14 +554,5 @@ int LlDbSetMasterTable(int hJob, const char *table)
 	JOB_BEGIN(hJob);
 	free(j->master);
 	j->master = empty(table) ? NULL : xstrdup(table);
-	JOB_RETURN(0);
-}
-
-/* ---- no designer UI in the stand-in: actions are accepted ---- */
-int LlDesignerAddAction(int hJob, int id, int flags, const char *menuText, const char *menuHierarchy,
-	const char *tooltip, int icon, void *reserved)
-{
-	JOB_BEGIN(hJob);
-	(void)id; (void)flags; (void)menuText; (void)menuHierarchy; (void)tooltip; (void)icon; (void)reserved;
 	JOB_RETURN(0);
 }

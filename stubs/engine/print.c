@@ -801,12 +801,14 @@ static char *preview_file(const char *file, const char *path)
 int LlPreviewDisplay(int hJob, const char *file, const char *path, void *hWnd)
 {
 	JOB_BEGIN(hJob);
-	(void)hWnd;   /* the viewer is a window: not here */
+	(void)hWnd;   /* the viewer is a window: not here (ui.c has its buttons) */
 	if (empty(file))
 		JOB_RETURN(LL_ERR_PARAMETER);
 	char *f = preview_file(file, path);
 	int exists = file_exists(f);
 	free(f);
+	if (exists)
+		viewer_session(j);
 	JOB_RETURN(exists ? 0 : LL_ERR_CFGNOTFOUND);
 }
 
@@ -926,6 +928,7 @@ int LlDefineLayout(int hJob, void *hWnd, const char *title, int projectType, con
 	/* what the host changes through the DOM while the project is loaded is kept, as a user who saves */
 	unsigned changes = dom_changes();
 	notify(j, LL_NTFYDESIGNERPROJECTLOAD, 0);
+	designer_session(j);
 	int saved = dom_changes() != changes ? node_save(j->project, file) : 0;
 	node_free(j->project);
 	free(j->projectFile);

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace evrilix.ListLabel24.Tests
+{
+	/// <summary>Designer and preview sessions: what a person does comes from LL24_STANDIN_ACTIONS.</summary>
+	public class WindowNotificationTests
+	{
+		/// <summary>Runs a design (or a preview) with the session's steps and returns the engine's debug log.</summary>
+		private static string Run(string steps, Action<ListLabel> handlers, bool preview = false)
+		{
+			string folder = TestData.NewFolder();
+			string project = Path.Combine(folder, "report.lst"), log = Path.Combine(folder, "engine.log");
+			Environment.SetEnvironmentVariable("LL24_STANDIN_ACTIONS", steps);
+			try
+			{
+				using (var ll = TestData.Exporting(TestData.CustomersWithOrders().Tables["Customers"], folder))
+				{
+					ll.DebugLogFilePath = log;
+					ll.Debug = LlDebug.Enabled | LlDebug.LogToFile;
+					handlers(ll);
+					if (preview)
+						ll.Print(LlProject.List, project, false, LlPrintMode.Preview);
+					else
+						ll.Design(LlProject.List, project);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("LL24_STANDIN_ACTIONS", null);
+			}
+			return File.ReadAllText(log);
+		}
+
+		[Fact]
+		public void TheDesignerHandsMenuAndHelpNotificationsWithAWindowAndTakesTheAnswers()
+		{
+			var seen = new List<string>();
+			string log = Run("help:5; menu:1234;menu:99", ll =>
+			{
+				ll.ModifyMenu += (s, e) => seen.Add("modify " + (e.MenuHandle != IntPtr.Zero) + " " + (e.DesignerWindow.Handle != IntPtr.Zero));
+				ll.EnableMenu += (s, e) => seen.Add("enable " + (e.MenuHandle != IntPtr.Zero) + " " + (e.DesignerWindow.Handle != IntPtr.Zero));
+				ll.ShowHelp += (s, e) =>
+				{
+					seen.Add("help " + e.HelpType + " " + e.Value + " " + (e.DesignerWindow.Handle != IntPtr.Zero));
+					e.IsProcessed = true;
+				};
+				ll.SelectMenu += (s, e) =>
+				{
+					seen.Add("menu " + e.MenuId + " " + (e.DesignerWindow.Handle != IntPtr.Zero));
+					e.IsProcessed = e.MenuId == 1234;
+				};
+			});
+			Assert.Equal(new[] { "modify True True", "enable True True", "help Context 5 True", "menu 1234 True", "menu 99 True" }, seen);
+			Assert.Contains("designer: help 5 shown by the host", log);
+			Assert.Contains("designer: menu 1234 done by the host", log);
+			Assert.Contains("designer: menu 99 not handled by the host", log);
+		}
+
+		[Fact]
+		public void ThePreviewAsksForItsButtonStatesAndPressesOnlyTheButtonsLeftEnabled()
+		{
+			var states = new List<string>();
+			var clicked = new List<int>();
+			string log = Run("viewerbutton:7;viewerbutton:5;viewerbutton:3", ll =>
+			{
+				ll.ViewerButtonState += (s, e) =>
+				{
+					states.Add(e.ButtonId + " " + e.State + " " + (e.ViewerWindow.Handle != IntPtr.Zero));
+					if (e.ButtonId == 5)
+						e.State = LlViewerButtonState.Disabled;
+				};
+				ll.ViewerButtonClicked += (s, e) =>
+				{
+					clicked.Add(e.ButtonId);
+					e.IsProcessed = e.ButtonId == 7 && e.ViewerWindow.Handle != IntPtr.Zero;
+				};
+			}, preview: true);
+			Assert.Equal(8, states.Count);
+			Assert.Equal("5 Enabled True", states[4]);
+			Assert.Equal(new[] { 7, 3 }, clicked);
+			Assert.Contains("viewer: button 7 (send) done by the host", log);
+			Assert.Contains("viewer: button 5 cannot be pressed", log);
+			Assert.Contains("viewer: button 3 (next page) not handled by the host", log);
+		}
+
+		[Fact]
+		public void ADesignerActionIsAddedToTheMenuAndRunsWhenPickedUnlessItIsDisabled()
+		{
+			int hello = 0, disabled = 0;
+			var selected = new List<int>();
+			string log = Run("menu:501;menu:502;menu:503", ll =>
+			{
+				var action = new DesignerAction { MenuId = 501, MenuText = "Hello", MenuHierarchy = "Extras" };
+				action.ExecuteAction += (s, e) => hello++;
+				var off = new DesignerAction { MenuId = 502, MenuText = "Off" };
+				off.ExecuteAction += (s, e) => disabled++;
+				off.GetActionState += (s, e) => e.ActionState = LlActionState.Disabled;
+				ll.DesignerActions.Add(action);
+				ll.DesignerActions.Add(off);
+				ll.SelectMenu += (s, e) => selected.Add(e.MenuId);
+			});
+			Assert.Equal(1, hello);
+			Assert.Equal(0, disabled);
+			Assert.Equal(new[] { 503 }, selected);
+			Assert.Contains("designer: action 501 'Hello' in 'Extras' enabled", log);
+			Assert.Contains("designer: action 502 'Off' in '' disabled", log);
+			Assert.Contains("designer: menu 501 done by the host", log);
+			Assert.Contains("designer: menu 502 disabled", log);
+		}
+	}
+}
