@@ -25,6 +25,7 @@ namespace evrilix.ListLabel24.Tests
 						ll.Print(LlProject.List, project, false, LlPrintMode.Preview);
 					else
 						ll.Design(LlProject.List, project);
+					ll.Debug = LlDebug.Disabled;   // the engine's debug setting is global
 				}
 			}
 			finally
