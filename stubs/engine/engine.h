@@ -129,6 +129,21 @@ void expr_idents(Expr *e, char ***names, int *count);         /* adds unique ide
 
 /* ---- printing and designer (print.c) ---- */
 Node *default_project(Job *j, int type);
+uint16_t *utf16(const char *s);                               /* malloc'ed UTF-16 copy */
+
+/* ---- page bitmaps, drawing notifications, designer objects (draw.c); NULL canvas: no drawing ---- */
+typedef struct Canvas Canvas;
+Canvas *canvas_new(Job *j);
+void canvas_free(Canvas *c);
+void draw_page(Canvas *c, int page);                          /* a new page: NtfyDrawPage */
+int draw_object(Canvas *c, Node *object, int row, int rows);  /* NtfyDrawObject; 1: hidden */
+int draw_containers(Canvas *c, Node *root, int row, int pageLines);
+void draw_project(Canvas *c, int row, int rows);              /* NtfyDrawProject (a label) */
+void draw_cell(Canvas *c, int cell, Node *field);             /* an LLX field of the line being built */
+void draw_queue_line(Canvas *c, int *counter, int level, int cells);
+void draw_commit(Canvas *c, int row);                         /* queued lines at row (< 0: dropped) */
+void draw_save(Canvas *c, const char *output);                /* PNGs of the pages drawn on */
+int designer_store_parameters(Job *j, Node *root);            /* designer: parameters of new objects */
 
 #pragma GCC visibility pop
 #endif

@@ -15,7 +15,7 @@
 
 typedef struct { char **v; int n; } Lines;
 typedef struct { char **lines; int n, labels; } Page;
-typedef struct { Node *table, *parent; int level, index, header; } Frame;  /* parent NULL: a root table */
+typedef struct { Node *table, *parent; int level, index, header, lines; } Frame;  /* parent NULL: a root table */
 
 struct Print
 {
@@ -32,6 +32,8 @@ struct Print
 	char **used; int nused;             /* identifiers the project's expressions use */
 	char **prefixes; int nprefixes;     /* wildcard contents "T.*": every identifier starting "T." */
 	int usesAll;                        /* wildcard "*" */
+	Canvas *canvas;                     /* page bitmaps (draw.c) */
+	int hidden;                         /* the host hid the report container on this page */
 };
 
 static void lines_add(Lines *l, char *line)
@@ -228,6 +230,7 @@ static void print_texts(Job *j, Print *p)
 		Node *text = objects->items[i], *paras = node_find(text, "Paragraphs");
 		if (strcmp(text->type, "Text") != 0 || !paras || !eval_condition(j, node_get(text, "Condition")))
 			continue;
+		int first = page(p)->n;
 		for (int k = 0; k < paras->nitems; k++)
 		{
 			Node *para = paras->items[k];
@@ -248,6 +251,9 @@ static void print_texts(Job *j, Print *p)
 			else
 				emit(p, eval_text(j, contents, NULL));
 		}
+		if (draw_object(p->canvas, text, first, page(p)->n - first))
+			while (page(p)->n > first)
+				free(page(p)->lines[--page(p)->n]);
 	}
 }
 
@@ -259,8 +265,12 @@ static void start_page(Job *j, Print *p)
 	p->body = 0;
 	for (int i = 0; i < p->nstack; i++)
 		p->stack[i].header = 0;         /* headers of open tables again on the new page */
+	draw_page(p->canvas, p->npages);
 	if (p->type == LL_PROJECT_LIST)
+	{
 		print_texts(j, p);
+		p->hidden = draw_containers(p->canvas, p->root, page(p)->n, p->pageLines);
+	}
 }
 
 typedef struct { Buf b; int cells; } Row;
@@ -274,8 +284,10 @@ static void add_cell(void *ctx, const char *text)
 }
 
 /* the output lines of one part ("Header", "Data", "Footer") of a table */
-static void table_lines(Job *j, Node *table, const char *part, int level, Lines *out)
+static void table_lines(Job *j, Frame *frame, const char *part, Lines *out)
 {
+	Node *table = frame->table;
+	int level = frame->level;
 	Node *lines = node_find(table, "Lines"), *list = lines ? node_find(lines, part) : NULL;
 	for (int i = 0; list && i < list->nitems; i++)
 	{
@@ -301,12 +313,17 @@ static void table_lines(Job *j, Node *table, const char *part, int level, Lines 
 			else
 			{
 				char *text = eval_text(j, contents, NULL);
+				if (strcmp(field->type, "LLX") == 0)
+					draw_cell(j->print->canvas, row.cells, field);
 				add_cell(&row, text);
 				free(text);
 			}
 		}
 		if (row.cells)
+		{
 			lines_add(out, buf_take(&row.b));
+			draw_queue_line(j->print->canvas, &frame->lines, level, row.cells);
+		}
 		else
 			free(row.b.s);
 	}
@@ -355,10 +372,15 @@ static int put_lines(Print *p, Lines *out)
 	{
 		p->pending = 1;
 		lines_free(out);
+		draw_commit(p->canvas, -1);
 		return 0;
 	}
+	draw_commit(p->canvas, p->hidden ? -1 : page(p)->n);
 	for (int i = 0; i < out->n; i++)
-		emit(p, out->v[i]);
+		if (p->hidden)
+			free(out->v[i]);
+		else
+			emit(p, out->v[i]);
 	p->body += out->n;
 	free(out->v);
 	return 1;
@@ -393,6 +415,7 @@ void print_free(Job *j)
 	for (int i = 0; i < p->nused; i++) free(p->used[i]);
 	for (int i = 0; i < p->nprefixes; i++) free(p->prefixes[i]);
 	free(p->used); free(p->prefixes); free(p->pages); free(p->roots); free(p->stack); free(p->file);
+	canvas_free(p->canvas);
 	node_free(p->root);
 	free(p);
 	j->print = NULL;
@@ -483,6 +506,7 @@ int LlPrintWithBoxStart(int hJob, int projectType, const char *projectFile, int 
 	p->root = root;
 	p->file = xstrdup(projectFile);
 	p->saveDefault = save;
+	p->canvas = canvas_new(j);
 	p->pageLines = atoi(node_get(root, "PageLines"));
 	p->labelsPerPage = atoi(node_get(root, "LabelsPerPage"));
 	if (p->pageLines <= 0) p->pageLines = 60;
@@ -515,8 +539,10 @@ int LlPrint(int hJob)
 		start_page(j, p);
 		JOB_RETURN(LL_ERR_REPEATDATA);
 	}
+	int first = page(p)->n;
 	print_texts(j, p);
 	emit(p, xstrdup(""));
+	draw_project(p->canvas, first, page(p)->n - first);
 	page(p)->labels++;
 	JOB_RETURN(0);
 }
@@ -534,9 +560,9 @@ int LlPrintFields(int hJob)
 	Lines out = { 0 };
 	for (int i = 0; i < p->nstack; i++)
 		if (!p->stack[i].header)
-			table_lines(j, p->stack[i].table, "Header", p->stack[i].level, &out);
+			table_lines(j, &p->stack[i], "Header", &out);
 	Frame *f = &p->stack[p->nstack - 1];
-	table_lines(j, f->table, "Data", f->level, &out);
+	table_lines(j, f, "Data", &out);
 	if (!put_lines(p, &out))
 		JOB_RETURN(LL_ERR_REPEATDATA);
 	for (int i = 0; i < p->nstack; i++)
@@ -560,7 +586,7 @@ int LlPrintFieldsEnd(int hJob)
 		start_page(j, p);
 	Frame f = p->stack[p->nstack - 1];
 	Lines out = { 0 };
-	table_lines(j, f.table, "Footer", f.level, &out);
+	table_lines(j, &f, "Footer", &out);
 	if (!put_lines(p, &out))
 		JOB_RETURN(LL_ERR_REPEATDATA);
 	p->nstack--;
@@ -676,6 +702,7 @@ int LlPrintEnd(int hJob, int pages)
 			buf_printf(&out, "%s\n", p->pages[i].lines[k]);
 	}
 	char *path = output_path(j, p);
+	draw_save(p->canvas, path);
 	FILE *f = path ? fopen(path, "wb") : NULL;
 	int ok = f && fwrite(out.s, 1, out.n, f) == out.n;
 	if (f && fclose(f) != 0)
@@ -821,7 +848,6 @@ int LlPreviewDeleteFiles(int hJob, const char *file, const char *path)
 	JOB_RETURN(0);
 }
 
-static uint16_t *utf16(const char *s);
 
 /* the data of LL_NTFYDRILLDOWNJOB (LlDrilldownJobInfo in CallbackStructs.cs); strings are UTF-16 */
 typedef struct
@@ -867,7 +893,7 @@ int LlSelectFileDlgTitleEx(int hJob, void *hWnd, const char *title, int projectT
 }
 
 /* a NUL-terminated UTF-16LE copy of a UTF-8 string */
-static uint16_t *utf16(const char *s)
+uint16_t *utf16(const char *s)
 {
 	const unsigned char *u = (const unsigned char *)s;
 	uint16_t *w = malloc((strlen(s) * 2 + 1) * sizeof *w), *o = w;
@@ -926,7 +952,8 @@ int LlDefineLayout(int hJob, void *hWnd, const char *title, int projectType, con
 	/* what the host changes through the DOM while the project is loaded is kept, as a user who saves */
 	unsigned changes = dom_changes();
 	notify(j, LL_NTFYDESIGNERPROJECTLOAD, 0);
-	int saved = dom_changes() != changes ? node_save(j->project, file) : 0;
+	int placed = designer_store_parameters(j, j->project);   /* designer objects placed in the project */
+	int saved = dom_changes() != changes || placed ? node_save(j->project, file) : 0;
 	node_free(j->project);
 	free(j->projectFile);
 	j->project = oldProject;
