@@ -5,7 +5,8 @@
  * There is no renderer: a page is a list of text lines. A table line is one output line whose
  * cells (the evaluated field contents) are joined with tabs and indented by two spaces per nesting
  * level; a label is one line per paragraph followed by an empty line. LlPrintEnd writes all pages,
- * separated by a line holding only "\f", as plain text whatever the target.
+ * separated by a line holding only "\f", as plain text whatever the target. Each page is also a
+ * bitmap that the drawing notifications and designer objects draw into (draw.c).
  */
 #include "engine.h"
 #include <stdio.h>
@@ -847,7 +848,6 @@ int LlPreviewDeleteFiles(int hJob, const char *file, const char *path)
 	free(f);
 	JOB_RETURN(0);
 }
-
 
 /* the data of LL_NTFYDRILLDOWNJOB (LlDrilldownJobInfo in CallbackStructs.cs); strings are UTF-16 */
 typedef struct
