@@ -38,9 +38,7 @@ namespace evrilix.ListLabel24
 		/// <summary>The project's own colouring.</summary>
 		ListLabel = 0,
 		/// <summary>The application colours the lines (DrawTableLine, DrawTableField).</summary>
-		Program = 1,
-		/// <summary>The project's colouring and the application's.</summary>
-		DontCare = 2
+		Program = 1
 	}
 
 	// The dialog look is sent as one value: a mode (low bits) ORed with the frame, 3D text and bitmap
