@@ -36,7 +36,9 @@ namespace evrilix.ListLabel24
 	public enum LlTableColoring
 	{
 		/// <summary>The project's own colouring.</summary>
-		ListLabel = 0
+		ListLabel = 0,
+		/// <summary>The application colours the lines (DrawTableLine, DrawTableField).</summary>
+		Program = 1
 	}
 
 	// The dialog look is sent as one value: a mode (low bits) ORed with the frame, 3D text and bitmap
