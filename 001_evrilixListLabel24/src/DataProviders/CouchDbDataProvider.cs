@@ -192,8 +192,11 @@ namespace evrilix.ListLabel24.DataProviders
 
         bool IDataProvider.SupportsAnyBaseTable
         {
-            // This runs before Init, so _provider is null if nothing has initialised it yet.
-            get { return ((IDataProvider)_provider).SupportsAnyBaseTable; }
+            get
+            {
+                Init();
+                return ((IDataProvider)_provider).SupportsAnyBaseTable;
+            }
         }
 
         ReadOnlyCollection<ITable> IDataProvider.Tables
@@ -222,8 +225,7 @@ namespace evrilix.ListLabel24.DataProviders
 
         ITableRelation IDataProvider.GetRelation(string relationName)
         {
-            // This also skips Init, so it needs Tables, Relations or GetTable to have been called
-            // first.
+            Init();
             return ((IDataProvider)_provider).GetRelation(relationName);
         }
     }

@@ -157,7 +157,7 @@ namespace evrilix.ListLabel24.DataProviders
             List<ITableColumn> columns = new List<ITableColumn>();
             string actualPrefix = prefix != "" ? prefix + "." : "";
 
-            if (!data.IsObject)
+            if (data == null || !data.IsObject)
             {
                 columns.Add(ColumnFromJsonData(actualPrefix + _provider.ArrayValueName, data));
                 return columns.AsReadOnly();

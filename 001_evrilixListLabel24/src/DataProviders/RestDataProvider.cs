@@ -103,9 +103,10 @@ namespace evrilix.ListLabel24.DataProviders
       catch ( Exception ex )
       {
         Logger.Error( LogCategory.DataProvider, "RestDataProvider: Exception while loading document ('{0}'): {1}. Resetting URL to default.", Url, ex );
-        // Restores the bound parameters before rethrowing; _initialized stays false, so a later
-        // access tries the download again.
-        _parameterBinder.ResetToInitialValues();
+        // Restores the bound parameters (if any) before rethrowing; _initialized stays false, so a
+        // later access tries the download again.
+        if ( _parameterBinder.HasBindings )
+          _parameterBinder.ResetToInitialValues();
         throw;
       }
 

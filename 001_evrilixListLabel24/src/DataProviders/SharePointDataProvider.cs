@@ -67,11 +67,9 @@ namespace evrilix.ListLabel24.DataProviders
 
 		void Init()
 		{
-			// The flag is set before loading, so a failed load is not retried and leaves whatever
-			// partial state was built.
+			// The flag is set after loading, so a failed load is tried again on the next access.
 			if (_initialized)
 				return;
-			_initialized = true;
 
 			// Determine all visible non-document tables
 			var response = SendRestRequest("lists", SharePointResponseType.Xml);
@@ -137,6 +135,7 @@ namespace evrilix.ListLabel24.DataProviders
 					_listSchemas.Add(new SharePointList(contentNode.InnerText, this, true));
 				}
 			}
+			_initialized = true;
 		}
 
 		#region Logging

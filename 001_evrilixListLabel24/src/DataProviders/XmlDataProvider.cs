@@ -9,8 +9,9 @@ namespace evrilix.ListLabel24.DataProviders
     /// <summary>
     /// Provides the data of an XML document. Elements are rows; their attributes are columns. A child element
     /// is a column when it holds only text (<see cref="FlattenNodesWithNoAttributes"/>) or, flattened into
-    /// "child.column" columns, when it occurs once and holds no repeated elements (<see cref="FlattenStructure"/>);
-    /// otherwise the child elements of that name form a child table with a relation from the parent's table.
+    /// "child.column" columns, when it holds no repeated elements (<see cref="FlattenStructure"/>); a child that
+    /// occurs more than once in any element of its parent's name, and any other child, forms with the child
+    /// elements of its name a child table with a relation from the parent's table.
     /// Text directly inside an element with attributes or children is the column "Text", that of a text-only
     /// row the column "Value". The document element is a table if it has columns; otherwise its child tables
     /// are the top-level tables.
@@ -20,6 +21,7 @@ namespace evrilix.ListLabel24.DataProviders
         private readonly XmlDocument _document;
         private bool _flattenStructure;
         private bool _flattenNodesWithNoAttributes;
+        private HashSet<string> _repeated;
 
         public XmlDataProvider(XmlDocument document)
         {
@@ -50,10 +52,28 @@ namespace evrilix.ListLabel24.DataProviders
             return text.Length == 0 ? null : text;
         }
 
-        /// <summary>Whether a child element becomes columns of its parent's row rather than a child table.</summary>
-        internal bool IsColumnElement(XmlElement child, bool repeated)
+        /// <summary>Whether elements of this name occur more than once in some element of its parent's name, so that all of them form child tables.</summary>
+        private bool IsRepeated(XmlElement child)
         {
-            if (repeated)
+            if (_repeated == null)
+            {
+                _repeated = new HashSet<string>();
+                foreach (XmlElement element in _document.GetElementsByTagName("*"))
+                {
+                    foreach (var group in ChildElements(element).GroupBy(e => e.LocalName))
+                    {
+                        if (group.Count() > 1)
+                            _repeated.Add(element.LocalName + "/" + group.Key);
+                    }
+                }
+            }
+            return _repeated.Contains(child.ParentNode.LocalName + "/" + child.LocalName);
+        }
+
+        /// <summary>Whether a child element becomes columns of its parent's row rather than a child table.</summary>
+        internal bool IsColumnElement(XmlElement child)
+        {
+            if (IsRepeated(child))
                 return false;
             if (IsTextOnly(child))
                 return FlattenNodesWithNoAttributes;
@@ -64,7 +84,7 @@ namespace evrilix.ListLabel24.DataProviders
         {
             foreach (var group in ChildElements(element).GroupBy(e => e.LocalName))
             {
-                if (!IsColumnElement(group.First(), group.Count() > 1))
+                if (!IsColumnElement(group.First()))
                     return false;
             }
             return true;
@@ -94,7 +114,7 @@ namespace evrilix.ListLabel24.DataProviders
             foreach (var group in children.GroupBy(e => e.LocalName))
             {
                 XmlElement child = group.First();
-                if (!IsColumnElement(child, group.Count() > 1))
+                if (!IsColumnElement(child))
                     continue;
                 if (IsTextOnly(child))
                     columns.Add(new TableColumn(prefix + child.LocalName, typeof(string), child.InnerText));
@@ -109,7 +129,7 @@ namespace evrilix.ListLabel24.DataProviders
         {
             foreach (var group in ChildElements(element).GroupBy(e => e.LocalName))
             {
-                if (!IsColumnElement(group.First(), group.Count() > 1))
+                if (!IsColumnElement(group.First()))
                     yield return group;
             }
         }
@@ -151,10 +171,15 @@ namespace evrilix.ListLabel24.DataProviders
             _provider = provider;
         }
 
+        /// <summary>Each row with every column of the table: one an element lacks is DBNull, so no value carries over from the row before.</summary>
         protected override IEnumerable<ITableRow> GetRows()
         {
+            var schema = SchemaRow.Columns;
             foreach (XmlElement row in _rows)
-                yield return new XmlTableRow(row, TableName, _provider);
+            {
+                var own = _provider.GetColumns(row, string.Empty, true);
+                yield return new XmlTableRow(row, TableName, _provider, schema.Select(s => own.Find(c => c.ColumnName == s.ColumnName) ?? s).ToList());
+            }
         }
 
         /// <summary>A row with every column found in any row, without values.</summary>
