@@ -34,7 +34,9 @@ def tokenize(text):
         if number is not None:
             tokens.append(("lit", float(number) if "." in number else int(number)))
         elif string is not None:
-            tokens.append(("lit", json.loads('"' + string[1:-1].replace('"', '\\"').replace("\\'", "'") + '"')))
+            if string[0] == "'":
+                string = '"' + string[1:-1].replace("\\'", "'").replace('"', '\\"') + '"'
+            tokens.append(("lit", json.loads(string)))
         elif name is not None:
             tokens.append(("name", name))
         else:

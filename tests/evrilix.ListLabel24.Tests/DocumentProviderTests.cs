@@ -63,6 +63,11 @@ namespace evrilix.ListLabel24.Tests
 					{
 						Thread.Sleep(100);
 					}
+					catch
+					{
+						Dispose();
+						throw;
+					}
 				}
 			}
 
