@@ -97,10 +97,10 @@ namespace evrilix.ListLabel24.Tests
 		{
 			var document = new XmlDocument();
 			document.LoadXml("<Shops><Shop Name='North'><Address><City>Oslo</City></Address><Order No='1'>Pen</Order><Order No='2'>Pad</Order></Shop>" +
-				"<Shop Name='East'><Address><City>Rome</City></Address><Order No='3'>Ink</Order></Shop></Shops>");
+				"<Shop Name='East'><Address><City>Rome</City></Address><Order No='3'/></Shop></Shops>");
 			var provider = new XmlDataProvider(document) { FlattenStructure = true, FlattenNodesWithNoAttributes = true };
 			Assert.Equal(Lines("Name\tAddress.City", "North\tOslo", "  No\tText", "  1\tPen", "  2\tPad",
-				"East\tRome", "  No\tText", "  3\tInk"), ExportList(provider));
+				"East\tRome", "  No\tText", "  3\t"), ExportList(provider));
 		}
 
 		[Fact]

@@ -163,12 +163,15 @@ namespace evrilix.ListLabel24.DataProviders
     {
         private readonly List<XmlElement> _rows;
         private readonly XmlDataProvider _provider;
+        private readonly ITableRow _schemaRow;
 
-        public XmlTable(string tableName, List<XmlElement> rows, XmlDataProvider provider)
+        /// <param name="schemaRow">The schema of the whole table when <paramref name="rows"/> are only some of its rows, or null.</param>
+        public XmlTable(string tableName, List<XmlElement> rows, XmlDataProvider provider, ITableRow schemaRow = null)
             : base(tableName)
         {
             _rows = rows;
             _provider = provider;
+            _schemaRow = schemaRow;
         }
 
         /// <summary>Each row with every column of the table: one an element lacks is DBNull, so no value carries over from the row before.</summary>
@@ -185,6 +188,8 @@ namespace evrilix.ListLabel24.DataProviders
         /// <summary>A row with every column found in any row, without values.</summary>
         protected override ITableRow CreateSchemaRow()
         {
+            if (_schemaRow != null)
+                return _schemaRow;
             var columns = new List<ITableColumn>();
             var names = new HashSet<string>();
             foreach (XmlElement row in _rows)
@@ -219,13 +224,14 @@ namespace evrilix.ListLabel24.DataProviders
 
         public ReadOnlyCollection<ITableColumn> Columns => _columns ?? (_columns = _provider.GetColumns(_element, string.Empty, true).AsReadOnly());
 
-        /// <summary>The child elements named after the relation's child table.</summary>
+        /// <summary>The child elements named after the relation's child table, with the columns of the whole table.</summary>
         public ITable GetChildTable(ITableRelation relation)
         {
             if (_element == null)
                 return null;
             var rows = _provider.GetChildTables(_element).Where(g => g.Key == relation.ChildTableName).SelectMany(g => g).ToList();
-            return new XmlTable(relation.ChildTableName, rows, _provider);
+            ITable table = ((IDataProvider)_provider).Tables.FirstOrDefault(t => t.TableName == relation.ChildTableName);
+            return new XmlTable(relation.ChildTableName, rows, _provider, table?.SchemaRow);
         }
 
         public ITableRow GetParentRow(ITableRelation relation)
