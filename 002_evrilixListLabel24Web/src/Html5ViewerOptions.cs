@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using evrilix.ListLabel24.DataProviders;
 
 namespace evrilix.ListLabel24.Web
 {

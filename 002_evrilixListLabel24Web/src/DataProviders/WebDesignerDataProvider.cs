@@ -19,7 +19,7 @@ namespace evrilix.ListLabel24.Web.DataProviders
     /// </summary>
     public sealed class WebDesignerDataProvider : IDataProvider, ICanHandleUsedIdentifiers, IDisposable, ICrossRelationProvider, ISupportsParameters, IParameterBinder
     {
-        CmbtHttpClient _httpClient;
+        SelratecHttpClient _httpClient;
         string _requestedDataProviderID;
         List<ITableRelation> _relations;
 
@@ -34,7 +34,7 @@ namespace evrilix.ListLabel24.Web.DataProviders
         private readonly object _initializationLock = new object();
         private bool _hasLoadedPreparationData;
 
-        internal CmbtHttpClient Client
+        internal SelratecHttpClient Client
         {
             get { return _httpClient; }
         }
@@ -45,7 +45,7 @@ namespace evrilix.ListLabel24.Web.DataProviders
         /// written onto the passed client, overwriting whatever it held. A null or empty
         /// dataProviderID is stored as an empty string.
         /// </summary>
-        public WebDesignerDataProvider(CmbtHttpClient httpClient, string connectionIp, string controllerName, string dataProviderID = null)
+        public WebDesignerDataProvider(SelratecHttpClient httpClient, string connectionIp, string controllerName, string dataProviderID = null)
         {
             if (!controllerName.EndsWith("/"))
             {
@@ -74,7 +74,7 @@ namespace evrilix.ListLabel24.Web.DataProviders
         private T GetSingleItem<T>(string action, string id, string dataProviderGuid = null)
         {
             object result = null;
-            CmbtHttpResponse response = null;
+            SelratecHttpResponse response = null;
             if (string.IsNullOrEmpty(dataProviderGuid))
             {
                 response = _httpClient.Get(_httpClient.ConnectionIp, _httpClient.ControllerName, action, _httpClient.DesignerInstanceID.ToString(), id);
@@ -100,7 +100,7 @@ namespace evrilix.ListLabel24.Web.DataProviders
         private T GetMultipleItems<T>(string action, string id = null)
         {
             object result = null;
-            CmbtHttpResponse response = null;
+            SelratecHttpResponse response = null;
             if (string.IsNullOrEmpty(id))
             {
                 response = _httpClient.Get(_httpClient.ConnectionIp, _httpClient.ControllerName, action, _httpClient.DesignerInstanceID.ToString());

@@ -389,7 +389,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
     public SerializableServerTableRow SchemaRow { get; set; }
 
     [JsonProperty("sd")]
-    public List<string> SortDescriptions { get; set; }
+    public IList<string> SortDescriptions { get; set; }
 
     [JsonProperty("p")]
     public List<DatasourceParameter> UpdatedParameterSet { get; set; }

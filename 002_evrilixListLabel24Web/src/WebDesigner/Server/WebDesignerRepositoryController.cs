@@ -18,7 +18,6 @@ using evrilix.ListLabel24.Web.DataProviders;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using System.ComponentModel.Design;
-using MimeMapping;
 using Microsoft.AspNetCore.Authorization;
 
 namespace evrilix.ListLabel24.Web.WebDesigner.Server;
