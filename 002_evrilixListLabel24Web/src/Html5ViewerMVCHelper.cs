@@ -4,8 +4,6 @@ using Microsoft.Extensions.Primitives;
 
 namespace evrilix.ListLabel24.Web
 {
-	using System.Web;
-
 	public static class Html5ViewerMVCHelper
     {
 		/// <summary>

@@ -2,6 +2,7 @@ using Microsoft.Extensions.Primitives;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 
@@ -191,9 +192,10 @@ namespace evrilix.ListLabel24.Web
 
 				if (_viewerOptions.ShowToolbarExportButton)
 				{
-					// The translated text for 30241 holds two labels split by '/'; index 1 is the
-					// export label and index 0 the print label, so a text without '/' throws here.
-					sb.AppendFormat("<a href='' class='ui-btn ui-corner-all ui-icon-export ui-btn-icon-notext ' title='{0}' id='ll-export' style='opacity:0.4'>Export</a>", Html5ViewerController.GetTranslatedStringFromButton(instanceId, 30241, "@", ":").Split('/')[1]);
+					// The translated text for 30241 holds two labels split by '/'; the last is the
+					// export label and index 0 the print label. A text without '/' (the engine
+					// stand-in answers "#<id>") gives both.
+					sb.AppendFormat("<a href='' class='ui-btn ui-corner-all ui-icon-export ui-btn-icon-notext ' title='{0}' id='ll-export' style='opacity:0.4'>Export</a>", Html5ViewerController.GetTranslatedStringFromButton(instanceId, 30241, "@", ":").Split('/').Last());
 				}
 				if (_viewerOptions.ShowToolbarPrintButton)
 				{
@@ -348,8 +350,6 @@ namespace evrilix.ListLabel24.Web
 					return Html5ViewerController.GetTranslatedString(instanceId, 2668, false);
 				case LlExportTarget.ExportXlsx:
 					return Html5ViewerController.GetTranslatedString(instanceId, 2680, false);
-				case LlExportTarget.ExportFpdf:
-					return Html5ViewerController.GetTranslatedString(instanceId, 5, false);
 				case LlExportTarget.ExportPdf14:
 					return Html5ViewerController.GetTranslatedString(instanceId, 2684, false);
 				case LlExportTarget.ExportPdfExtended:

@@ -56,8 +56,8 @@ namespace evrilix.ListLabel24.Web
 					if (p.MultipleChoice)
 					{
 						// Multiple choice values are not converted; an empty one fails unless the
-						// parameter allows both empty and null.
-						if (string.IsNullOrEmpty(currentRPValue) && (!p.MayBeEmpty || !p.MayBeNull))
+						// parameter allows empty or null (as in ConvertInputToObject).
+						if (string.IsNullOrEmpty(currentRPValue) && (!p.MayBeEmpty && !p.MayBeNull))
 						{
 							errorString = renderer.StringMayNotBeNull;
 						}

@@ -1,0 +1,1 @@
+/* placeholder: the viewer's client script is not part of this project */
