@@ -28,11 +28,9 @@ namespace evrilix.ListLabel24.Web
 			return request.PathBase.HasValue ? request.PathBase.Value : "/";
 		}
 
-		/// <summary>The stream's whole content, or null for a stream that cannot be read.</summary>
+		/// <summary>The stream's whole content, from its start where it can seek; a stream that cannot be read throws NotSupportedException.</summary>
 		internal static byte[] ReadAsByteArray(this Stream stream)
 		{
-			if (!stream.CanRead)
-				return null;
 			if (stream.CanSeek)
 				stream.Position = 0;
 			using (var memory = new MemoryStream())
