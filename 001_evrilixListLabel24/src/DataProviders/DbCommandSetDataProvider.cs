@@ -488,20 +488,7 @@ namespace evrilix.ListLabel24.DataProviders
             {
                 if (table.TableName == tableName)
                 {
-                    // Command parameters are handed to the binder once per table name, on first
-                    // request rather than in AddCommand. CommandMap always has an entry here,
-                    // because AddCommand adds to both collections.
-                    if (!_tablesWithResolvedParameters.Contains(tableName))
-                    {
-                        // the parameters of the command will not have been processed by LL because they were part of the command, not the provider
-                        // so we need to do it on first access of the table
-                        var tableCommand = CommandMap[tableName];
-
-                        // the base command was saved in the CommandMap, so this will actually work
-                        BuildDatasourceParametersForCommandParameters(tableCommand);
-                        
-                        _tablesWithResolvedParameters.Add(tableName);
-                    }
+                    ResolveCommandParameters(tableName);
                     // Each caller gets a clone, so the master instance in _tables is never handed
                     // out.
                     return table.Clone();
@@ -510,6 +497,26 @@ namespace evrilix.ListLabel24.DataProviders
 
             // An unknown name gives null, as it does in GetRelation.
             return null;
+        }
+
+        /// <summary>
+        /// Command parameters are handed to the binder once per table name, on first request of the
+        /// table or of the provider's parameters rather than in AddCommand. CommandMap always has an
+        /// entry here, because AddCommand adds to both collections.
+        /// </summary>
+        private void ResolveCommandParameters(string tableName)
+        {
+            if (!_tablesWithResolvedParameters.Contains(tableName))
+            {
+                // the parameters of the command will not have been processed by LL because they were part of the command, not the provider
+                // so we need to do it on first access of the table
+                var tableCommand = CommandMap[tableName];
+
+                // the base command was saved in the CommandMap, so this will actually work
+                BuildDatasourceParametersForCommandParameters(tableCommand);
+
+                _tablesWithResolvedParameters.Add(tableName);
+            }
         }
 
         private void BuildDatasourceParametersForCommandParameters(IDbCommand command)
@@ -1222,9 +1229,14 @@ namespace evrilix.ListLabel24.DataProviders
         /// <inherit />
         bool ISupportsParameters.IsParametrized
         {
-            // True once the binder holds any binding, for example after GetTable has bound a
-            // command's parameters.
-            get { return _parameterBinder.HasBindings; }
+            // The component asks before it reads any table (fields load delayed), so the
+            // parameters of every table are bound first.
+            get
+            {
+                foreach (DbCommandWrapper table in _tables)
+                    ResolveCommandParameters(table.TableName);
+                return _parameterBinder.HasBindings;
+            }
         }
 
         internal static string GetIdentifierPattern(string identifierDelimiterFormat)

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using evrilix.ListLabel24.DataProviders;
+using evrilix.ListLabel24.Dom;
+using Npgsql;
+using Xunit;
+
+namespace evrilix.ListLabel24.Tests
+{
+	/// <summary>
+	/// The SQL provider over a real PostgreSQL server. The connection string is read from the environment
+	/// variable LL24_PG; the tables live in the schema ll24_sql, which each run creates anew.
+	/// </summary>
+	public class SqlProviderTests
+	{
+		private static readonly string ConnectionString = Environment.GetEnvironmentVariable("LL24_PG") ?? "Host=127.0.0.1;Username=ll24;Password=ll24;Database=ll24";
+		private static readonly Lazy<bool> Created = new Lazy<bool>(CreateTables);
+
+		private static bool CreateTables()
+		{
+			using (var connection = new NpgsqlConnection(ConnectionString))
+			{
+				connection.Open();
+				using (var command = new NpgsqlCommand(@"DROP SCHEMA IF EXISTS ll24_sql CASCADE; CREATE SCHEMA ll24_sql;
+CREATE TABLE ll24_sql.customers (customerid int PRIMARY KEY, name text, country text);
+CREATE TABLE ll24_sql.orders (orderid int PRIMARY KEY, customerid int, total numeric(9,2));
+INSERT INTO ll24_sql.customers VALUES (1, 'Alpha', 'DE'), (2, 'Beta', 'FR'), (3, 'gamma', 'DE');
+INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (30, NULL, 1);", connection))
+					command.ExecuteNonQuery();
+			}
+			return true;
+		}
+
+		private static NpgsqlCommand Sql(string sql)
+		{
+			Assert.True(Created.Value);
+			return new NpgsqlCommand(sql, new NpgsqlConnection(ConnectionString));
+		}
+
+		/// <summary>Customers and their orders, related by customerid.</summary>
+		private static DbCommandSetDataProvider Shop(Action<DbCommandSetDataProvider> setUp = null)
+		{
+			var provider = new DbCommandSetDataProvider();
+			setUp?.Invoke(provider);
+			provider.AddCommand(Sql("SELECT * FROM ll24_sql.customers"), "customers");
+			provider.AddCommand(Sql("SELECT orderid, customerid, total FROM ll24_sql.orders"), "orders");
+			provider.AddRelation("customers2orders", "customers", "orders", "customerid", "customerid");
+			return provider;
+		}
+
+		private static string Export(object dataSource, Action<ListLabel, string> beforePrint = null)
+		{
+			string folder = TestData.NewFolder();
+			string file = Path.Combine(folder, "report.lst");
+			using (var ll = TestData.Exporting(dataSource, folder))
+			{
+				beforePrint?.Invoke(ll, file);
+				ll.Print(LlProject.List, file, false, LlPrintMode.Export);
+			}
+			return File.ReadAllText(Path.Combine(folder, "out.txt"));
+		}
+
+		private static string Values(IEnumerable<ITableRow> rows, string column) =>
+			string.Join(",", rows.Select(r => Convert.ToString(r.Columns.First(c => c.ColumnName == column).Content, System.Globalization.CultureInfo.InvariantCulture)));
+
+		[Fact]
+		public void PrintsEachCustomerWithItsOwnOrders()
+		{
+			using (var provider = Shop())
+			{
+				Assert.Equal("customerid\tname\tcountry\n1\tAlpha\tDE\n  orderid\tcustomerid\ttotal\n  10\t1\t99.50\n  11\t1\t12.00\n"
+					+ "2\tBeta\tFR\n  orderid\tcustomerid\ttotal\n  20\t2\t7.25\n3\tgamma\tDE\n", Export(provider));
+			}
+		}
+
+		[Fact]
+		public void TablesGiveTheirRowsCountsSortedFilteredChildAndParentRows()
+		{
+			using (var provider = Shop())
+			{
+				IDataProvider data = provider;
+				ITable customers = data.GetTable("customers");
+				Assert.Equal(3, customers.Count);
+				Assert.Equal("Alpha,Beta,gamma", Values(customers.Rows, "name"));
+
+				customers.ApplySort("name DESC");
+				Assert.Equal("gamma,Beta,Alpha", Values(customers.Rows, "name"));
+				customers.ApplyFilter("country = 'DE'");
+				Assert.Equal("gamma,Alpha", Values(customers.Rows, "name"));
+				Assert.Equal(2, customers.Count);
+
+				ITableRelation relation = data.GetRelation("customers2orders");
+				ITableRow alpha = customers.Rows.Last();
+				ITable orders = alpha.GetChildTable(relation);
+				Assert.Equal("10,11", Values(orders.Rows, "orderid"));
+				Assert.Equal(2, orders.Count);
+
+				ITableRow order20 = data.GetTable("orders").Rows.First(r => Convert.ToInt32(r.Columns[0].Content) == 20);
+				Assert.Equal("Beta", Values(new[] { order20.GetParentRow(relation) }, "name"));
+			}
+		}
+
+		[Fact]
+		public void AParameterOfTheCommandBecomesAReportParameterWhoseValueSelectsTheRows()
+		{
+			var command = Sql("SELECT name FROM ll24_sql.customers WHERE country = @country");
+			command.Parameters.AddWithValue("country", "{{Country=DE}}");
+			var provider = new DbCommandSetDataProvider();
+			provider.AddCommand(command, "customers");
+			using (provider)
+			{
+				string text = Export(provider, (ll, file) =>
+				{
+					ll.Design(LlProject.List, file);
+					using (var project = new ProjectList(ll))
+					{
+						project.Open(file);
+						ReportParameter country = project.ReportParameters[0];
+						Assert.Equal("@Country", country.Identifier);
+						Assert.Equal("\"DE\"", country.DefaultValues.Data);
+						country.DefaultValues.Data = "\"FR\"";
+						project.Save();
+					}
+				});
+				Assert.Equal("name\nBeta\n", text);
+			}
+		}
+
+		[Fact]
+		public void TheDatabaseComputesNativeAggregatesOfATableAndOfAParentsChildren()
+		{
+			using (var provider = Shop())
+			{
+				IDataProvider data = provider;
+				var orders = (ISupportNativeAggregateFunctions)data.GetTable("orders");
+				Assert.True(orders.SupportsNativeAggregateFunction(NativeAggregateFunction.Sum));
+				Assert.Equal(119.75m, orders.ExecuteNativeAggregateFunction(Args(NativeAggregateFunction.Sum, "\"total\"")));
+
+				ITableRow alpha = data.GetTable("customers").Rows.First();
+				var alphasOrders = (ISupportNativeAggregateFunctions)alpha.GetChildTable(data.GetRelation("customers2orders"));
+				Assert.Equal(111.5m, alphasOrders.ExecuteNativeAggregateFunction(Args(NativeAggregateFunction.Sum, "\"total\"")));
+				Assert.Equal(99.5m, alphasOrders.ExecuteNativeAggregateFunction(Args(NativeAggregateFunction.Max, "\"total\"")));
+			}
+		}
+
+		private static ExecuteNativeAggregateFunctionArguments Args(NativeAggregateFunction function, string expression) =>
+			new ExecuteNativeAggregateFunctionArguments(function, "orders", expression, new string[0], false, null, null, null, null, null);
+	}
+}
