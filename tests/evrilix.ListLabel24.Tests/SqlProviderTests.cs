@@ -147,5 +147,36 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 
 		private static ExecuteNativeAggregateFunctionArguments Args(NativeAggregateFunction function, string expression) =>
 			new ExecuteNativeAggregateFunctionArguments(function, "orders", expression, new string[0], false, null, null, null, null, null);
+
+		/// <summary>The orders of the first customer through the relation, and the SQL that read them.</summary>
+		private static string ChildQuery(string delimiters, string markers, out string sql)
+		{
+			string last = null;
+			using (var provider = new DbCommandSetDataProvider())
+			{
+				provider.ExecuteDbCommand += (sender, e) => last = e.Command.CommandText;
+				provider.AddCommand(Sql("SELECT * FROM ll24_sql.customers"), "customers", delimiters, markers);
+				provider.AddCommand(Sql("SELECT * FROM ll24_sql.orders"), "orders", delimiters, markers);
+				provider.AddRelation("customers2orders", "customers", "orders", "customerid", "customerid");
+				IDataProvider data = provider;
+				string ids = Values(data.GetTable("customers").Rows.First().GetChildTable(data.GetRelation("customers2orders")).Rows, "orderid");
+				sql = last;
+				return ids;
+			}
+		}
+
+		[Fact]
+		public void IdentifiersAreDelimitedAndParametersMarkedInTheFormatOfTheCommand()
+		{
+			string sql;
+			// detected for the connection, also when no delimiter format is given
+			Assert.Equal("10,11", ChildQuery("\"{0}\"", null, out sql));
+			Assert.EndsWith(") LL_T WHERE \"customerid\" = @LLK0", sql);
+			Assert.Equal("10,11", ChildQuery(null, null, out sql));
+			Assert.EndsWith(") LL_T WHERE \"customerid\" = @LLK0", sql);
+			// given by the caller
+			Assert.Equal("10,11", ChildQuery("{0}", ":{0}", out sql));
+			Assert.EndsWith(") LL_T WHERE customerid = :LLK0", sql);
+		}
 	}
 }

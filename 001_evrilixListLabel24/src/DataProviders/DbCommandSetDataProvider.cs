@@ -269,6 +269,11 @@ namespace evrilix.ListLabel24.DataProviders
             {
                 string physicalTableName = tableName;
                 string physicalTableSchema = null;
+
+                // If no delimiter format has been set, detect it as AddCommand(command, tableName)
+                // does. (setting this to "{0}" disables the feature.)
+                if (string.IsNullOrEmpty(identifierDelimiterFormat))
+                    identifierDelimiterFormat = command.Connection is OleDbConnection ? "[{0}]" : "\"{0}\"";
                 string identifierRegEx = GetIdentifierPattern(identifierDelimiterFormat);
                 
                 tokenizedSql = TokenizeSql(command.CommandText, identifierRegEx, tableName);
@@ -288,11 +293,6 @@ namespace evrilix.ListLabel24.DataProviders
                     minimalSelect = false;
                     Logger.Warn(LogCategory.DataProvider, "Overriding MinimalSelect to false, SQL cannot be parsed: \n{0}", command.CommandText);
                 }
-                
-                // If no delimiter format has been set, use the default delimiter.
-                // (setting this to "{0}" disables the feature.)
-                if (string.IsNullOrEmpty(identifierDelimiterFormat))
-                    identifierDelimiterFormat = "{0}";
                 
                 // For example, schema dbo and table name Orders give dbo.Orders. This prefixed
                 // name is the key in LocalizedTableNames and CommandMap and the wrapper's name, so
@@ -459,20 +459,23 @@ namespace evrilix.ListLabel24.DataProviders
             else
                 newRelation.PhysicalParentTableName = parentTableName;
 
-            // With prefixing, ParentTableName and ChildTableName become "schema.table" built from
-            // the passed schema and name; for example, dbo and Orders give dbo.Orders, matching
-            // the keys registered by AddCommand.
+            // With prefixing, ParentTableName and ChildTableName must match the keys registered by
+            // AddCommand: a name registered already (such as dbo.Orders) stays, any other becomes
+            // "schema.table" built from the passed schema and name; for example, dbo and Orders
+            // give dbo.Orders.
             if (PrefixTableNameWithSchema)
             {
                 if (string.IsNullOrEmpty(parentTableSchema) && string.IsNullOrEmpty(newRelation.ParentTableSchema))
                     throw new ListLabelException("Parent table schema must be neither null nor empty");
 
-                newRelation.ParentTableName = parentTableSchema + "." + parentTableName;
+                if (!LocalizedTableNames.ContainsKey(parentTableName))
+                    newRelation.ParentTableName = parentTableSchema + "." + parentTableName;
 
                 if (string.IsNullOrEmpty(childTableSchema) && string.IsNullOrEmpty(newRelation.ChildTableSchema))
                     throw new ListLabelException("Child table schema must be neither null nor empty");
 
-                newRelation.ChildTableName = childTableSchema + "." + childTableName;
+                if (!LocalizedTableNames.ContainsKey(childTableName))
+                    newRelation.ChildTableName = childTableSchema + "." + childTableName;
             }
             _relations.Add(newRelation);
         }

@@ -23,7 +23,6 @@ namespace evrilix.ListLabel24.DataProviders
         private const string FilterParameterPrefix = "LLFP";
 
         private readonly DbCommandSetDataProvider _provider;
-        private readonly ITokenizedSqlQuery _tokenizedSql;
         private readonly string _identifierDelimiterFormat;
         private readonly DbCommandType _commandType;
         private readonly object _resourceLock = new object();
@@ -45,7 +44,6 @@ namespace evrilix.ListLabel24.DataProviders
         {
             _provider = provider;
             BaseCommand = command;
-            _tokenizedSql = tokenizedSql;
             TableName = tableName;
             _identifierDelimiterFormat = string.IsNullOrEmpty(identifierDelimiterFormat) ? "{0}" : identifierDelimiterFormat;
             _commandType = commandType;
@@ -71,7 +69,7 @@ namespace evrilix.ListLabel24.DataProviders
         /// <summary>A new instance on the same command, with the same settings and no filter, sort or relation.</summary>
         public DbCommandWrapper Clone()
         {
-            return new DbCommandWrapper(_provider, BaseCommand, _tokenizedSql, TableName, _identifierDelimiterFormat, _commandType, UserDefinedAliases)
+            return new DbCommandWrapper(_provider, BaseCommand, null, TableName, _identifierDelimiterFormat, _commandType, UserDefinedAliases)
             {
                 SupportGetParentRow = SupportGetParentRow,
                 SupportsSorting = SupportsSorting,

@@ -238,7 +238,7 @@ namespace evrilix.ListLabel24.DataProviders.SqlTokenizer
                 }
 
                 // "schema.table alias" or "schema.table AS alias": keep the name
-                Match name = Regex.Match(first, @"^((""[^""]+""|\[[^\]]+\]|`[^`]+`|[^\s""\[`]+)(\s*\.\s*(""[^""]+""|\[[^\]]+\]|`[^`]+`|[^\s""\[`.]+))*)", RegexOptions.CultureInvariant);
+                Match name = Regex.Match(first, @"^((""[^""]+""|\[[^\]]+\]|`[^`]+`|[^\s""\[`.]+)(\s*\.\s*(""[^""]+""|\[[^\]]+\]|`[^`]+`|[^\s""\[`.]+))*)", RegexOptions.CultureInvariant);
                 return name.Success ? Regex.Replace(name.Value, @"\s*\.\s*", ".") : first;
             }
 
