@@ -178,5 +178,77 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 			Assert.Equal("10,11", ChildQuery("{0}", ":{0}", out sql));
 			Assert.EndsWith(") LL_T WHERE customerid = :LLK0", sql);
 		}
+
+		[Fact]
+		public void TheTableOfACommandIsReadFromItsFromClauseWithoutTheAlias()
+		{
+			using (var provider = new DbCommandSetDataProvider())
+			{
+				provider.AddCommand(Sql("SELECT * FROM (SELECT * FROM ll24_sql.customers WHERE country = 'DE') AS german"), "customers");
+				provider.AddCommand(Sql("SELECT o.orderid, o.customerid, o.total AS amount FROM ll24_sql.orders AS o"), "orders");
+				provider.AddCommand(Sql("SELECT * FROM \"ll24_sql\".\"customers\" c WHERE c.country = 'FR'"), "french");
+				provider.AddRelation("customers2orders", "customers", "orders", "customerid", "customerid");
+				provider.AddRelation("french2orders", "french", "orders", "customerid", "customerid");
+				IDataProvider data = provider;
+				var relation = (ISchemaProvider)data.GetRelation("customers2orders");
+				Assert.Equal("|german|ll24_sql|orders", relation.ParentTableSchema + "|" + relation.PhysicalParentTableName + "|" + relation.ChildTableSchema + "|" + relation.PhysicalChildTableName);
+				relation = (ISchemaProvider)data.GetRelation("french2orders");
+				Assert.Equal("ll24_sql|customers", relation.ParentTableSchema + "|" + relation.PhysicalParentTableName);
+				Assert.Equal("10,11", Values(data.GetTable("customers").Rows.First().GetChildTable(data.GetRelation("customers2orders")).Rows, "orderid"));
+				Assert.Equal("99.50,12.00", Values(data.GetTable("orders").Rows.Take(2), "amount"));
+			}
+		}
+
+		[Fact]
+		public void SchemaPrefixedTablesAreRelatedByTheirRegisteredOrTheirPlainNames()
+		{
+			foreach (bool registeredNames in new[] { true, false })
+			{
+				using (var provider = new DbCommandSetDataProvider { PrefixTableNameWithSchema = true })
+				{
+					provider.AddCommand(Sql("SELECT * FROM ll24_sql.customers"), "customers");
+					provider.AddCommand(Sql("SELECT * FROM ll24_sql.orders"), "orders");
+					if (registeredNames)
+						provider.AddRelation("customers2orders", "ll24_sql.customers", "ll24_sql.orders", "customerid", "customerid");
+					else
+						provider.AddRelation("customers2orders", "customers", "orders", "customerid", "customerid", "ll24_sql", "ll24_sql");
+					IDataProvider data = provider;
+					Assert.Equal(new[] { "ll24_sql.customers", "ll24_sql.orders" }, data.Tables.Select(t => t.TableName));
+					ITableRelation relation = data.GetRelation("customers2orders");
+					Assert.Equal("ll24_sql.customers ll24_sql.orders", relation.ParentTableName + " " + relation.ChildTableName);
+					Assert.Equal("20", Values(data.GetTable("ll24_sql.customers").Rows.ElementAt(1).GetChildTable(relation).Rows, "orderid"));
+				}
+			}
+		}
+
+		[Fact]
+		public void AParentRowIsQueriedByTheChildsKeyAsParameterAndANullKeyHasNone()
+		{
+			var sql = new List<string>();
+			using (var provider = Shop(p => p.ExecuteDbCommand += (sender, e) => sql.Add(e.Command.CommandText + " " + string.Join(",", e.Command.Parameters.Cast<NpgsqlParameter>().Select(x => x.ParameterName + "=" + x.Value)))))
+			{
+				IDataProvider data = provider;
+				ITableRelation relation = data.GetRelation("customers2orders");
+				List<ITableRow> orders = data.GetTable("orders").Rows.ToList();
+				Assert.Equal("Alpha,Alpha,Beta", Values(orders.Take(3).Select(o => o.GetParentRow(relation)), "name"));
+				Assert.EndsWith(") LL_T WHERE \"customerid\" = @LLK0 @LLK0=2", sql.Last());
+				int queries = sql.Count;
+				Assert.Null(orders[3].GetParentRow(relation));
+				Assert.Equal(queries, sql.Count);
+			}
+		}
+
+		[Fact]
+		public void MistakesTheProviderChecksForAreHarmless()
+		{
+			using (var provider = new DbCommandSetDataProvider())
+			{
+				provider.AddCommand(Sql("SELECT * FROM ll24_sql.customers"), "customers");
+				Assert.Throws<LL_BadDatabaseStructure_Exception>(() => provider.AddRelation("customers2orders", "customers", "orders", "customerid", "customer\"id"));
+				Assert.Throws<LL_BadDatabaseStructure_Exception>(() => provider.AddCommand(Sql("SELECT * FROM ll24_sql.\"orders;\""), "orders"));
+				provider.AddRelation("customers2suppliers", "customers", "suppliers", "customerid", "customerid");
+				Assert.Equal("customerid\tname\tcountry\n1\tAlpha\tDE\n2\tBeta\tFR\n3\tgamma\tDE\n", Export(provider));
+			}
+		}
 	}
 }
