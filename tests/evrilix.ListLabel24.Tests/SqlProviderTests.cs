@@ -134,9 +134,23 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 			using (var provider = Shop())
 			{
 				IDataProvider data = provider;
-				var orders = (ISupportNativeAggregateFunctions)data.GetTable("orders");
+				ITable table = data.GetTable("orders");
+				var orders = (ISupportNativeAggregateFunctions)table;
 				Assert.True(orders.SupportsNativeAggregateFunction(NativeAggregateFunction.Sum));
 				Assert.Equal(119.75m, orders.ExecuteNativeAggregateFunction(Args(NativeAggregateFunction.Sum, "\"total\"")));
+				Assert.Equal(3L, orders.ExecuteNativeAggregateFunction(Args(NativeAggregateFunction.Count, "\"customerid\"", true)));
+
+				// the filter of the call, made of parts the table translated, with its constants as parameters
+				var filtering = (IAdvancedFiltering)table;
+				object field = null, constant = 0, comparison = null;
+				string total = (string)filtering.TranslateFilterSyntax(LlExpressionPart.Field, ref field, 1, new object[] { "orders.total" });
+				string marker = (string)filtering.TranslateFilterSyntax(LlExpressionPart.Number, ref constant, 1, new object[] { 10 });
+				string filter = (string)filtering.TranslateFilterSyntax(LlExpressionPart.RelationGreaterThan, ref comparison, 2, new object[] { total, marker });
+				Assert.Equal("(\"total\" > @LLFP0)", filter);
+				Assert.Equal(111.5m, orders.ExecuteNativeAggregateFunction(Args(NativeAggregateFunction.Sum, total, false, filter, 10)));
+				var check = new CheckNativeAggregateFunctionSyntaxArguments(NativeAggregateFunction.Sum, "orders", "\"totl\"", new string[0], false, null, null, null, null, null);
+				Assert.False(orders.CheckNativeAggregateFunctionSyntax(check));
+				Assert.Contains("totl", check.ErrorText);
 
 				ITableRow alpha = data.GetTable("customers").Rows.First();
 				var alphasOrders = (ISupportNativeAggregateFunctions)alpha.GetChildTable(data.GetRelation("customers2orders"));
@@ -145,8 +159,8 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 			}
 		}
 
-		private static ExecuteNativeAggregateFunctionArguments Args(NativeAggregateFunction function, string expression) =>
-			new ExecuteNativeAggregateFunctionArguments(function, "orders", expression, new string[0], false, null, null, null, null, null);
+		private static ExecuteNativeAggregateFunctionArguments Args(NativeAggregateFunction function, string expression, bool forceTotalRow = false, string filter = null, params object[] values) =>
+			new ExecuteNativeAggregateFunctionArguments(function, "orders", expression, new string[0], forceTotalRow, filter, values, null, null, null);
 
 		/// <summary>The orders of the first customer through the relation, and the SQL that read them.</summary>
 		private static string ChildQuery(string delimiters, string markers, out string sql)

@@ -57,11 +57,9 @@ namespace evrilix.ListLabel24.DataProviders
     {
         public GetNativeAggregateFunctionNameEventArgs(NativeAggregateFunction function)
         {
-            Function = function;
             PhysicalName = function.ToString().ToUpperInvariant();
         }
 
-        public NativeAggregateFunction Function { get; }
         public string PhysicalName { get; set; }
     }
 

@@ -690,7 +690,8 @@ namespace evrilix.ListLabel24.DataProviders
         private string BuildAggregateSelect(ExecuteNativeAggregateFunctionArguments args, string extraCondition)
         {
             string function = _provider.GetSqlAggregateFunctionName(args.Function);
-            string select = function + "(" + (args.Distinct ? "DISTINCT " : string.Empty) + args.Expression + ")";
+            // the flag the arguments carry as Distinct is the caller's forceTotalRow: the table aggregates all its rows anyway
+            string select = function + "(" + args.Expression + ")";
             string condition = string.IsNullOrEmpty(args.Filter) ? extraCondition : "(" + args.Filter + ")" + (extraCondition == null ? string.Empty : " AND " + extraCondition);
             return BuildSelect(select, false, condition);
         }
