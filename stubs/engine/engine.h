@@ -126,6 +126,28 @@ char *value_text(const Value *v);                             /* malloc'ed */
 char *eval_text(Job *j, const char *text, int *type);         /* parse + evaluate, "" on error */
 int eval_condition(Job *j, const char *text);                 /* 0 only for a "False" result */
 void expr_idents(Expr *e, char ***names, int *count);         /* adds unique identifiers */
+Value value_of_text(const char *text, int type);              /* a value of an LL type from its text */
+
+/* ---- designer functions through the LLX interface, BSTRs and VARIANTs (llx.c) ---- */
+enum { VT_EMPTY = 0, VT_I2 = 2, VT_I4 = 3, VT_R4 = 4, VT_R8 = 5, VT_BSTR = 8, VT_BOOL = 11, VT_I8 = 20, VT_UI4 = 19, VT_UI8 = 21 };
+typedef struct
+{
+	uint16_t vt, reserved[3];
+	union { double dbl; float flt; int32_t l; int64_t ll; int16_t boolVal; uint16_t *bstr; void *record[2]; };
+} Variant;
+uint16_t *bstr_from(const char *s);                 /* malloc'ed, length prefixed */
+char *bstr_text(const uint16_t *b);                 /* malloc'ed UTF-8 */
+void bstr_free(uint16_t *b);
+Variant variant_of(const Value *v);
+Value variant_value(const Variant *v, int type);    /* type 0: as the VARIANT comes */
+void variant_clear(Variant *v);
+void *llx_function(Job *j, const char *name);       /* IDesignerFunction (to release) or NULL */
+void llx_release(void *fn);
+void llx_para_count(void *fn, int *min, int *max);
+int llx_para_types(void *fn, int types[4]);         /* result type; LlParamType flags */
+int llx_native_source(void *fn);                    /* 1: the arguments go as their source text */
+char *llx_check_syntax(void *fn, int n, const Value *args);   /* error text (malloc'ed) or NULL */
+Value llx_execute(void *fn, int n, const Value *args);
 
 /* ---- printing and designer (print.c) ---- */
 Node *default_project(Job *j, int type);

@@ -9,8 +9,13 @@
  *   unary      := '-' unary | primary
  *   primary    := number | 'text' | "text" | True | False | identifier | identifier '(' args ')'
  *               | '(' comparison ')'
+ *   args       := comparison (',' comparison)*
  * Identifiers (letters, digits, '_', '.', '@', ':'; first a letter or '_') name variables, and
- * fields when the expression includes fields. No functions are known yet.
+ * fields when the expression includes fields. Functions are the designer functions the application
+ * registered through the LLX interface (llx.c): a call checks its parameter count and the types of
+ * the parameters known when parsing, and runs CheckSyntax; evaluating it runs Execute. A function
+ * that wants its arguments' source (native aggregates) gets each argument as its text: the
+ * contents of a text constant, else the argument as written.
  */
 #include "engine.h"
 #include <stdio.h>
@@ -18,15 +23,20 @@
 #include <string.h>
 #include <math.h>
 #include <locale.h>
+#include <stdarg.h>
 
-enum { E_NUM, E_STR, E_BOOL, E_ID, E_NEG, E_BIN };
+enum { E_NUM, E_STR, E_BOOL, E_ID, E_NEG, E_BIN, E_CALL };
 enum { OP_ADD = 1, OP_SUB, OP_MUL, OP_DIV, OP_EQ, OP_NE, OP_LT, OP_GT, OP_LE, OP_GE };
 
-typedef struct ENode { int kind, op; double num; char *s; struct ENode *a, *b; } ENode;
+typedef struct ENode
+{
+	int kind, op; double num; char *s; struct ENode *a, *b;
+	struct ENode *args[4]; char *src[4]; int nargs; void *fn; int native;   /* E_CALL */
+} ENode;
 
-struct Expr { ENode *root; int fields; struct Expr *next; };
+struct Expr { ENode *root; int fields; struct Expr *next; Value last; int hasLast; };
 
-typedef struct { const char *p, *start; char *error; } Parser;
+typedef struct { const char *p, *start; char *error; Job *j; int fields; } Parser;
 
 /* numbers are read and written in the "C" locale whatever the host process set */
 static locale_t g_c;
@@ -47,17 +57,27 @@ static void enode_free(ENode *n)
 		return;
 	enode_free(n->a);
 	enode_free(n->b);
+	for (int i = 0; i < n->nargs; i++)
+	{
+		enode_free(n->args[i]);
+		free(n->src[i]);
+	}
+	if (n->fn)
+		llx_release(n->fn);
 	free(n->s);
 	free(n);
 }
 
-static void fail(Parser *ps, const char *fmt, const char *arg)
+static void fail(Parser *ps, const char *fmt, ...)
 {
 	if (ps->error)
 		return;
 	char *msg = NULL;
-	if (asprintf(&msg, fmt, arg) >= 0)
+	va_list ap;
+	va_start(ap, fmt);
+	if (vasprintf(&msg, fmt, ap) >= 0)
 		ps->error = msg;
+	va_end(ap);
 }
 
 static void skip(Parser *ps) { while (*ps->p == ' ' || *ps->p == '\t' || *ps->p == '\r' || *ps->p == '\n') ps->p++; }
@@ -66,6 +86,7 @@ static int id_start(unsigned char c) { return (c >= 'a' && c <= 'z') || (c >= 'A
 static int id_char(unsigned char c) { return id_start(c) || (c >= '0' && c <= '9') || c == '.' || c == '@' || c == ':'; }
 
 static ENode *parse_comparison(Parser *ps);
+static ENode *parse_call(Parser *ps, char *name);
 
 static ENode *parse_primary(Parser *ps)
 {
@@ -122,12 +143,14 @@ static ENode *parse_primary(Parser *ps)
 		ps->p = e;
 		skip(ps);
 		if (*ps->p == '(')
+			return parse_call(ps, name);
+		int boolean = strcmp(name, "True") == 0 || strcmp(name, "False") == 0;
+		if (!boolean && ps->j && !def_find(&ps->j->vars, name) && !(ps->fields && def_find(&ps->j->fields, name)))
 		{
-			fail(ps, "unknown function %s", name);
+			fail(ps, "unknown identifier %s", name);
 			free(name);
 			return NULL;
 		}
-		int boolean = strcmp(name, "True") == 0 || strcmp(name, "False") == 0;
 		ENode *n = enode(boolean ? E_BOOL : E_ID);
 		if (boolean)
 		{
@@ -216,9 +239,131 @@ static ENode *parse_comparison(Parser *ps)
 	return binary(op, n, parse_additive(ps));
 }
 
-Expr *expr_parse(const char *text, int fields, char **error)
+/* LlParamType flag of an LL type; 0 when it has none */
+static int param_flag(int type)
 {
-	Parser ps = { text ? text : "", text ? text : "", NULL };
+	switch (type)
+	{
+	case LL_TYPE_NUMERIC: return 0x01;
+	case LL_TYPE_DATE: return 0x02;
+	case LL_TYPE_TEXT: return 0x04;
+	case LL_TYPE_BOOLEAN: return 0x08;
+	case LL_TYPE_DRAWING: return 0x10;
+	case LL_TYPE_BARCODE: return 0x20;
+	}
+	return 0;
+}
+
+/* the LL type an expression has whatever the data, 0 when only evaluating tells */
+static int static_type(Parser *ps, ENode *n)
+{
+	switch (n->kind)
+	{
+	case E_NUM: case E_NEG: return LL_TYPE_NUMERIC;
+	case E_STR: return LL_TYPE_TEXT;
+	case E_BOOL: return LL_TYPE_BOOLEAN;
+	case E_ID:
+	{
+		Def *d = ps->j ? def_find(&ps->j->vars, n->s) : NULL;
+		if (!d && ps->j && ps->fields)
+			d = def_find(&ps->j->fields, n->s);
+		return d && param_flag(d->type) ? d->type : 0;
+	}
+	case E_CALL:
+	{
+		int types[4];
+		int res = n->fn ? llx_para_types(n->fn, types) : 0;
+		static const int ll[] = { LL_TYPE_NUMERIC, LL_TYPE_DATE, LL_TYPE_TEXT, LL_TYPE_BOOLEAN, LL_TYPE_DRAWING, LL_TYPE_BARCODE };
+		for (int i = 0; i < 6; i++)
+			if ((res & 0x3f) == 1 << i)
+				return ll[i];
+		return 0;
+	}
+	}
+	if (n->op > OP_DIV)
+		return LL_TYPE_BOOLEAN;
+	if (n->op != OP_ADD)
+		return LL_TYPE_NUMERIC;
+	int a = static_type(ps, n->a), b = static_type(ps, n->b);
+	return a == LL_TYPE_NUMERIC && b == LL_TYPE_NUMERIC ? a : a == LL_TYPE_TEXT || b == LL_TYPE_TEXT ? LL_TYPE_TEXT : 0;
+}
+
+/* the argument values a call hands over: the source text for a native function, else constants */
+static void call_args(ENode *n, Value *v, Job *j, int fields, int evaluate);
+
+static ENode *parse_call(Parser *ps, char *name)
+{
+	ENode *n = enode(E_CALL);
+	n->s = name;
+	ps->p++;
+	skip(ps);
+	while (*ps->p != ')' && !ps->error)
+	{
+		skip(ps);
+		const char *start = ps->p;
+		ENode *a = parse_comparison(ps);
+		skip(ps);
+		if (!a)
+			break;
+		if (n->nargs == 4)
+		{
+			enode_free(a);
+			fail(ps, "too many parameters for %s", name);
+			break;
+		}
+		const char *end = ps->p;
+		while (end > start && (end[-1] == ' ' || end[-1] == '\t'))
+			end--;
+		n->src[n->nargs] = strndup(start, end - start);
+		n->args[n->nargs++] = a;
+		if (*ps->p == ',')
+			ps->p++;
+		else if (*ps->p != ')')
+			fail(ps, "missing ')' at '%s'", ps->p);
+	}
+	if (!ps->error)
+		ps->p++;
+	if (!ps->error && ps->j)
+	{
+		int min, max, types[4];
+		if (!(n->fn = llx_function(ps->j, name)))
+			fail(ps, "unknown function %s", name);
+		else if (llx_para_count(n->fn, &min, &max), n->nargs < min || n->nargs > max)
+			fail(ps, "wrong number of parameters for %s: %d given, %d to %d expected", name, n->nargs, min, max);
+		else
+		{
+			llx_para_types(n->fn, types);
+			n->native = llx_native_source(n->fn);
+			for (int i = 0; i < n->nargs && !ps->error; i++)
+			{
+				int type = param_flag(static_type(ps, n->args[i]));
+				if (type && !(types[i] & type))
+					fail(ps, "wrong type of parameter %d of %s", i + 1, name);
+			}
+			if (!ps->error)
+			{
+				Value v[4];
+				call_args(n, v, NULL, 0, 0);
+				char *error = llx_check_syntax(n->fn, n->nargs, v);
+				for (int i = 0; i < n->nargs; i++)
+					value_free(&v[i]);
+				if (error)
+					fail(ps, "%s", *error ? error : name);
+				free(error);
+			}
+		}
+	}
+	if (ps->error)
+	{
+		enode_free(n);
+		return NULL;
+	}
+	return n;
+}
+
+static Expr *parse(Job *j, const char *text, int fields, char **error)
+{
+	Parser ps = { text ? text : "", text ? text : "", NULL, j, fields };
 	ENode *root = parse_comparison(&ps);
 	skip(&ps);
 	if (root && *ps.p)
@@ -238,10 +383,13 @@ Expr *expr_parse(const char *text, int fields, char **error)
 	return e;
 }
 
+Expr *expr_parse(const char *text, int fields, char **error) { return parse(NULL, text, fields, error); }
+
 void expr_free(Expr *e)
 {
 	if (e)
 	{
+		value_free(&e->last);
 		enode_free(e->root);
 		free(e);
 	}
@@ -300,20 +448,55 @@ static Value lookup(Job *j, const char *name, int fields)
 		d = def_find(&j->fields, name);
 	if (!d)
 		return vtext(strdup(""), LL_TYPE_TEXT);
+	return value_of_text(d->contents, d->type);
+}
+
+Value value_of_text(const char *text, int type)
+{
 	double num;
-	if (d->type == LL_TYPE_NUMERIC && is_number_text(d->contents, &num))
+	text = text ? text : "";
+	if (type == LL_TYPE_NUMERIC && is_number_text(text, &num))
 		return vnum(num);
-	if (d->type == LL_TYPE_BOOLEAN)
-		return vbool(strcasecmp(d->contents, "true") == 0 || (is_number_text(d->contents, &num) && num != 0));
-	return vtext(xstrdup(d->contents), d->type == LL_TYPE_DATE ? LL_TYPE_DATE : LL_TYPE_TEXT);
+	if (type == LL_TYPE_BOOLEAN)
+		return vbool(strcasecmp(text, "true") == 0 || (is_number_text(text, &num) && num != 0));
+	return vtext(xstrdup(text), type == LL_TYPE_DATE ? LL_TYPE_DATE : LL_TYPE_TEXT);
 }
 
 static int numeric(const Value *v) { return v->type == LL_TYPE_NUMERIC || v->type == LL_TYPE_BOOLEAN; }
+
+static Value eval(Job *j, ENode *n, int fields);
+
+static void call_args(ENode *n, Value *v, Job *j, int fields, int evaluate)
+{
+	for (int i = 0; i < n->nargs; i++)
+	{
+		ENode *a = n->args[i];
+		if (n->native)
+			v[i] = vtext(strdup(a->kind == E_STR ? a->s : n->src[i]), LL_TYPE_TEXT);
+		else if (evaluate)
+			v[i] = eval(j, a, fields);
+		else if (a->kind == E_NUM || a->kind == E_STR || a->kind == E_BOOL)
+			v[i] = eval(j, a, fields);
+		else
+			v[i] = (Value){ 0, 0, NULL };
+	}
+}
 
 static Value eval(Job *j, ENode *n, int fields)
 {
 	switch (n->kind)
 	{
+	case E_CALL:
+	{
+		if (!n->fn)
+			return vtext(strdup(""), LL_TYPE_TEXT);
+		Value v[4];
+		call_args(n, v, j, fields, 1);
+		Value r = llx_execute(n->fn, n->nargs, v);
+		for (int i = 0; i < n->nargs; i++)
+			value_free(&v[i]);
+		return r;
+	}
 	case E_NUM: return vnum(n->num);
 	case E_STR: return vtext(strdup(n->s), LL_TYPE_TEXT);
 	case E_BOOL: return vbool(n->num != 0);
@@ -370,7 +553,7 @@ Value expr_eval(Job *j, Expr *e) { return eval(j, e->root, e->fields); }
 char *eval_text(Job *j, const char *text, int *type)
 {
 	char *error = NULL;
-	Expr *e = expr_parse(text, 1, &error);
+	Expr *e = parse(j, text, 1, &error);
 	if (!e)
 	{
 		eng_debug("expression error in '%s': %s", text, error);
@@ -412,6 +595,8 @@ static void idents(ENode *n, char ***names, int *count)
 	}
 	idents(n->a, names, count);
 	idents(n->b, names, count);
+	for (int i = 0; i < n->nargs; i++)
+		idents(n->args[i], names, count);
 }
 
 void expr_idents(Expr *e, char ***names, int *count) { idents(e->root, names, count); }
@@ -435,7 +620,7 @@ HLLEXPR LlExprParse(int hJob, const char *expression, int includeFields)
 	if (j)
 	{
 		char *error = NULL;
-		e = expr_parse(expression, includeFields, &error);
+		e = parse(j, expression, includeFields, &error);
 		free(j->exprError);
 		j->exprError = error;
 		if (e)
@@ -462,9 +647,11 @@ int LlExprType(int hJob, HLLEXPR expression)
 	Expr *e = job_expr(j, expression);
 	if (!e)
 		JOB_RETURN(LL_ERR_PARAMETER);
-	Value v = expr_eval(j, e);
-	value_free(&v);
-	JOB_RETURN(v.type);
+	/* the value is kept for the LlExprEvaluate that follows, so functions run once */
+	value_free(&e->last);
+	e->last = expr_eval(j, e);
+	e->hasLast = 1;
+	JOB_RETURN(e->last.type);
 }
 
 int LlExprEvaluate(int hJob, HLLEXPR expression, const char **result)
@@ -473,7 +660,9 @@ int LlExprEvaluate(int hJob, HLLEXPR expression, const char **result)
 	Expr *e = job_expr(j, expression);
 	if (!e || !result)
 		JOB_RETURN(LL_ERR_PARAMETER);
-	Value v = expr_eval(j, e);
+	Value v = e->hasLast ? e->last : expr_eval(j, e);
+	e->last = (Value){ 0, 0, NULL };
+	e->hasLast = 0;
 	*result = scratch_take(j, S_EXPR, value_text(&v));
 	value_free(&v);
 	JOB_RETURN(0);
