@@ -501,7 +501,33 @@ namespace evrilix.ListLabel24
 		/// <summary>Parses the expression of a native aggregate function (PLAN job 5).</summary>
 		internal NativeExpressionParseResult GetParsedNativeAggregateExpression(string expression)
 		{
-			throw new NotImplementedException("Native aggregate expressions come with a later issue (PLAN job 5).");
+			IntPtr handle = LlExprParse(expression, true);
+			if (handle == IntPtr.Zero)
+				throw new LL_Expression_Exception(LlExprError());
+			LlExprFree(handle);
+			// the base table is the table of the first field the expression names ("Table.Field")
+			string field = Array.Find(LlExprGetUsedVars(expression, true), name => name.Contains("."));
+			return new NativeExpressionParseResult(this, expression, field?.Substring(0, field.IndexOf('.')));
+		}
+
+		/// <summary>The expression translated for a table of the data source (null when a part cannot be), and its constants.</summary>
+		internal string LlExprTranslate(string expression, string tableName, out object[] values)
+		{
+			IntPtr handle = LlExprParse(expression, true);
+			if (handle == IntPtr.Zero)
+				throw new LL_Expression_Exception(LlExprError());
+			try
+			{
+				int count = LLException.CheckReturn(NativeMethods.LlExprTranslate(Handle, handle, tableName, out IntPtr result, out IntPtr variants));
+				values = new object[count];
+				for (int i = 0; i < count; i++)
+					values[i] = Marshal.GetObjectForNativeVariant(variants + i * (8 + 2 * IntPtr.Size));
+				return result == IntPtr.Zero ? null : NativeMethods.PtrToString(result);
+			}
+			finally
+			{
+				LlExprFree(handle);
+			}
 		}
 
 		/// <summary>Runs or ends a drilldown report or a triggered export the engine asks for.</summary>

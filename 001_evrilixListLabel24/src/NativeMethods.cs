@@ -123,6 +123,7 @@ namespace evrilix.ListLabel24
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern void LlExprFree(int hJob, IntPtr expression);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlExprError(int hJob, out IntPtr text);
 		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlExprGetUsedVars(int hJob, [MarshalAs(Utf8)] string expression, int includeFields, out IntPtr names);
+		[DllImport(Engine, CallingConvention = Cc)] internal static extern int LlExprTranslate(int hJob, IntPtr expression, [MarshalAs(Utf8)] string table, out IntPtr result, out IntPtr values);
 		#endregion
 
 		#region project and object model

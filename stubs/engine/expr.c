@@ -719,3 +719,89 @@ int LlExprGetUsedVars(int hJob, const char *expression, int includeFields, const
 	*names = scratch_take(j, S_USEDVARS, buf_take(&b));
 	JOB_RETURN(count);
 }
+
+/* ---- translation for the data source: each part goes to the application (NtfyExpressionToHostExpression) ---- */
+typedef struct { int part, argumentCount; uint16_t *tableName; Variant *name, *args[4], *result; } HostExpression;
+typedef struct { Job *j; uint16_t *table; Variant *values; int nvalues; } Translation;
+
+enum { XP_BOOLEAN = 1, XP_TEXT, XP_NUMBER, XP_SIGN = 5, XP_FUNCTION = 21, XP_FIELD };
+/* the LlExpressionPart of each OP_* */
+static const int g_opPart[] = { 0, 7, 8, 9, 10, 15, 16, 19, 17, 20, 18 };
+
+static char *translate(Translation *t, ENode *n)
+{
+	Variant name = { 0 }, args[4] = { { 0 } }, result = { 0 };
+	ENode *sub[4] = { 0 };
+	int part, count = 0, constant = 0, ok = 1;
+	switch (n->kind)
+	{
+	case E_NUM: case E_STR: case E_BOOL:
+	{
+		part = n->kind == E_NUM ? XP_NUMBER : n->kind == E_STR ? XP_TEXT : XP_BOOLEAN;
+		Value v = eval(t->j, n, 1);
+		args[0] = variant_of(&v);
+		value_free(&v);
+		name.vt = VT_I4;
+		name.l = t->nvalues;          /* the index of the value among the filter's parameters */
+		count = constant = 1;
+		break;
+	}
+	case E_ID: part = XP_FIELD; args[0].vt = VT_BSTR; args[0].bstr = bstr_from(n->s); count = 1; break;
+	case E_NEG: part = XP_SIGN; sub[0] = n->a; count = 1; break;
+	case E_BIN: part = g_opPart[n->op]; sub[0] = n->a; sub[1] = n->b; count = 2; break;
+	default:
+		part = XP_FUNCTION;
+		name.vt = VT_BSTR;
+		name.bstr = bstr_from(n->s);
+		memcpy(sub, n->args, sizeof sub);
+		count = n->nargs;
+	}
+	for (int i = 0; i < count && ok; i++)
+		if (sub[i])
+		{
+			char *text = translate(t, sub[i]);
+			ok = text != NULL;
+			args[i].vt = VT_BSTR;
+			args[i].bstr = bstr_from(text);
+			free(text);
+		}
+	uint16_t *ownName = name.vt == VT_BSTR ? name.bstr : NULL;
+	HostExpression h = { part, count, t->table, &name, { &args[0], &args[1], &args[2], &args[3] }, &result };
+	char *text = NULL;
+	if (ok && notify(t->j, LL_NTFYEXPRESSIONTOHOSTEXPRESSION, (intptr_t)&h) == 1 && result.vt == VT_BSTR)
+		text = bstr_text(result.bstr);
+	if (text && constant)
+	{
+		t->values = realloc(t->values, (t->nvalues + 1) * sizeof *t->values);
+		t->values[t->nvalues++] = args[0];
+		args[0].vt = VT_EMPTY;
+	}
+	if (ownName && !(name.vt == VT_BSTR && name.bstr == ownName))
+		bstr_free(ownName);           /* the application wrote a name of its own over it */
+	variant_clear(&name);
+	variant_clear(&result);
+	for (int i = 0; i < 4; i++)
+		variant_clear(&args[i]);
+	return text;
+}
+
+int LlExprTranslate(int hJob, HLLEXPR expression, const char *table, const char **result, const void **values)
+{
+	static _Thread_local Variant *kept;   /* the values handed out last time */
+	static _Thread_local int nkept;
+	JOB_BEGIN(hJob);
+	Expr *e = job_expr(j, expression);
+	if (!e || !result || !values)
+		JOB_RETURN(LL_ERR_PARAMETER);
+	for (int i = 0; i < nkept; i++)
+		variant_clear(&kept[i]);
+	free(kept);
+	Translation t = { j, bstr_from(table), NULL, 0 };
+	char *text = translate(&t, e->root);
+	bstr_free(t.table);
+	kept = t.values;
+	nkept = t.nvalues;
+	*result = text ? scratch_take(j, S_EXPR, text) : NULL;
+	*values = kept;
+	JOB_RETURN(nkept);
+}

@@ -308,6 +308,10 @@ int LlExprEvaluate(int hJob, HLLEXPR expression, const char **result);
 void LlExprFree(int hJob, HLLEXPR expression);
 int LlExprError(int hJob, const char **text);
 int LlExprGetUsedVars(int hJob, const char *expression, int includeFields, const char **names);
+/* translates a parsed expression for a table of the data source, part by part through
+   LL_NTFYEXPRESSIONTOHOSTEXPRESSION: *result is the translation (NULL when a part has none), *values
+   the VARIANTs of its constants (valid until the next call on the thread); returns their count */
+int LlExprTranslate(int hJob, HLLEXPR expression, const char *table, const char **result, const void **values);
 
 /* project and object model */
 int LlProjectOpen(int hJob, int projectType, const char *file, int openMode);
