@@ -466,6 +466,12 @@ static int numeric(const Value *v) { return v->type == LL_TYPE_NUMERIC || v->typ
 
 static Value eval(Job *j, ENode *n, int fields);
 
+/* an expression of constants only */
+static int constant(ENode *n)
+{
+	return !n || (n->kind != E_ID && n->kind != E_CALL && constant(n->a) && constant(n->b));
+}
+
 static void call_args(ENode *n, Value *v, Job *j, int fields, int evaluate)
 {
 	for (int i = 0; i < n->nargs; i++)
@@ -475,7 +481,7 @@ static void call_args(ENode *n, Value *v, Job *j, int fields, int evaluate)
 			v[i] = vtext(strdup(a->kind == E_STR ? a->s : n->src[i]), LL_TYPE_TEXT);
 		else if (evaluate)
 			v[i] = eval(j, a, fields);
-		else if (a->kind == E_NUM || a->kind == E_STR || a->kind == E_BOOL)
+		else if (constant(a))
 			v[i] = eval(j, a, fields);
 		else
 			v[i] = (Value){ 0, 0, NULL };

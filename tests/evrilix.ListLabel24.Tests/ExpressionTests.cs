@@ -93,5 +93,139 @@ namespace evrilix.ListLabel24.Tests
 				Assert.Equal("unknown identifier Prize", Message(() => ll.EvaluateExpression("Prize * 2", false)));
 			}
 		}
-	}
+	
+		[Fact]
+		public void ParametersAreCheckedForCountTypeAndTheFunctionsOwnSyntaxCheck()
+		{
+			using (var ll = new ListLabel())
+			{
+				var upper = new DesignerFunction { FunctionName = "Upper", MinimalParameters = 0, MaximumParameters = 2, ResultType = LlParamType.String };
+				upper.Parameter1.Type = LlParamType.String;
+				upper.Parameter2.Type = LlParamType.Double;
+				upper.EvaluateFunction += (s, e) => e.ResultValue = (e.Parameters == 0 ? "-" : ((string)e.Parameter1).ToUpperInvariant()) + e.Parameters;
+				upper.CheckFunctionSyntax += (s, e) =>
+				{
+					if (e.Parameter2 is double d && d < 0)
+					{
+						e.IsValid = false;
+						e.ErrorText = "no negative counts";
+					}
+				};
+				ll.DesignerFunctions.Add(upper);
+				ll.DesignerFunctions.Add(Twice());
+				ll.Variables.Add("Name", "abc");
+				ll.Variables.Add("Price", 4.5);
+				Assert.Equal("-0", ll.EvaluateExpression("Upper()", false));
+				Assert.Equal("ABC2", ll.EvaluateExpression("upper(Name, Price)", false));
+				Assert.Equal("unknown function Lower", Message(() => ll.EvaluateExpression("Lower(Name)", false)));
+				Assert.Equal("wrong type of parameter 1 of Twice", Message(() => ll.EvaluateExpression("Twice(Name)", false)));
+				Assert.Equal("wrong type of parameter 2 of Upper", Message(() => ll.EvaluateExpression("Upper(Name, 'x')", false)));
+				Assert.Equal("wrong type of parameter 1 of Twice", Message(() => ll.EvaluateExpression("Twice(Upper(Name))", false)));
+				Assert.Equal("no negative counts", Message(() => ll.EvaluateExpression("Upper(Name, -1)", false)));
+				Assert.Equal("wrong number of parameters for Upper: 3 given, 0 to 2 expected", Message(() => ll.EvaluateExpression("Upper(Name, 1, 2)", false)));
+			}
+		}
+
+		[Fact]
+		public void ResultsTakeTheTypeTheFunctionGivesAndEachCallRunsOnce()
+		{
+			using (var ll = new ListLabel())
+			{
+				int calls = 0;
+				var result = new DesignerFunction { FunctionName = "Result", MinimalParameters = 1, MaximumParameters = 1 };
+				result.EvaluateFunction += (s, e) =>
+				{
+					calls++;
+					switch ((string)e.Parameter1)
+					{
+						case "bool": e.ResultType = LlParamType.Bool; e.ResultValue = true; break;
+						case "number as text": e.ResultType = LlParamType.Double; e.ResultValue = "3.5"; break;
+						case "int": e.ResultType = LlParamType.Double; e.ResultValue = 7; break;
+						default: e.ResultType = LlParamType.String; e.ResultValue = 12; break;
+					}
+				};
+				ll.DesignerFunctions.Add(result);
+				Assert.Equal(true, ll.EvaluateExpression("Result('bool')", false));
+				Assert.Equal(1, calls);
+				Assert.Equal(3.5, ll.EvaluateExpression("Result('number as text')", false));
+				Assert.Equal(8.0, ll.EvaluateExpression("Result('int') + 1", false));
+				Assert.Equal("121", ll.EvaluateExpression("Result('text') + 1", false));
+				Assert.Equal(false, ll.EvaluateExpression("Result('int') > 7", false));
+				Assert.Equal(5, calls);
+			}
+		}
+
+		/// <summary>A provider whose order table computes sums itself, translating expressions into its own syntax.</summary>
+		private sealed class SummingProvider : IDataProvider
+		{
+			private readonly IDataProvider _inner;
+			internal readonly List<ExecuteNativeAggregateFunctionArguments> Calls = new List<ExecuteNativeAggregateFunctionArguments>();
+			internal SummingProvider(DataSet data) { _inner = new AdoDataProvider(data); }
+			public ReadOnlyCollection<ITable> Tables => _inner.Tables.Select(Wrap).ToList().AsReadOnly();
+			public ReadOnlyCollection<ITableRelation> Relations => _inner.Relations;
+			public ITable GetTable(string tableName) => Wrap(_inner.GetTable(tableName));
+			public ITableRelation GetRelation(string relationName) => _inner.GetRelation(relationName);
+			public bool SupportsAnyBaseTable => _inner.SupportsAnyBaseTable;
+			private ITable Wrap(ITable table) => table == null || table.TableName != "Orders" ? table : new SummingTable(table, this);
+		}
+
+		private sealed class SummingTable : ITable, ISupportNativeAggregateFunctions, IAdvancedFiltering
+		{
+			private readonly ITable _inner;
+			private readonly SummingProvider _provider;
+			internal SummingTable(ITable inner, SummingProvider provider) { _inner = inner; _provider = provider; }
+			public bool SupportsCount => _inner.SupportsCount;
+			public bool SupportsSorting => _inner.SupportsSorting;
+			public bool SupportsAdvancedSorting => _inner.SupportsAdvancedSorting;
+			public bool SupportsFiltering => _inner.SupportsFiltering;
+			public int Count => _inner.Count;
+			public string TableName => _inner.TableName;
+			public IEnumerable<ITableRow> Rows => _inner.Rows;
+			public ReadOnlyCollection<string> SortDescriptions => _inner.SortDescriptions;
+			public ITableRow SchemaRow => _inner.SchemaRow;
+			public void ApplySort(string sortDescription) => _inner.ApplySort(sortDescription);
+			public void ApplyFilter(string filter) => _inner.ApplyFilter(filter);
+			public void ApplyAdvancedFilter(string filter, object[] parameters) { }
+			public bool SupportsNativeAggregateFunction(NativeAggregateFunction function) => function == NativeAggregateFunction.Sum;
+			public bool CheckNativeAggregateFunctionSyntax(CheckNativeAggregateFunctionSyntaxArguments args) => args.Expression == "[Total]";
+
+			public object TranslateFilterSyntax(LlExpressionPart part, ref object name, int argumentCount, object[] arguments)
+			{
+				switch (part)
+				{
+					case LlExpressionPart.Number: name = "@" + name; return name;
+					case LlExpressionPart.Field: return "[" + ((string)arguments[0]).Substring(TableName.Length + 1) + "]";
+					case LlExpressionPart.RelationGreaterThan: return "(" + arguments[0] + " > " + arguments[1] + ")";
+					default: return null;
+				}
+			}
+
+			/// <summary>The sum of Total over the rows whose Total exceeds the filter's one parameter.</summary>
+			public object ExecuteNativeAggregateFunction(ExecuteNativeAggregateFunctionArguments args)
+			{
+				_provider.Calls.Add(args);
+				double limit = Convert.ToDouble(args.FilterParameters[0]);
+				return Rows.Select(row => Convert.ToDouble(row.Columns.First(c => c.ColumnName == "Total").Content)).Where(total => total > limit).Sum();
+			}
+		}
+
+		[Fact]
+		public void ANativeAggregateRunsInTheTableWithTheTranslatedExpressionAndFilter()
+		{
+			DataSet data = TestData.CustomersWithOrders();
+			data.Tables["Orders"].Columns.Add("__LL__ID", typeof(string), "OrderID");   // the row id a native aggregate call carries
+			var provider = new SummingProvider(data);
+			string text = PrintOrders(provider, ll => { }, "Orders.OrderID", "NativeSum(Orders.Total, 'Orders.Total > 10')");
+			Assert.Equal("10\t111.5\n11\t111.5\n20\t111.5\n", text);
+			ExecuteNativeAggregateFunctionArguments call = provider.Calls[0];
+			Assert.Equal(NativeAggregateFunction.Sum, call.Function);
+			Assert.Equal("Orders", call.TableName);
+			Assert.Equal("[Total]", call.Expression);
+			Assert.Equal("([Total] > @0)", call.Filter);
+			Assert.Equal(new object[] { 10.0 }, call.FilterParameters);
+			Assert.Equal(new[] { "Orders.Total" }, call.UsedVariables);
+			Assert.Equal("Orders.Total > 10", call.Parameter2);
+			Assert.Equal(new[] { "10", "11", "20" }, provider.Calls.Select(c => c.CurrentId));
+		}
+}
 }
