@@ -93,8 +93,7 @@ namespace evrilix.ListLabel24
             /// </summary>
             protected override string GetLocalizedString(string value)
             {
-                // The comparison is made against the culture's EnglishName.
-                if (CultureInfo.CurrentUICulture.EnglishName == "DEU")
+                if (CultureInfo.CurrentUICulture.ThreeLetterWindowsLanguageName == "DEU")
                 {
                     switch (value)
                     {
@@ -306,9 +305,9 @@ namespace evrilix.ListLabel24
         void designerFunction_ParameterAutoCompleteDateNumeric(object sender, ParameterAutoCompleteEventArgs e)
         {
             int parameter = e.ParameterIndex;
-            if (parameter == 0) // field name must be numeric
+            if (parameter == 0) // field name must be numeric or a date
             {
-                FillValuesFromFields(LlFieldType.Numeric, e.Values);
+                FillValuesFromFields(LlFieldType.Numeric | LlFieldType.Date, e.Values);
             }
             else   // grouping field can be any type
             {

@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using evrilix.ListLabel24.DesignerExtensions;
 using evrilix.ListLabel24.DataProviders;
 using evrilix.ListLabel24.Dom;
 using Xunit;
@@ -23,7 +27,9 @@ namespace evrilix.ListLabel24.Tests
 		private static string Message(Action action) => Assert.Throws<LL_Expression_Exception>(action).Message;
 
 		/// <summary>Prints the orders with a list whose data line shows the given field expressions.</summary>
-		private static string PrintOrders(object dataSource, Action<ListLabel> setUp, params string[] fields)
+		private static string PrintOrders(object dataSource, Action<ListLabel> setUp, params string[] fields) => PrintOrders(dataSource, setUp, ll => { }, fields);
+
+		private static string PrintOrders(object dataSource, Action<ListLabel> setUp, Action<ListLabel> printed, params string[] fields)
 		{
 			string folder = TestData.NewFolder();
 			string file = Path.Combine(folder, "orders.lst");
@@ -42,6 +48,7 @@ namespace evrilix.ListLabel24.Tests
 					project.Save();
 				}
 				ll.Print(LlProject.List, file, false, LlPrintMode.Export);
+				printed(ll);
 			}
 			return File.ReadAllText(Path.Combine(folder, "out.txt"));
 		}
@@ -186,7 +193,7 @@ namespace evrilix.ListLabel24.Tests
 			public void ApplySort(string sortDescription) => _inner.ApplySort(sortDescription);
 			public void ApplyFilter(string filter) => _inner.ApplyFilter(filter);
 			public void ApplyAdvancedFilter(string filter, object[] parameters) { }
-			public bool SupportsNativeAggregateFunction(NativeAggregateFunction function) => function == NativeAggregateFunction.Sum;
+			public bool SupportsNativeAggregateFunction(NativeAggregateFunction function) => function == NativeAggregateFunction.Sum || function == NativeAggregateFunction.Max;
 			public bool CheckNativeAggregateFunctionSyntax(CheckNativeAggregateFunctionSyntaxArguments args) => args.Expression == "[Total]";
 
 			public object TranslateFilterSyntax(LlExpressionPart part, ref object name, int argumentCount, object[] arguments)
@@ -226,6 +233,38 @@ namespace evrilix.ListLabel24.Tests
 			Assert.Equal(new[] { "Orders.Total" }, call.UsedVariables);
 			Assert.Equal("Orders.Total > 10", call.Parameter2);
 			Assert.Equal(new[] { "10", "11", "20" }, provider.Calls.Select(c => c.CurrentId));
+		}
+
+		[Fact]
+		public void MinAndMaxOfferNumericAndDateFieldsForTheirValue()
+		{
+			DataSet data = TestData.CustomersWithOrders();
+			data.Tables["Orders"].Columns.Add("Shipped", typeof(DateTime));
+			string[] offered = null;
+			PrintOrders(new SummingProvider(data), ll => { }, ll =>
+			{
+				IDesignerFunction max = ll.DesignerFunctions.Cast<IDesignerFunction>().Single(f => f.GetName(out string name) == 0 && name == "NativeMax");
+				max.GetParaValueHint(0, out string hint, out string list);
+				offered = list.Split('\t');
+			}, "Orders.OrderID");
+			Assert.Contains("Orders.Total", offered);
+			Assert.Contains("Orders.Shipped", offered);
+		}
+
+		[Fact]
+		public void CategoriesOfTheComponentsPropertiesFollowAGermanUserInterface()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+			try
+			{
+				Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
+				var category = (CategoryAttribute)typeof(ListLabel).GetProperty("UseHostprinter").GetCustomAttributes(typeof(CategoryAttribute), true)[0];
+				Assert.Equal("Druck", category.Category);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentUICulture = culture;
+			}
 		}
 }
 }
