@@ -288,8 +288,9 @@ namespace evrilix.ListLabel24
 				case LlParamType.Date:
 				case LlParamType.Bool:
 					// Numbers, dates and booleans pass the handler's object through unchanged;
-					// only null becomes an empty string.
-					pVarRes = e.ResultValue == null ? string.Empty : e.ResultValue;
+					// only null becomes an empty string. Mono marshals a DateTime as an object,
+					// not as VT_DATE, so a date goes as its OLE Automation date number.
+					pVarRes = e.ResultValue == null ? string.Empty : e.ResultValue is DateTime date ? date.ToOADate() : e.ResultValue;
 					break;
 
 				case LlParamType.Drawing:

@@ -14,6 +14,8 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <math.h>
+#include <time.h>
 
 typedef struct { uint32_t d1; uint16_t d2, d3; uint8_t d4[8]; } Guid;
 static const Guid IID_FunctionEnumeration = { 0x8A40C618, 0x2810, 0x4715, { 0xB6, 0x00, 0xDC, 0xA5, 0x75, 0x91, 0x81, 0xCE } };
@@ -221,8 +223,19 @@ Value llx_execute(void *fn, int n, const Value *args)
 	for (int i = 0; i < 4; i++)
 		variant_clear(&v[i]);
 	Value r = variant_value(&res, typeLL == LL_TYPE_NUMERIC || typeLL == LL_TYPE_BOOLEAN ? typeLL : 0);
-	if (r.type == LL_TYPE_TEXT && typeLL == LL_TYPE_DATE)
-		r.type = LL_TYPE_DATE;
+	if (r.type == LL_TYPE_NUMERIC && typeLL == LL_TYPE_DATE)
+	{
+		/* an OLE Automation date: days since 1899-12-30, the time of day as the fraction */
+		double days = floor(r.num);
+		time_t t = (time_t)((days - 25569) * 86400 + floor((r.num - days) * 86400 + 0.5));
+		struct tm tm;
+		char text[32];
+		gmtime_r(&t, &tm);
+		strftime(text, sizeof text, "%Y-%m-%d %H:%M:%S", &tm);
+		r = (Value){ LL_TYPE_DATE, 0, strdup(text) };
+	}
+	if (r.type == LL_TYPE_TEXT && (typeLL == LL_TYPE_DATE || typeLL == LL_TYPE_DRAWING || typeLL == LL_TYPE_BARCODE))
+		r.type = typeLL;
 	variant_clear(&res);
 	return r;
 }

@@ -148,6 +148,7 @@ namespace evrilix.ListLabel24.Tests
 						case "bool": e.ResultType = LlParamType.Bool; e.ResultValue = true; break;
 						case "number as text": e.ResultType = LlParamType.Double; e.ResultValue = "3.5"; break;
 						case "int": e.ResultType = LlParamType.Double; e.ResultValue = 7; break;
+						case "date": e.ResultType = LlParamType.Date; e.ResultValue = new DateTime(2024, 2, 29, 13, 30, 5); break;
 						default: e.ResultType = LlParamType.String; e.ResultValue = 12; break;
 					}
 				};
@@ -158,7 +159,8 @@ namespace evrilix.ListLabel24.Tests
 				Assert.Equal(8.0, ll.EvaluateExpression("Result('int') + 1", false));
 				Assert.Equal("121", ll.EvaluateExpression("Result('text') + 1", false));
 				Assert.Equal(false, ll.EvaluateExpression("Result('int') > 7", false));
-				Assert.Equal(5, calls);
+				Assert.Equal(new DateTime(2024, 2, 29, 13, 30, 5), ll.EvaluateExpression("Result('date')", false));
+				Assert.Equal(6, calls);
 			}
 		}
 
@@ -264,6 +266,25 @@ namespace evrilix.ListLabel24.Tests
 			finally
 			{
 				Thread.CurrentThread.CurrentUICulture = culture;
+			}
+		}
+
+		[Fact]
+		public void ADrawingIsHandedOverAsAFileKeptForEqualArguments()
+		{
+			using (var ll = new ListLabel())
+			{
+				var dot = new DesignerFunction { FunctionName = "Dot", MinimalParameters = 1, MaximumParameters = 1, ResultType = LlParamType.Drawing };
+				dot.EvaluateFunction += (s, e) => e.ResultValue = new System.Drawing.Bitmap(2 + Convert.ToInt32(e.Parameter1), 2);
+				ll.DesignerFunctions.Add(dot);
+				var first = (string)ll.EvaluateExpression("Dot(1)", false);
+				Assert.Equal(first, ll.EvaluateExpression("Dot(1)", false));
+				var other = (string)ll.EvaluateExpression("Dot(2)", false);
+				Assert.NotEqual(first, other);
+				using (var image = System.Drawing.Image.FromFile(other))
+					Assert.Equal(4, image.Width);
+				dot.CleanUp();
+				Assert.False(File.Exists(first));
 			}
 		}
 }
