@@ -348,7 +348,7 @@ static ENode *parse_call(Parser *ps, char *name)
 				for (int i = 0; i < n->nargs; i++)
 					value_free(&v[i]);
 				if (error)
-					fail(ps, "%s", *error ? error : name);
+					fail(ps, *error ? "%s" : "invalid call of %s", *error ? error : name);
 				free(error);
 			}
 		}
@@ -738,7 +738,7 @@ static char *translate(Translation *t, ENode *n)
 {
 	Variant name = { 0 }, args[4] = { { 0 } }, result = { 0 };
 	ENode *sub[4] = { 0 };
-	int part, count = 0, constant = 0, ok = 1;
+	int part, count = 0, isValue = 0, ok = 1;
 	switch (n->kind)
 	{
 	case E_NUM: case E_STR: case E_BOOL:
@@ -749,7 +749,7 @@ static char *translate(Translation *t, ENode *n)
 		value_free(&v);
 		name.vt = VT_I4;
 		name.l = t->nvalues;          /* the index of the value among the filter's parameters */
-		count = constant = 1;
+		count = isValue = 1;
 		break;
 	}
 	case E_ID: part = XP_FIELD; args[0].vt = VT_BSTR; args[0].bstr = bstr_from(n->s); count = 1; break;
@@ -776,7 +776,7 @@ static char *translate(Translation *t, ENode *n)
 	char *text = NULL;
 	if (ok && notify(t->j, LL_NTFYEXPRESSIONTOHOSTEXPRESSION, (intptr_t)&h) == 1 && result.vt == VT_BSTR)
 		text = bstr_text(result.bstr);
-	if (text && constant)
+	if (text && isValue)
 	{
 		t->values = realloc(t->values, (t->nvalues + 1) * sizeof *t->values);
 		t->values[t->nvalues++] = args[0];

@@ -287,5 +287,25 @@ namespace evrilix.ListLabel24.Tests
 				Assert.False(File.Exists(first));
 			}
 		}
+
+		[Fact]
+		public void ANativeAggregateIsCheckedAgainstTheTableOfItsField()
+		{
+			DataSet data = TestData.CustomersWithOrders();
+			var provider = new SummingProvider(data);
+			PrintOrders(provider, ll => { }, ll =>
+			{
+				ll.Variables.Add("Price", 4.5);
+				ll.Variables.Add("Nowhere.Price", 4.5);
+				ll.Variables.Add("Customers.Rank", 1);
+				Assert.Equal(111.5, ll.EvaluateExpression("NativeSum(Orders.Total, 'Orders.Total > 10')", true));
+				Assert.Equal("invalid call of NativeSum", Message(() => ll.EvaluateExpression("NativeSum(Orders.Total * 2)", true)));
+				Assert.Equal("#33186", Message(() => ll.EvaluateExpression("NativeSum(Orders.Total, 'Orders.Total <> 10')", true)));
+				Assert.Equal("#33186", Message(() => ll.EvaluateExpression("NativeSum(Price)", true)));
+				Assert.Equal("#33185", Message(() => ll.EvaluateExpression("NativeSum(Nowhere.Price)", true)));
+				Assert.Equal("#33186", Message(() => ll.EvaluateExpression("NativeSum(Customers.Rank)", true)));
+				Assert.Equal("unknown identifier Orders.Totl", Message(() => ll.EvaluateExpression("NativeMax(Orders.Totl)", true)));
+			}, "Orders.OrderID");
+		}
 }
 }
