@@ -498,7 +498,7 @@ namespace evrilix.ListLabel24
 			return NativeMethods.PtrToString(names).Split(new[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
 		}
 
-		/// <summary>Parses the expression of a native aggregate function (PLAN job 5).</summary>
+		/// <summary>Parses the expression of a native aggregate function; an invalid one throws with the engine's error text.</summary>
 		internal NativeExpressionParseResult GetParsedNativeAggregateExpression(string expression)
 		{
 			IntPtr handle = LlExprParse(expression, true);

@@ -136,13 +136,11 @@ Value variant_value(const Variant *v, int type)
 }
 
 /* ---- the LLX interface ---- */
-static void com_release(void *p)
+void llx_release(void *p)
 {
 	if (p)
 		((ReleaseFn)VT(p)[2])(p);
 }
-
-void llx_release(void *fn) { com_release(fn); }
 
 void *llx_function(Job *j, const char *name)
 {
@@ -163,10 +161,10 @@ void *llx_function(Job *j, const char *name)
 			found = fn;
 			break;
 		}
-		com_release(fn);
+		llx_release(fn);
 		fn = NULL;
 	}
-	com_release(list);
+	llx_release(list);
 	if (found)
 		((SetLLJobFn)VT(found)[3])(found, j->handle, 0);
 	return found;
