@@ -98,7 +98,7 @@ namespace evrilix.ListLabel24.Tests
 				Assert.Equal("unknown identifier Prize", Message(() => ll.EvaluateExpression("Prize * 2", false)));
 			}
 		}
-	
+
 		[Fact]
 		public void ParametersAreCheckedForCountTypeAndTheFunctionsOwnSyntaxCheck()
 		{
