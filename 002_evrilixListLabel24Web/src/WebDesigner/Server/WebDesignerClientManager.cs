@@ -5,7 +5,7 @@ using evrilix.ListLabel24.DataProviders;
 
 namespace evrilix.ListLabel24.Web.WebDesigner.Server
 {
-  internal class WebdesignerInstance : IWebDesignerInstance, IDisposable
+  public class WebdesignerInstance : IWebDesignerInstance, IDisposable
   {
     private readonly string _instanceID;
     private  System.Collections.Generic.Dictionary<string, string> _filePath;
