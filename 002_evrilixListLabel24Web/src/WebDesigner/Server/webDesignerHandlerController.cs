@@ -52,7 +52,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         /// file URLs embed the instance ID, which later requests use to find the server-side
         /// instance.
         /// </summary>
-        internal static string BuildLaunchDesignerUrl(HttpContext httpContext, string designerInstanceID, LlLanguage language)
+        public static string BuildLaunchDesignerUrl(HttpContext httpContext, string designerInstanceID, LlLanguage language)
         {
             var launchInfo = new WebDesignerLaunchInfo()
             {
