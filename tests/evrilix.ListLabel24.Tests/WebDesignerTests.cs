@@ -133,5 +133,109 @@ namespace evrilix.ListLabel24.Tests
 			Assert.Equal(HttpStatusCode.OK, Post(repository + "DeleteItem/" + id + query, new { }).Status);
 			Assert.Equal("[]", Get(repository + "GetItems/" + id).Body);
 		}
+
+		private static DataSet OneTable(DataTable table)
+		{
+			var data = new DataSet();
+			data.Tables.Add(table);
+			return data;
+		}
+
+		[Fact]
+		public void UnknownOrUsedUpInstanceIdsAnswerAsTheCodeSays()
+		{
+			string handler = "WebDesignerHandler/WebDesignerHandler/", repository = "WebDesignerHandler/WebDesignerRepository/";
+			string id = (string)StartDesigner()["Instance"], unknown = Guid.NewGuid().ToString();
+			Assert.Equal(HttpStatusCode.OK, Get(handler + "TryConnection").Status);
+			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetClientConfig/" + id).Status);
+			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetClientConfig/" + unknown).Status);
+			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetProject/" + id).Status);
+			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetJobState/" + id).Status);
+			Assert.Equal(HttpStatusCode.Gone, Post(handler + "Upload/" + unknown, "AA==").Status);
+			Assert.Equal(HttpStatusCode.BadRequest, Post(handler + "Upload/" + id, "").Status);
+			Assert.Equal(HttpStatusCode.BadRequest, Get(handler + "RenewInstanceLifetime/no-guid").Status);
+			Assert.Equal(HttpStatusCode.Gone, Get(handler + "RenewInstanceLifetime/" + unknown).Status);
+			Assert.Equal(HttpStatusCode.OK, Get(handler + "RenewInstanceLifetime/" + id).Status);
+			Assert.Equal(HttpStatusCode.BadRequest, Get(repository + "GetItems/no-guid").Status);
+			Assert.Equal(HttpStatusCode.Gone, Get(repository + "GetItems/" + unknown).Status);
+			Assert.Equal(HttpStatusCode.Gone, Post(repository + "StoreItemContent/" + unknown, new { InternalID = "repository://{" + Guid.NewGuid() + "}", Payload = new byte[1] }).Status);
+			Assert.Equal(HttpStatusCode.BadRequest, Get("WebDesigner/WebDesigner/GetDatasourcePreparationData/" + unknown + "/_").Status);
+		}
+
+		[Fact]
+		public void TheDesignerCountsAsStartedOnceItReportedSuccess()
+		{
+			string handler = "WebDesignerHandler/WebDesignerHandler/";
+			string id = (string)StartDesigner()["Instance"], unknown = Guid.NewGuid().ToString();
+			Assert.Equal("False", Get(handler + "CheckDesignerIsStarted/" + id).Body);
+			Get(handler + "SetDesignerGUIDToSuccessful/" + id);
+			Get(handler + "SetDesignerGUIDToSuccessful/" + unknown);
+			Assert.Equal("True", Get(handler + "CheckDesignerIsStarted/" + id).Body);
+			Assert.Equal("False", Get(handler + "CheckDesignerIsStarted/" + unknown).Body);
+		}
+
+		[Fact]
+		public void AClosedSessionsObjectsAreGoneFromTheServer()
+		{
+			var config = StartDesigner();
+			string tableGuid;
+			using (var provider = ClientProvider(config))
+				tableGuid = ((SerializableClientTable)provider.Tables[0]).TableGuid;
+			var schema = Get("WebDesigner/WebDesigner/GetSchemaRowAndSortDescription/" + config["Instance"] + "/" + tableGuid);
+			Assert.Equal(HttpStatusCode.BadRequest, schema.Status);
+		}
+
+		[Fact]
+		public void ChildTablesAndParentRowsFollowTheRelation()
+		{
+			using (var provider = ClientProvider(StartDesigner()))
+			{
+				IDataProvider data = provider;
+				ITableRelation relation = data.GetRelation("Customers2Orders");
+				Assert.Equal("Customers Orders", relation.ParentTableName + " " + relation.ChildTableName);
+				ITableRow beta = data.GetTable("Customers").Rows.Last();
+				Assert.Equal(new object[] { 20 }, beta.GetChildTable(relation).Rows.Select(row => row.Columns[0].Content));
+				ITableRow order = data.GetTable("Orders").Rows.First();
+				Assert.Equal("Alpha", order.GetParentRow(relation).Columns[1].Content);
+			}
+		}
+
+		[Fact]
+		public void RowsComeInPagesUntilTheServerHasNoMore()
+		{
+			var numbers = new DataTable("Numbers");
+			numbers.Columns.Add("N", typeof(int));
+			for (int i = 0; i < 10001; i++)
+				numbers.Rows.Add(i);
+			_data = OneTable(numbers);
+			var config = StartDesigner();
+			using (var provider = ClientProvider(config))
+			{
+				var table = (SerializableClientTable)provider.GetTable("Numbers");
+				Assert.Equal(10001, table.Rows.Count());
+				// one row a page: the flag "mr" stays set while rows may follow
+				string page = "WebDesigner/WebDesigner/GetNextRowsForTable/" + config["Instance"] + "/" + table.TableGuid + "/onebyone/False";
+				Func<string> nextPage = () => { var rows = JObject.Parse(Post(page, new { }).Body); return rows["r"][0]["Columns"][0]["c"] + " " + rows["mr"]; };
+				Assert.Equal("0 True", nextPage());
+				Assert.Equal("1 True", nextPage());
+			}
+		}
+
+		[Fact]
+		public void ColumnTypesAndValuesKeepTheirTypesAcrossTheWire()
+		{
+			var table = new DataTable("All");
+			object[] values = { "text", (short)-2, 3, 4L, 5.5, new DateTime(2024, 2, 29, 13, 14, 15), new byte[] { 1, 2 }, true, 6.25m, Guid.NewGuid(), (byte)7, 8.5f, TimeSpan.FromMinutes(90), IPAddress.Parse("10.1.2.3"), 'x' };
+			foreach (object value in values)
+				table.Columns.Add("C" + table.Columns.Count, value.GetType());
+			table.Rows.Add(values);
+			_data = OneTable(table);
+			using (var provider = ClientProvider(StartDesigner()))
+			{
+				ITable all = provider.GetTable("All");
+				Assert.Equal(values.Select(value => value.GetType()), all.SchemaRow.Columns.Select(column => column.DataType));
+				Assert.Equal(values.Take(14), all.Rows.Single().Columns.Take(14).Select(column => column.Content));
+			}
+		}
 	}
 }

@@ -810,6 +810,16 @@ namespace evrilix.ListLabel24.Web.DataProviders
             _dataType = dataType;
             _content = content;
             _fieldType = LlFieldType.Unknown;
+            // JSON gives numbers back as Int64 or Double, and Guid, TimeSpan and IPAddress as
+            // text: the content gets the column's type again.
+            if ((content is long || content is double) && dataType != null && (dataType.IsPrimitive || dataType == typeof(decimal)))
+                _content = Convert.ChangeType(content, dataType, System.Globalization.CultureInfo.InvariantCulture);
+            else if (content is string text && dataType == typeof(Guid))
+                _content = Guid.Parse(text);
+            else if (content is string span && dataType == typeof(TimeSpan))
+                _content = TimeSpan.Parse(span, System.Globalization.CultureInfo.InvariantCulture);
+            else if (content is string address && dataType == typeof(System.Net.IPAddress))
+                _content = System.Net.IPAddress.Parse(address);
         }
     }
 

@@ -857,7 +857,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
 
             WebDesignerConfig.Logger.Info(LogCategory.DataProvider, "Requested to remove designer instance " + requestId);
 
-            DefaultCache.Remove(requestId);
+            DefaultCache.Remove(requestId + "_webdesignerprovider_objects");
 
             // The close event is raised on a separate task, so the response does not wait for the
             // handlers, and handler exceptions do not reach this request.

@@ -262,10 +262,6 @@ public class WebDesignerRepositoryController : ControllerBase, ISupportsLogger
     }
 
 
-    /// <summary>
-    /// Unlike the other actions, the repository lookup runs inside the try here. An unknown client
-    /// instance therefore comes back as 520, not 410.
-    /// </summary>
     [HttpPost]
     public HttpResponseMessage StoreItemContent(string id, [FromBody] StoreRepoItemItemArgs storeParams)
     {
@@ -275,6 +271,7 @@ public class WebDesignerRepositoryController : ControllerBase, ISupportsLogger
             throw new HttpResponseException(HttpStatusCode.BadRequest);
         }
 
+        var fileRepo = GetRepositoryOfClient(id);
         try
         {
             Logger.Info(LogCategory.RepositoryDesigner, "RepositoryController: StoreItemContent(ClientInstance: {0}, RepoItem: '{1}', Type: '{2}')", id, storeParams?.InternalID, storeParams?.Type);
@@ -284,7 +281,6 @@ public class WebDesignerRepositoryController : ControllerBase, ISupportsLogger
             // into a 520. The stream is a read-only view over the received bytes.
             using (var payloadStream = new MemoryStream(storeParams.Payload!, false))
             {
-                var fileRepo = GetRepositoryOfClient(id);
                 var repoItem = new RepositoryItem(storeParams.InternalID, storeParams.Descriptor, storeParams.Type, storeParams.LastModificationUTC);
                 fileRepo.CreateOrUpdateItem(repoItem, null, payloadStream);
             }

@@ -83,15 +83,17 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
                     type = Type.GetType("System.TimeSpan");
                     break;
                 case SupportedType.IPAddress:
-                    type = Type.GetType("System.Net.IPAddress");
+                    type = typeof(System.Net.IPAddress);
                     break;
                 case SupportedType.Unknown:
-                    // Searches every loaded assembly in load order and takes the first match, so a
-                    // type must already be loaded to be found.
+                    // WriteJson sends other types by assembly-qualified name. A plain name is
+                    // searched in every loaded assembly in load order, taking the first match, so
+                    // such a type must already be loaded to be found.
+                    type = Type.GetType(value.ToString());
                     foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
                     {
                         Type t = null;
-                        if ((t = a.GetType(value.ToString())) != null)
+                        if (type == null && (t = a.GetType(value.ToString())) != null)
                         {
                             type = t;
                             break;

@@ -93,15 +93,15 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
 
             if (WebDesignerConfig.AuthenticationMode == WebDesignerAuthenticationModes.Automatic)
             {
-                // Order matters: in .NET WindowsIdentity derives from ClaimsIdentity, so a Windows
-                // user also matches this first test and is mapped to Forms.
-                if (httpContext.User.Identity is System.Security.Claims.ClaimsIdentity)
-                {
-                    launchInfo.AuthMode = WebDesignerAuthenticationModes.Forms;
-                }
-                else if (httpContext.User.Identity is System.Security.Principal.WindowsIdentity)
+                // Order matters: in .NET WindowsIdentity derives from ClaimsIdentity, so the Windows
+                // test comes first.
+                if (httpContext.User.Identity is System.Security.Principal.WindowsIdentity)
                 {
                     launchInfo.AuthMode = WebDesignerAuthenticationModes.Windows;
+                }
+                else if (httpContext.User.Identity is System.Security.Claims.ClaimsIdentity)
+                {
+                    launchInfo.AuthMode = WebDesignerAuthenticationModes.Forms;
                 }
                 else if (httpContext.Request.Cookies.ContainsKey(".AspNetCore.ApplicationCookie"))
                 {
@@ -122,7 +122,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
                     authCookieName = ".AspNetCore.Cookies";
                     break;
                 case WebDesignerAuthenticationModes.AspNetIdentityOrOWIN:
-                    authCookieName = ".AspNetCore.Cookies";
+                    authCookieName = ".AspNetCore.ApplicationCookie";
                     break;
                 case WebDesignerAuthenticationModes.CustomCookie:
                     if (string.IsNullOrEmpty(WebDesignerConfig.AuthenticationCustomCookieName))
@@ -318,10 +318,8 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         {
             lock (_clientReciepts)
             {
-                // Expired entries are not filtered here, so an ID may still report True after its
-                // 30 seconds until the next SetDesignerGUIDToSuccessful prunes it. The result is
-                // the text "True" or "False".
-                bool isStarted = _clientReciepts.Find(entry => entry.Item1 == id) != null;
+                // Expired entries count as not started. The result is the text "True" or "False".
+                bool isStarted = _clientReciepts.Find(entry => entry.Item1 == id && entry.Item2 > DateTime.UtcNow) != null;
                 return new HttpResponseMessage
                 {
                     Content = new StringContent(isStarted.ToString(), Encoding.UTF8, "text/plain"),
