@@ -5,6 +5,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Security.Claims;
+using System.Security.Principal;
 using System.Text;
 using evrilix.ListLabel24.DataProviders;
 using evrilix.ListLabel24.Web.DataProviders;
@@ -48,6 +50,16 @@ namespace evrilix.ListLabel24.Tests
 				})
 				.Configure(app =>
 				{
+					// the test signs a request in by the header "User": "windows" or a name (signed in by a cookie)
+					app.Use((context, next) =>
+					{
+						string user = context.Request.Headers["User"];
+						if (user == "windows")
+							context.User = new ClaimsPrincipal(WindowsIdentity.GetCurrent());
+						else if (user != null)
+							context.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, user) }, "Cookies"));
+						return next();
+					});
 					WebHost.DesignerSetup.Map(app, "/StartDesigner", () => new AdoDataProvider(_data), folder);
 					app.UseMvc(routes => WebDesignerConfig.RegisterRoutes(routes));
 				})
@@ -235,6 +247,38 @@ namespace evrilix.ListLabel24.Tests
 				ITable all = provider.GetTable("All");
 				Assert.Equal(values.Select(value => value.GetType()), all.SchemaRow.Columns.Select(column => column.DataType));
 				Assert.Equal(values.Take(14), all.Rows.Single().Columns.Take(14).Select(column => column.Content));
+			}
+		}
+
+		[Fact]
+		public void TheLaunchLinkCarriesTheSignInOfTheAuthenticationMode()
+		{
+			Func<string, string, string> launch = (user, cookie) =>
+			{
+				var request = new HttpRequestMessage(HttpMethod.Get, _baseUrl + "StartDesigner");
+				request.Headers.Add("User", user);
+				if (cookie != null)
+					request.Headers.Add("Cookie", cookie);
+				using (var response = Http.SendAsync(request).Result)
+				{
+					if (response.StatusCode != HttpStatusCode.OK)
+						return response.StatusCode.ToString();
+					var info = JObject.Parse(Uri.UnescapeDataString(response.Content.ReadAsStringAsync().Result.Substring(WebDesignerConfig.WEBDESIGNER_CUSTOM_PROTOCOL.Length)));
+					return (WebDesignerAuthenticationModes)(int)info["AuthMode"] + " " + string.Join(";", (info["CookiesToSet"] ?? new JArray()).Select(c => c["CookieName"] + "=" + c["CookieValue"]));
+				}
+			};
+			try
+			{
+				WebDesignerConfig.AuthenticationMode = WebDesignerAuthenticationModes.Automatic;
+				Assert.Equal("InternalServerError", Get("StartDesigner").Status.ToString());
+				Assert.Equal("Forms .AspNetCore.Cookies=f1", launch("ann", ".AspNetCore.Cookies=f1"));
+				Assert.Equal("Windows ", launch("windows", null));
+				WebDesignerConfig.AuthenticationMode = WebDesignerAuthenticationModes.AspNetIdentityOrOWIN;
+				Assert.Equal("AspNetIdentityOrOWIN .AspNetCore.ApplicationCookie=a1", launch("ann", ".AspNetCore.ApplicationCookie=a1"));
+			}
+			finally
+			{
+				WebDesignerConfig.AuthenticationMode = WebDesignerAuthenticationModes.None;
 			}
 		}
 	}
