@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -17,6 +18,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Npgsql;
 using Xunit;
 
 namespace evrilix.ListLabel24.Tests
@@ -31,6 +33,7 @@ namespace evrilix.ListLabel24.Tests
 		private readonly IWebHost _host;
 		private readonly string _baseUrl;
 		private DataSet _data = TestData.CustomersWithOrders();
+		private IDataProvider _provider;
 
 		public WebDesignerTests()
 		{
@@ -60,7 +63,7 @@ namespace evrilix.ListLabel24.Tests
 							context.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, user) }, "Cookies"));
 						return next();
 					});
-					WebHost.DesignerSetup.Map(app, "/StartDesigner", () => new AdoDataProvider(_data), folder);
+					WebHost.DesignerSetup.Map(app, "/StartDesigner", () => _provider ?? new AdoDataProvider(_data), folder);
 					app.UseMvc(routes => WebDesignerConfig.RegisterRoutes(routes));
 				})
 				.Build();
@@ -279,6 +282,48 @@ namespace evrilix.ListLabel24.Tests
 			finally
 			{
 				WebDesignerConfig.AuthenticationMode = WebDesignerAuthenticationModes.None;
+			}
+		}
+
+		[Fact]
+		public void TableOptionsAndDatasourceParametersReachTheServersTable()
+		{
+			string connectionString = Environment.GetEnvironmentVariable("LL24_PG") ?? "Host=127.0.0.1;Username=ll24;Password=ll24;Database=ll24";
+			using (var connection = new NpgsqlConnection(connectionString))
+			{
+				connection.Open();
+				new NpgsqlCommand(@"DROP SCHEMA IF EXISTS ll24_web CASCADE; CREATE SCHEMA ll24_web; CREATE TABLE ll24_web.colors (name text, country text);
+INSERT INTO ll24_web.colors VALUES ('red', 'DE'), ('red', 'DE'), ('blue', 'FR');", connection).ExecuteNonQuery();
+			}
+			var command = new NpgsqlCommand("SELECT name FROM ll24_web.colors WHERE country = @country", new NpgsqlConnection(connectionString));
+			command.Parameters.AddWithValue("country", "{{Country=DE}}");
+			var sql = new DbCommandSetDataProvider();
+			sql.AddCommand(command, "colors");
+			_provider = sql;
+			using (var provider = ClientProvider(StartDesigner()))
+			{
+				Func<Action<ISupportTableOptions>, string> names = setUp =>
+				{
+					var table = ((IDataProvider)provider).GetTable("colors");
+					setUp((ISupportTableOptions)table);
+					return string.Join(",", table.Rows.Select(row => row.Columns[0].Content));
+				};
+				Assert.Equal("red,red", names(table => { }));
+				Assert.Equal("red", names(table => table.SetOption(TableOption.DistinctQuery, true)));
+				Assert.Equal("red,red", names(table => table.SetOption(TableOption.DistinctQuery, false)));
+				Assert.Equal("red", names(table => table.SetOption(TableOption.MaximumRowCount, 1)));
+				// options sent at once by their ids: the server's table answers
+				var fresh = (ISupportTableOptions)((IDataProvider)provider).GetTable("colors");
+				object distinct = null;
+				Assert.True(fresh.GetOption(TableOption.DistinctQuery, ref distinct));
+				Assert.Equal(false, distinct);
+				Assert.False(fresh.SetOption(TableOption.DATAPROVIDER_TABLE_OPTION_USE_MAXIMAL_NEEDED_COLUMN_LENGTH, 1));
+				Assert.False(((IVolatileTable)fresh).NeedsRefresh);
+
+				var binder = ((ISupportsParameters)provider).ParameterBinder;
+				Assert.Equal("Country=DE", string.Join(";", binder.GetParameters().Select(p => p.Name + "=" + p.DefaultValue)));
+				binder.UpdateParameterValues(new Dictionary<string, object> { ["Country"] = "FR" });
+				Assert.Equal("blue", names(table => { }));
 			}
 		}
 	}

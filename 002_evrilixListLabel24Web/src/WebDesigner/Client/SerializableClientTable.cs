@@ -424,7 +424,7 @@ public class SerializableClientTable : SerializableBaseTable,
 
         if (option == TableOption.DistinctQuery && CombineTableOperationsInOneRequest)
         {
-            _pendingDistinctToSet = true;
+            _pendingDistinctToSet = Convert.ToBoolean(value);
             return true;
         }
 
