@@ -123,6 +123,10 @@ namespace evrilix.ListLabel24.Tests
 			Assert.Equal(HttpStatusCode.OK, Post("WebDesignerHandler/WebDesignerHandler/Upload/" + id, Convert.ToBase64String(project)).Status);
 			Assert.Equal("a project\n", Get("WebDesignerHandler/WebDesignerHandler/GetProject/" + id).Body);
 			Assert.Equal(Convert.ToBase64String(project), Get("WebDesignerHandler/WebDesignerHandler/GetFile/" + id + "?fileName=report.lst").Body);
+			string jobState = Path.Combine(TestData.NewFolder(), "job.state");
+			File.WriteAllText(jobState, "a job state");
+			WebDesignerConfig.ClientManager.GetClientInstance(id, null).SavedJobStateFile = jobState;
+			Assert.Equal("a job state", Get("WebDesignerHandler/WebDesignerHandler/GetJobState/" + id).Body);
 		}
 
 		[Fact]
@@ -201,13 +205,17 @@ namespace evrilix.ListLabel24.Tests
 		}
 
 		[Fact]
-		public void ChildTablesAndParentRowsFollowTheRelation()
+		public void TablesSortAndGiveChildTablesAndParentRowsOfTheirRelation()
 		{
 			using (var provider = ClientProvider(StartDesigner()))
 			{
 				IDataProvider data = provider;
 				ITableRelation relation = data.GetRelation("Customers2Orders");
 				Assert.Equal("Customers Orders", relation.ParentTableName + " " + relation.ChildTableName);
+				ITable customers = data.GetTable("Customers");
+				Assert.Equal("CustomerID [-]|CustomerID DESC|CustomerID [-]", customers.SortDescriptions[1]);
+				customers.ApplySort(customers.SortDescriptions[1]);
+				Assert.Equal(new object[] { "Beta", "Alpha" }, customers.Rows.Select(row => row.Columns[1].Content));
 				ITableRow beta = data.GetTable("Customers").Rows.Last();
 				Assert.Equal(new object[] { 20 }, beta.GetChildTable(relation).Rows.Select(row => row.Columns[0].Content));
 				ITableRow order = data.GetTable("Orders").Rows.First();
@@ -324,6 +332,20 @@ INSERT INTO ll24_web.colors VALUES ('red', 'DE'), ('red', 'DE'), ('blue', 'FR');
 				Assert.Equal("Country=DE", string.Join(";", binder.GetParameters().Select(p => p.Name + "=" + p.DefaultValue)));
 				binder.UpdateParameterValues(new Dictionary<string, object> { ["Country"] = "FR" });
 				Assert.Equal("blue", names(table => { }));
+			}
+		}
+
+		[Fact]
+		public void AnswersAreGzippedForACallerThatAcceptsIt()
+		{
+			string id = (string)StartDesigner()["Instance"];
+			var request = new HttpRequestMessage(HttpMethod.Get, _baseUrl + "WebDesigner/WebDesigner/GetDatasourcePreparationData/" + id + "/_");
+			request.Headers.Add("Accept-Encoding", "gzip");
+			using (var response = Http.SendAsync(request).Result)
+			using (var text = new StreamReader(new System.IO.Compression.GZipStream(response.Content.ReadAsStreamAsync().Result, System.IO.Compression.CompressionMode.Decompress)))
+			{
+				Assert.Equal("gzip", response.Content.Headers.ContentEncoding.Single());
+				Assert.Equal(new[] { "Customers", "Orders" }, JObject.Parse(text.ReadToEnd())["t"].Select(table => (string)table["TN"]));
 			}
 		}
 	}

@@ -179,34 +179,43 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
   public class AllowCompressionAttribute : ActionFilterAttribute
   {
     /// <summary>
-    /// Called after the action method is executed.
+    /// Called before the result is written: a caller that accepts gzip gets the result written to a
+    /// buffer, which is compressed when the result has been written.
     /// </summary>
-    /// <param name="actContext">The execution context.</param>
-    public override void OnActionExecuted(ActionExecutedContext actContext)
+    /// <param name="context">The result context.</param>
+    public override void OnResultExecuting(ResultExecutingContext context)
     {
-      if (!WebDesignerConfig.DisableResponseCompression)
+      if (!WebDesignerConfig.DisableResponseCompression && context.HttpContext.Request.Headers.TryGetValue("Accept-Encoding", out var values) && values.Contains("gzip", StringComparer.InvariantCultureIgnoreCase))
       {
-        try
-        {
-          if (actContext.HttpContext.Request.Headers.TryGetValue("Accept-Encoding", out var values) && values.Contains("gzip", StringComparer.InvariantCultureIgnoreCase))
-          {
-            byte[] responseContent = actContext.HttpContext.Response.Body.ReadAsByteArray();
-            if (responseContent == null)
-              responseContent = new byte[0];
-      
-            responseContent = CompressGzip(responseContent);
-
-            //Writes the compressed response
-            actContext.HttpContext.Response.Body.Write(responseContent, 0, responseContent.Length);
-            actContext.HttpContext.Response.Headers.Add("Content-Encoding", "gzip");
-          }
-        }
-        catch (Exception)
-        {
-        }
+        context.HttpContext.Items[this] = context.HttpContext.Response.Body;
+        context.HttpContext.Response.Body = new MemoryStream();
       }
 
-      base.OnActionExecuted(actContext);
+      base.OnResultExecuting(context);
+    }
+
+    /// <summary>
+    /// Called after the result is written.
+    /// </summary>
+    /// <param name="actContext">The execution context.</param>
+    public override void OnResultExecuted(ResultExecutedContext actContext)
+    {
+      if (actContext.HttpContext.Items[this] is Stream responseStream)
+      {
+        byte[] responseContent = actContext.HttpContext.Response.Body.ReadAsByteArray();
+        if (responseContent == null)
+          responseContent = new byte[0];
+
+        responseContent = CompressGzip(responseContent);
+
+        //Writes the compressed response
+        actContext.HttpContext.Response.Body = responseStream;
+        actContext.HttpContext.Response.Headers["Content-Encoding"] = "gzip";
+        actContext.HttpContext.Response.ContentLength = responseContent.Length;
+        responseStream.Write(responseContent, 0, responseContent.Length);
+      }
+
+      base.OnResultExecuted(actContext);
     }
 
     /// <summary>
