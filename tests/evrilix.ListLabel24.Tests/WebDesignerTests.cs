@@ -120,7 +120,18 @@ namespace evrilix.ListLabel24.Tests
 		{
 			string id = (string)StartDesigner()["Instance"];
 			byte[] project = Encoding.UTF8.GetBytes("a project\n");
-			Assert.Equal(HttpStatusCode.OK, Post("WebDesignerHandler/WebDesignerHandler/Upload/" + id, Convert.ToBase64String(project)).Status);
+			string uploaded = null;
+			EventHandler<UploadCompleteEventArgs> onUpload = (sender, e) => uploaded = e.ReportPath;
+			WebDesignerConfig.OnUploadComplete += onUpload;
+			try
+			{
+				Assert.Equal(HttpStatusCode.OK, Post("WebDesignerHandler/WebDesignerHandler/Upload/" + id, Convert.ToBase64String(project)).Status);
+			}
+			finally
+			{
+				WebDesignerConfig.OnUploadComplete -= onUpload;
+			}
+			Assert.Equal(WebDesignerConfig.ClientManager.GetClientInstance(id, null).ProjectFile, uploaded);
 			Assert.Equal("a project\n", Get("WebDesignerHandler/WebDesignerHandler/GetProject/" + id).Body);
 			Assert.Equal(Convert.ToBase64String(project), Get("WebDesignerHandler/WebDesignerHandler/GetFile/" + id + "?fileName=report.lst").Body);
 			string jobState = Path.Combine(TestData.NewFolder(), "job.state");

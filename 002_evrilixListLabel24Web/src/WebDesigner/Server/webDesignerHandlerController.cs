@@ -288,6 +288,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
                 // controller itself does not write the project file.
                 instance.UploadCompleteAction(projectFileBytes);
             }
+            WebDesignerConfig.TriggerOnUploadComplete(this, new UploadCompleteEventArgs(instance.ProjectFile));
 
             return new HttpResponseMessage(HttpStatusCode.OK);
         }
