@@ -1,6 +1,8 @@
+using System.IO;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
+using evrilix.ListLabel24.DataProviders;
 using evrilix.ListLabel24.Web.WebDesigner.Server;
 
 namespace WebHost
@@ -16,6 +18,7 @@ namespace WebHost
 
 		public void Configure(IApplicationBuilder app, IHostingEnvironment env)
 		{
+			DesignerSetup.Map(app, "/StartDesigner", () => new AdoDataProvider(Controllers.HomeController.CreateData()), Path.Combine(Path.GetTempPath(), "WebHostDesigner"));
 			app.UseMvc(routes =>
 			{
 				WebDesignerConfig.RegisterRoutes(routes);
