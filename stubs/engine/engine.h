@@ -109,6 +109,7 @@ const char *job_xparam(Job *j, const char *key);
 Def *def_find(DefList *l, const char *name);
 void eng_debug(const char *fmt, ...);
 intptr_t notify(Job *j, int msg, intptr_t lParam);
+const char *dict_lookup(Job *j, int type, const char *key);   /* LlLocAddDictionaryEntry's translation or NULL */
 Node *print_root(Job *j);                              /* the printed project, NULL when not printing */
 void print_free(Job *j);
 void exprs_free(Job *j);
@@ -129,6 +130,7 @@ void expr_idents(Expr *e, char ***names, int *count);         /* adds unique ide
 
 /* ---- printing and designer (print.c) ---- */
 Node *default_project(Job *j, int type);
+char *host_evaluate(Job *j, const char *contents, int *error);   /* External$: LL_NTFYEVALUATE, malloc'ed */
 
 #pragma GCC visibility pop
 #endif

@@ -10,7 +10,8 @@
  *   primary    := number | 'text' | "text" | True | False | identifier | identifier '(' args ')'
  *               | '(' comparison ')'
  * Identifiers (letters, digits, '_', '.', '@', ':'; first a letter or '_') name variables, and
- * fields when the expression includes fields. No functions are known yet.
+ * fields when the expression includes fields. The one function known is External$(text), whose value
+ * the host computes (LL_NTFYEVALUATE).
  */
 #include "engine.h"
 #include <stdio.h>
@@ -19,7 +20,7 @@
 #include <math.h>
 #include <locale.h>
 
-enum { E_NUM, E_STR, E_BOOL, E_ID, E_NEG, E_BIN };
+enum { E_NUM, E_STR, E_BOOL, E_ID, E_NEG, E_BIN, E_EXTERNAL };
 enum { OP_ADD = 1, OP_SUB, OP_MUL, OP_DIV, OP_EQ, OP_NE, OP_LT, OP_GT, OP_LE, OP_GE };
 
 typedef struct ENode { int kind, op; double num; char *s; struct ENode *a, *b; } ENode;
@@ -118,9 +119,28 @@ static ENode *parse_primary(Parser *ps)
 		const char *e = p;
 		while (id_char((unsigned char)*e))
 			e++;
+		e += *e == '$';
 		char *name = strndup(p, e - p);
 		ps->p = e;
 		skip(ps);
+		if (*ps->p == '(' && strcmp(name, "External$") == 0)
+		{
+			/* External$(text): the host computes the value (LL_NTFYEVALUATE) */
+			free(name);
+			ps->p++;
+			ENode *n = enode(E_EXTERNAL);
+			n->a = parse_comparison(ps);
+			skip(ps);
+			if (n->a && *ps->p == ')')
+			{
+				ps->p++;
+				return n;
+			}
+			if (n->a)
+				fail(ps, "missing ')' at '%s'", ps->p);
+			enode_free(n);
+			return NULL;
+		}
 		if (*ps->p == '(')
 		{
 			fail(ps, "unknown function %s", name);
@@ -318,6 +338,18 @@ static Value eval(Job *j, ENode *n, int fields)
 	case E_STR: return vtext(strdup(n->s), LL_TYPE_TEXT);
 	case E_BOOL: return vbool(n->num != 0);
 	case E_ID: return lookup(j, n->s, fields);
+	case E_EXTERNAL:
+	{
+		Value a = eval(j, n->a, fields);
+		char *text = value_text(&a);
+		int error;
+		char *result = host_evaluate(j, text, &error);
+		value_free(&a);
+		free(text);
+		if (error)
+			*result = 0;   /* the host could not evaluate it */
+		return vtext(result, LL_TYPE_TEXT);
+	}
 	case E_NEG:
 	{
 		Value a = eval(j, n->a, fields);

@@ -58,6 +58,9 @@ static pthread_mutex_t g_mutex;
 static pthread_once_t g_once = PTHREAD_ONCE_INIT;
 static Job **g_jobs;
 static int g_njobs, g_nextHandle = 1, g_debug, g_dlgboxMode;
+/* options set without a job (handle -1): the defaults of the jobs opened later */
+static IntOpt *g_opts; static int g_nopts;
+static StrOpt *g_sopts; static int g_nsopts;
 
 typedef struct Sink { LlDebugSink fn; pthread_t thread; struct Sink *next; } Sink;
 static Sink *g_sinks;
@@ -216,6 +219,10 @@ int LlJobOpen(int language)
 	eng_lock();
 	j->handle = g_nextHandle++;
 	j->language = language == LL_LANG_DEFAULT ? LL_LANG_ENGLISH : language;
+	for (int i = 0; i < g_nopts; i++)
+		*intopt(&j->opts, &j->nopts, g_opts[i].key, 1) = g_opts[i].value;
+	for (int i = 0; i < g_nsopts; i++)
+		set_str(stropt(&j->sopts, &j->nsopts, g_sopts[i].key, 1), g_sopts[i].value);
 	g_jobs = realloc(g_jobs, (g_njobs + 1) * sizeof *g_jobs);
 	g_jobs[g_njobs++] = j;
 	eng_debug("LlJobOpen(%d) = job %d", language, j->handle);
@@ -298,6 +305,13 @@ int LlSetDlgboxMode(int mode) { eng_lock(); g_dlgboxMode = mode; eng_unlock(); r
 
 int LlSetOption(int hJob, int option, intptr_t value)
 {
+	if (hJob == -1)
+	{
+		eng_lock();
+		*intopt(&g_opts, &g_nopts, option, 1) = value;
+		eng_unlock();
+		return 0;
+	}
 	JOB_BEGIN(hJob);
 	*intopt(&j->opts, &j->nopts, option, 1) = value;
 	JOB_RETURN(0);
@@ -315,6 +329,13 @@ intptr_t LlGetOption(int hJob, int option)
 
 int LlSetOptionString(int hJob, int option, const char *value)
 {
+	if (hJob == -1)
+	{
+		eng_lock();
+		set_str(stropt(&g_sopts, &g_nsopts, option, 1), value);
+		eng_unlock();
+		return 0;
+	}
 	JOB_BEGIN(hJob);
 	set_str(stropt(&j->sopts, &j->nsopts, option, 1), value);
 	JOB_RETURN(0);
@@ -403,6 +424,22 @@ int LlLocAddDictionaryEntry(int hJob, int lcid, const char *key, const char *val
 	j->dict = realloc(j->dict, (j->ndict + 1) * sizeof *j->dict);
 	j->dict[j->ndict++] = (DictEntry){ lcid, type, xstrdup(key), xstrdup(value) };
 	JOB_RETURN(0);
+}
+
+/* the translation of key in the host's dictionary: for the job's LCID, else the neutral one (LCID 0); NULL without one */
+const char *dict_lookup(Job *j, int type, const char *key)
+{
+	intptr_t *lcid = intopt(&j->opts, &j->nopts, LL_OPTION_LCID, 0);
+	const char *neutral = NULL;
+	for (int i = 0; i < j->ndict; i++)
+		if (j->dict[i].type == type && strcmp(j->dict[i].key, key) == 0)
+		{
+			if (lcid && j->dict[i].lcid == *lcid)
+				return j->dict[i].value;
+			if (j->dict[i].lcid == 0)
+				neutral = j->dict[i].value;
+		}
+	return neutral;
 }
 
 /* ---- variables and fields ---- */

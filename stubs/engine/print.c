@@ -205,15 +205,28 @@ static void emit(Print *p, char *line)
 	pg->lines[pg->n++] = line;
 }
 
+/* the header of a field: its name after the prefix, or the display name the host's dictionary gives the
+   identifier (LlLocAddDictionaryEntry) after as many '.' parts as the prefix has */
+static const char *header_text(Job *j, const char *name, const char *prefix)
+{
+	const char *text = dict_lookup(j, LL_DICT_IDENTIFIER, name);
+	if (!text)
+		return name + strlen(prefix);
+	for (const char *p = prefix; *p; p++)
+		if (*p == '.' && strchr(text, '.'))
+			text = strchr(text, '.') + 1;
+	return text;
+}
+
 /* cells of a wildcard: contents (or, for a header, names) of the fields or variables it covers */
-static void expand(DefList *defs, const char *prefix, int header, void (*add)(void *, const char *), void *ctx)
+static void expand(Job *j, DefList *defs, const char *prefix, int header, void (*add)(void *, const char *), void *ctx)
 {
 	for (int i = 0; i < defs->n; i++)
 	{
 		const char *name = defs->v[i].name, *rest = name + strlen(prefix);
 		if (*prefix && (!starts_with(name, prefix) || strpbrk(rest, "@:")))
 			continue;
-		add(ctx, header ? rest : defs->v[i].contents);
+		add(ctx, header ? header_text(j, name, prefix) : defs->v[i].contents);
 	}
 }
 
@@ -239,7 +252,7 @@ static void print_texts(Job *j, Print *p)
 			if (wildcard(contents, &prefix, &header))
 			{
 				Lines l = { 0 };
-				expand(&j->vars, prefix, header, add_line, &l);
+				expand(j, &j->vars, prefix, header, add_line, &l);
 				for (int m = 0; m < l.n; m++)
 					emit(p, l.v[m]);
 				free(l.v);
@@ -295,7 +308,7 @@ static void table_lines(Job *j, Node *table, const char *part, int level, Lines 
 				continue;
 			if (wildcard(contents, &prefix, &header))
 			{
-				expand(&j->fields, prefix, header, add_cell, &row);
+				expand(j, &j->fields, prefix, header, add_cell, &row);
 				free(prefix);
 			}
 			else
@@ -587,6 +600,58 @@ int LlPrintResetProjectState(int hJob)
 	JOB_RETURN(0);
 }
 
+/* ---- notifications of a print run ---- */
+static uint16_t *utf16(const char *s);
+
+/* a malloc'ed UTF-8 copy of a NUL-terminated UTF-16 string */
+static char *utf8(const uint16_t *w)
+{
+	Buf b = { 0 };
+	buf_add(&b, "");
+	for (; *w; w++)
+	{
+		uint32_t c = *w;
+		if (c >= 0xd800 && c < 0xdc00 && w[1] >= 0xdc00 && w[1] < 0xe000)
+			c = 0x10000 + ((c - 0xd800) << 10) + (*++w - 0xdc00);
+		int n = c < 0x80 ? 0 : c < 0x800 ? 1 : c < 0x10000 ? 2 : 3;
+		buf_addc(&b, (char)((unsigned char[]){ 0, 0xc0, 0xe0, 0xf0 }[n] | (c >> (6 * n))));
+		while (n--)
+			buf_addc(&b, (char)(0x80 | ((c >> (6 * n)) & 0x3f)));
+	}
+	return buf_take(&b);
+}
+
+/* External$(contents): the host computes the value (LL_NTFYEVALUATE, LlExtFct in CallbackStructs.cs) */
+char *host_evaluate(Job *j, const char *contents, int *error)
+{
+	struct { uint16_t *contents; int error; uint16_t newValue[1024]; } ext = { utf16(contents), 0, { 0 } };
+	notify(j, LL_NTFYEVALUATE, (intptr_t)&ext);
+	free(ext.contents);
+	ext.newValue[1023] = 0;
+	*error = ext.error;
+	return utf8(ext.newValue);
+}
+
+/* the pages are written to path: meter and progress per page; each page of an export is reported as
+   exported, and once the file is complete as finished by the exporter */
+static void notify_output(Job *j, Print *p, const char *path, int ok)
+{
+	uint16_t *file = utf16(path ? path : "");
+	for (int i = 0; i < p->npages; i++)
+	{
+		struct { int total, current; } meter = { p->npages, i + 1 };
+		struct { int page; uint16_t *fileName; } page = { i + 1, file };
+		notify(j, LL_NTFYMETER, (intptr_t)&meter);
+		notify(j, LL_NTFYPROGRESS, (i + 1) * 100 / p->npages);
+		if (p->mode == LL_PRINTMODE_EXPORT && ok)
+		{
+			notify(j, LL_NTFYPAGEEXPORTED, (intptr_t)&page);
+			notify(j, LL_NTFYEXPORTERPAGEFINISHED, (intptr_t)&page);
+		}
+	}
+	free(file);
+}
+
 /* ---- output ---- */
 static char *dir_of(const char *path)
 {
@@ -681,6 +746,7 @@ int LlPrintEnd(int hJob, int pages)
 	if (f && fclose(f) != 0)
 		ok = 0;
 	eng_debug("LlPrintEnd(job %d) -> '%s' (%d pages)%s", hJob, path ? path : "", p->npages, ok ? "" : " failed");
+	notify_output(j, p, path, ok);
 	free(out.s);
 	free(path);
 	int r = ok ? 0 : LL_ERR_CANNOTCREATETEMPFILE;
