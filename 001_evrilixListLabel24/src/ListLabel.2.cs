@@ -125,6 +125,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                     // Sparse matrix (XDKO): we only have to declare tables that are actually used in the print job, not the ones that ReportServer automatically adds!
                     if (this.CheckUsedIdentifiers && !string.IsNullOrEmpty(this.Core.FileNamePendingPrint) && !tablesFromExistingPrintjobs.Contains(currentDataSourceTable.TableName))
                     {
+                        currentTable++;
                         continue;
                     }
 
@@ -407,9 +408,9 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                 continue;
             }
 
-            // A sort order is either a single name or "column|criteria|designer criteria"; with a
-            // '|' present, index 1 is the criteria passed on and index 2 is passed as the designer
-            // sort criteria, so a piped entry must have at least three parts.
+            // A sort order is either a single name or "column|criteria[|designer criteria]"; with a
+            // '|' present, index 1 is the criteria passed on and index 2, when present, is passed as
+            // the designer sort criteria.
             string[] sortOrderParts = sortOrder.Split('|');
             bool sortOrderByCriteria = sortOrderParts.GetUpperBound(0) > 0;
             string columnName = sortOrderParts[0];
@@ -442,7 +443,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                 }
             }
 
-            string asSortCriteriaWhenLLOrWebDesigner = sortOrderByCriteria ? sortOrderParts[2] : string.Empty;
+            string asSortCriteriaWhenLLOrWebDesigner = sortOrderParts.Length > 2 ? sortOrderParts[2] : string.Empty;
             this.Core.LlDbAddTableSortOrder(table.TableName, sortOrderByCriteria ? sortOrderParts[1] : sortOrderParts[0], asSortCriteriaWhenLLOrWebDesigner);
         }
     }

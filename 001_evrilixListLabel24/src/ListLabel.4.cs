@@ -431,7 +431,6 @@ namespace evrilix.ListLabel24
             InterCharSpacing = false;
             IncludeFontDescent = true;
             UseChartFields = false;
-            EnableCallbacks = true;
             CheckUsedIdentifiers = true;
             Dialog3DText = LlDialog3DText.Texts_2D;
             CompressStorage = false;
@@ -672,18 +671,13 @@ namespace evrilix.ListLabel24
         }
 
         /// <summary>
-        /// Converts a number with the digits DDMMYYYY to a date.
+        /// Converts a day number counted from 1899-12-30, including the fraction of the day, to a date.
         /// </summary>
-        /// <param name="myDate">A number with the digits DDMMYYYY.</param>
+        /// <param name="myDate">The day number.</param>
         /// <see cref="DateToJulian"/>
         protected static DateTime JulianToDate(double myDate)
         {
-            // The "00000000" format pads to eight digits before the fixed slices are cut. For
-            // example, 1012024 becomes "01012024", which gives day 01, month 01 and year 2024, and
-            // 25122023 gives 2023-12-25. Digits that do not form a valid date make the DateTime
-            // constructor throw.
-            string sDate = myDate.ToString("00000000");
-            return new DateTime(int.Parse(sDate.Substring(4, 4)), int.Parse(sDate.Substring(2, 2)), int.Parse(sDate.Substring(0, 2)));
+            return new DateTime(1899, 12, 30).AddDays(myDate);
         }
 
 

@@ -1208,9 +1208,10 @@ namespace evrilix.ListLabel24
             System.IntPtr windowHandle, string dialogTitle, bool showPrintOptions, string tempPath)
         {
             LlProject oldProjectType = AutoProjectType;
-            // The corrected type goes only into AutoProjectType. The original projectType is
-            // passed on, and AutoProjectType is restored in finally.
-            AutoProjectType = CheckAndCorrectUnknownProjectType(projectType, projectFile);
+            // The corrected type is passed on and held in AutoProjectType, which is restored in
+            // finally.
+            projectType = CheckAndCorrectUnknownProjectType(projectType, projectFile);
+            AutoProjectType = projectType;
             try
             {
                 // data assigned - headless mode

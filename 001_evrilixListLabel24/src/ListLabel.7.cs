@@ -594,12 +594,9 @@ namespace evrilix.ListLabel24
             get { return this._forceSingleThread; }
             set
             {
-                // Only setting true writes engine options. Setting false changes just the field,
-                // and the two options written earlier stay as they are.
+                this.Core.LlSetOption((int)LlOption.DesignerPrintSingleThreaded, value ? 1 : 0);
                 if (value)
                 {
-                    this.Core.LlSetOption((int)LlOption.DesignerPrintSingleThreaded, 1);
-
                     // single-threaded mode requires access to the real data coming from another waiting thread.
                     this.Core.LlSetOption((int)LlOption.DataproviderThreadedness, 0);
                 }

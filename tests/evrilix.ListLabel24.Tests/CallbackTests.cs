@@ -107,5 +107,113 @@ namespace evrilix.ListLabel24.Tests
 			LlCore.LlSetDebug(LlDebug.Disabled);
 			Assert.Contains("[Net] Info: < ListLabel() -> Job", File.ReadAllText(logFile));
 		}
+		private sealed class Dates : ListLabel
+		{
+			public static DateTime RoundTrip(DateTime date) => JulianToDate(DateToJulian(date));
+		}
+
+		/// <summary>A provider whose tables offer the sort orders given, else the ADO.NET provider's tables.</summary>
+		private sealed class SortedProvider : IDataProvider
+		{
+			private readonly IDataProvider _inner;
+			private readonly ReadOnlyCollection<string> _sorts;
+			public SortedProvider(DataTable table, params string[] sorts) { _inner = new AdoDataProvider(table); _sorts = sorts.ToList().AsReadOnly(); }
+			public ReadOnlyCollection<ITable> Tables => _inner.Tables.Select(t => (ITable)new Table(t, _sorts)).ToList().AsReadOnly();
+			public ReadOnlyCollection<ITableRelation> Relations => _inner.Relations;
+			public ITable GetTable(string name) => new Table(_inner.GetTable(name), _sorts);
+			public ITableRelation GetRelation(string name) => _inner.GetRelation(name);
+			public bool SupportsAnyBaseTable => true;
+
+			private sealed class Table : ITable
+			{
+				private readonly ITable _t;
+				public Table(ITable t, ReadOnlyCollection<string> sorts) { _t = t; SortDescriptions = sorts; }
+				public bool SupportsCount => _t.SupportsCount;
+				public bool SupportsSorting => true;
+				public bool SupportsAdvancedSorting => false;
+				public bool SupportsFiltering => _t.SupportsFiltering;
+				public int Count => _t.Count;
+				public string TableName => _t.TableName;
+				public IEnumerable<ITableRow> Rows => _t.Rows;
+				public ReadOnlyCollection<string> SortDescriptions { get; }
+				public ITableRow SchemaRow => _t.SchemaRow;
+				public void ApplySort(string sortDescription) => _t.ApplySort(sortDescription);
+				public void ApplyFilter(string filter) => _t.ApplyFilter(filter);
+			}
+		}
+
+		[Fact]
+		public void DataDefinitionTakesTwoPartSortOrdersAndCountsEveryTableInItsProgress()
+		{
+			string folder = TestData.NewFolder();
+			using (var ll = TestData.Exporting(new SortedProvider(TestData.CustomersWithOrders().Tables["Customers"], "Name|Name DESC"), folder))
+			{
+				ll.Print(LlProject.Label, Path.Combine(folder, "labels.lbl"), false, LlPrintMode.Export);
+				Assert.Equal("1\nAlpha\n\n2\nBeta\n\n", File.ReadAllText(Path.Combine(folder, "out.txt")));
+			}
+
+			// a project of the customers and orders printed from data with suppliers first: the suppliers are
+			// left out of the data, but counted
+			var progress = new List<int>();
+			using (var ll = TestData.Exporting(TestData.CustomersWithOrders(), folder))
+				Export(ll, folder);
+			var data = new DataSet();
+			data.Tables.Add("Suppliers").Columns.Add("SupplierID", typeof(int));
+			data.Merge(TestData.CustomersWithOrders());
+			using (var ll = TestData.Exporting(data, folder))
+			{
+				ll.NotifyProgress += (s, e) => { if (e.EventType == NotifyProgressEventType.DataInitialization) progress.Add(e.Percentage); };
+				Export(ll, folder);
+			}
+			Assert.Equal(new[] { 33, 66, 100, 100 }, progress);
+		}
+
+		[Fact]
+		public void SettingsAndConversionsOfTheComponentHoldWhatWasGiven()
+		{
+			string folder = TestData.NewFolder();
+			int pages = 0;
+			using (var ll = new ListLabel(LlLanguage.ENGLISH, false))
+			{
+				Assert.False(ll.EnableCallbacks);
+				ll.Language = LlLanguage.GERMAN;
+				ll.PageExported += (s, e) => pages++;
+				ll.DataSource = TestData.CustomersWithOrders().Tables["Customers"];
+				ll.AutoShowPrintOptions = false;
+				ll.ExportOptions.Add(LlExportOption.ExportTarget, "TXT");
+				ll.ExportOptions.Add(LlExportOption.ExportPath, folder);
+				ll.ExportOptions.Add(LlExportOption.ExportFile, "out.txt");
+				Export(ll, folder);
+
+				ll.ForceSingleThread = true;
+				ll.ForceSingleThread = false;
+				Assert.Equal(0, (int)ll.Core.LlGetOption((int)LlOption.DesignerPrintSingleThreaded));
+			}
+			Assert.Equal(0, pages);
+
+			var date = new DateTime(2024, 2, 29, 18, 30, 0);
+			Assert.Equal(date, Dates.RoundTrip(date));
+		}
+
+		[Fact]
+		public void APrintOfAProjectWithoutExtensionTakesTheProjectsType()
+		{
+			string folder = TestData.NewFolder(), labels = Path.Combine(folder, "labels");
+			using (var ll = new ListLabel())
+			{
+				ll.ExportOptions.Add(LlExportOption.ExportPath, folder);
+				ll.ExportOptions.Add(LlExportOption.ExportFile, "out.txt");
+				ll.DefineVariables += (s, e) =>
+				{
+					ll.Variables.Add("Name", "Alpha");
+					e.IsLastRecord = true;
+				};
+				ll.Print(LlProject.Label, labels + ".lbl", false, LlPrintMode.Export);
+				File.Copy(labels + ".lbl", labels);
+				File.Delete(Path.Combine(folder, "out.txt"));
+				ll.Print(LlProject.Unknown, labels, false, LlPrintMode.Export);
+			}
+			Assert.Equal("Alpha\n\n", File.ReadAllText(Path.Combine(folder, "out.txt")));
+		}
 	}
 }
