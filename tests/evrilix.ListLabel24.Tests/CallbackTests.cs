@@ -107,6 +107,7 @@ namespace evrilix.ListLabel24.Tests
 			LlCore.LlSetDebug(LlDebug.Disabled);
 			Assert.Contains("[Net] Info: < ListLabel() -> Job", File.ReadAllText(logFile));
 		}
+
 		private sealed class Dates : ListLabel
 		{
 			public static DateTime RoundTrip(DateTime date) => JulianToDate(DateToJulian(date));
