@@ -111,6 +111,7 @@ const char *job_xparam(Job *j, const char *key);
 Def *def_find(DefList *l, const char *name);
 void eng_debug(const char *fmt, ...);
 intptr_t notify(Job *j, int msg, intptr_t lParam);
+const char *dict_lookup(Job *j, int type, const char *key);   /* LlLocAddDictionaryEntry's translation or NULL */
 Node *print_root(Job *j);                              /* the printed project, NULL when not printing */
 void print_free(Job *j);
 void exprs_free(Job *j);
@@ -153,6 +154,7 @@ Value llx_execute(void *fn, int n, const Value *args);
 
 /* ---- printing and designer (print.c) ---- */
 Node *default_project(Job *j, int type);
+char *host_evaluate(Job *j, const char *contents, int *error);   /* External$: LL_NTFYEVALUATE, malloc'ed */
 uint16_t *utf16(const char *s);                               /* malloc'ed UTF-16 copy */
 
 /* ---- page bitmaps, drawing notifications, designer objects (draw.c); NULL canvas: no drawing ---- */

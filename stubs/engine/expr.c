@@ -15,7 +15,8 @@
  * registered through the LLX interface (llx.c): a call checks its parameter count and the types of
  * the parameters known when parsing, and runs CheckSyntax; evaluating it runs Execute. A function
  * that wants its arguments' source (native aggregates) gets each argument as its text: the
- * contents of a text constant, else the argument as written.
+ * contents of a text constant, else the argument as written. External$(text) is built in: the host
+ * computes its value (LL_NTFYEVALUATE).
  */
 #include "engine.h"
 #include <stdio.h>
@@ -25,7 +26,7 @@
 #include <locale.h>
 #include <stdarg.h>
 
-enum { E_NUM, E_STR, E_BOOL, E_ID, E_NEG, E_BIN, E_CALL };
+enum { E_NUM, E_STR, E_BOOL, E_ID, E_NEG, E_BIN, E_CALL, E_EXTERNAL };
 enum { OP_ADD = 1, OP_SUB, OP_MUL, OP_DIV, OP_EQ, OP_NE, OP_LT, OP_GT, OP_LE, OP_GE };
 
 typedef struct ENode
@@ -139,9 +140,28 @@ static ENode *parse_primary(Parser *ps)
 		const char *e = p;
 		while (id_char((unsigned char)*e))
 			e++;
+		e += *e == '$';
 		char *name = strndup(p, e - p);
 		ps->p = e;
 		skip(ps);
+		if (*ps->p == '(' && strcmp(name, "External$") == 0)
+		{
+			/* External$(text): the host computes the value (LL_NTFYEVALUATE) */
+			free(name);
+			ps->p++;
+			ENode *n = enode(E_EXTERNAL);
+			n->a = parse_comparison(ps);
+			skip(ps);
+			if (n->a && *ps->p == ')')
+			{
+				ps->p++;
+				return n;
+			}
+			if (n->a)
+				fail(ps, "missing ')' at '%s'", ps->p);
+			enode_free(n);
+			return NULL;
+		}
 		if (*ps->p == '(')
 			return parse_call(ps, name);
 		int boolean = strcmp(name, "True") == 0 || strcmp(name, "False") == 0;
@@ -507,6 +527,18 @@ static Value eval(Job *j, ENode *n, int fields)
 	case E_STR: return vtext(strdup(n->s), LL_TYPE_TEXT);
 	case E_BOOL: return vbool(n->num != 0);
 	case E_ID: return lookup(j, n->s, fields);
+	case E_EXTERNAL:
+	{
+		Value a = eval(j, n->a, fields);
+		char *text = value_text(&a);
+		int error;
+		char *result = host_evaluate(j, text, &error);
+		value_free(&a);
+		free(text);
+		if (error)
+			*result = 0;   /* the host could not evaluate it */
+		return vtext(result, LL_TYPE_TEXT);
+	}
 	case E_NEG:
 	{
 		Value a = eval(j, n->a, fields);
