@@ -156,6 +156,7 @@ Value llx_execute(void *fn, int n, const Value *args);
 Node *default_project(Job *j, int type);
 char *host_evaluate(Job *j, const char *contents, int *error);   /* External$: LL_NTFYEVALUATE, malloc'ed */
 uint16_t *utf16(const char *s);                               /* malloc'ed UTF-16 copy */
+char *utf8(const uint16_t *w);                                /* malloc'ed UTF-8 copy of a NUL-terminated text */
 
 /* ---- page bitmaps, drawing notifications, designer objects (draw.c); NULL canvas: no drawing ---- */
 typedef struct Canvas Canvas;

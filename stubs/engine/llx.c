@@ -38,48 +38,20 @@ enum { LLDESIGN_GLOBALGET_NATIVESOURCE = 5 };
 /* ---- BSTR ---- */
 uint16_t *bstr_from(const char *s)
 {
-	s = s ? s : "";
+	uint16_t *text = utf16(s ? s : "");
 	size_t n = 0;
-	uint32_t *block = malloc(4 + (strlen(s) * 2 + 1) * sizeof(uint16_t));
-	uint16_t *w = (uint16_t *)(block + 1);
-	for (const unsigned char *p = (const unsigned char *)s; *p; )
-	{
-		uint32_t c = *p++;
-		int more = c >= 0xf0 ? 3 : c >= 0xe0 ? 2 : c >= 0xc0 ? 1 : 0;
-		c &= more == 3 ? 0x07 : more == 2 ? 0x0f : more == 1 ? 0x1f : 0x7f;
-		for (; more && (*p & 0xc0) == 0x80; more--)
-			c = (c << 6) | (*p++ & 0x3f);
-		if (c >= 0x10000)
-		{
-			c -= 0x10000;
-			w[n++] = (uint16_t)(0xd800 | (c >> 10));
-			w[n++] = (uint16_t)(0xdc00 | (c & 0x3ff));
-		}
-		else
-			w[n++] = (uint16_t)c;
-	}
-	w[n] = 0;
+	while (text[n])
+		n++;
+	uint32_t *block = malloc(4 + (n + 1) * sizeof(uint16_t));
 	block[0] = (uint32_t)(n * 2);
-	return w;
+	memcpy(block + 1, text, (n + 1) * sizeof(uint16_t));
+	free(text);
+	return (uint16_t *)(block + 1);
 }
 
 char *bstr_text(const uint16_t *b)
 {
-	Buf out = { 0 };
-	size_t n = b ? ((const uint32_t *)b)[-1] / 2 : 0;
-	for (size_t i = 0; i < n; i++)
-	{
-		uint32_t c = b[i];
-		if (c >= 0xd800 && c < 0xdc00 && i + 1 < n)
-			c = 0x10000 + ((c - 0xd800) << 10) + (b[++i] - 0xdc00);
-		char u[5] = { 0 };
-		if (c < 0x80) u[0] = (char)c;
-		else if (c < 0x800) u[0] = (char)(0xc0 | c >> 6), u[1] = (char)(0x80 | (c & 0x3f));
-		else if (c < 0x10000) u[0] = (char)(0xe0 | c >> 12), u[1] = (char)(0x80 | ((c >> 6) & 0x3f)), u[2] = (char)(0x80 | (c & 0x3f));
-		else u[0] = (char)(0xf0 | c >> 18), u[1] = (char)(0x80 | ((c >> 12) & 0x3f)), u[2] = (char)(0x80 | ((c >> 6) & 0x3f)), u[3] = (char)(0x80 | (c & 0x3f));
-		buf_add(&out, u);
-	}
-	return buf_take(&out);
+	return b ? utf8(b) : xstrdup("");
 }
 
 void bstr_free(uint16_t *b)

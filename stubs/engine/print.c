@@ -630,7 +630,7 @@ int LlPrintResetProjectState(int hJob)
 /* ---- notifications of a print run ---- */
 
 /* a malloc'ed UTF-8 copy of a NUL-terminated UTF-16 string */
-static char *utf8(const uint16_t *w)
+char *utf8(const uint16_t *w)
 {
 	Buf b = { 0 };
 	buf_add(&b, "");
