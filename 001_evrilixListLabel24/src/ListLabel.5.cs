@@ -522,6 +522,8 @@ namespace evrilix.ListLabel24
                             var args = new object[] { nvArg1.Object, nvArg2.Object, nvArg3.Object, nvArg4.Object };
 
                             var llobj = nvName.Object;
+                            if (llobj is int index)
+                                llobj = index + _translatedValueOffset;
                             // The name is passed by ref, so the provider may rewrite it. It is
                             // written back to the native variant together with the result. Only
                             // the name and result wrappers are disposed here; the argument

@@ -25,6 +25,9 @@ namespace evrilix.ListLabel24
 
         private static readonly object _lockForNativeFunctionAggregateCache = new object();
 
+        /// <summary>Added to the index of each constant while a filter is translated after the aggregated expression.</summary>
+        private int _translatedValueOffset;
+
         /// <summary>
         /// With defaultIfNotAvailable, a thread that has no registered core gets
         /// InternalCore(false) instead of null.
@@ -426,6 +429,9 @@ namespace evrilix.ListLabel24
 
 
 
+                // the function's result type is Double: a database's decimal is handed on as one
+                if (result is decimal value)
+                    result = (double)value;
                 args.ResultValue = result;
             }
             catch (Exception ex)
@@ -471,9 +477,20 @@ namespace evrilix.ListLabel24
                         // translated into a filter.
                         if (filter != null)
                         {
+                            tableLoaderFilterValues = filterValues;
                             if (args.Parameter2 != null)
                             {
-                                tableLoaderFilter = this.Core.GetParsedNativeAggregateExpression((string)args.Parameter2).GetTranslatedFilter(out tableLoaderFilterValues, tableName);
+                                // the filter's constants follow the expression's: numbered after them, passed after them
+                                _translatedValueOffset = filterValues.Length;
+                                try
+                                {
+                                    tableLoaderFilter = this.Core.GetParsedNativeAggregateExpression((string)args.Parameter2).GetTranslatedFilter(out tableLoaderFilterValues, tableName);
+                                }
+                                finally
+                                {
+                                    _translatedValueOffset = 0;
+                                }
+                                tableLoaderFilterValues = filterValues.Concat(tableLoaderFilterValues).ToArray();
                                 // only do this when parameter 2 is specified
                                 if (tableLoaderFilter == null &&
                                      args as CheckFunctionSyntaxEventArgs != null) // only throw exception if Error Context is the expression editor
@@ -509,7 +526,14 @@ namespace evrilix.ListLabel24
                         // The id is read from the "__LL__ID" field of the table currently being
                         // printed, so it reflects the row that is current at the moment of
                         // evaluation.
-                        id = this.Core.LlGetFieldContents(this.Core.LlPrintDbGetCurrentTable() + ".__LL__ID", false);
+                        // a table without that field (a DbCommandSetDataProvider's) has no row id: id stays empty
+                        try
+                        {
+                            id = this.Core.LlGetFieldContents(this.Core.LlPrintDbGetCurrentTable() + ".__LL__ID", false);
+                        }
+                        catch (LL_Parameter_Exception)
+                        {
+                        }
                         lastId = id;  // 缓存ID用于同表达式的下一次求解
                     }
                 }

@@ -264,5 +264,28 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 				Assert.Equal("customerid\tname\tcountry\n1\tAlpha\tDE\n2\tBeta\tFR\n3\tgamma\tDE\n", Export(provider));
 			}
 		}
+
+		[Fact]
+		public void NativeAggregatesOfAPrintedProjectAreComputedByTheDatabaseOverTheWholeTable()
+		{
+			using (var provider = Shop())
+			{
+				string text = Export(provider, (ll, file) =>
+				{
+					ll.Design(LlProject.List, file);
+					using (var project = new ProjectList(ll))
+					{
+						project.Open(file);
+						var customers = (SubItemTable)((ObjectReportContainer)project.Objects[0]).SubItems[0];
+						CollectionTableFieldBases fields = ((SubItemTable)customers.SubItems[0]).Lines.Data[0].Fields;
+						foreach (string aggregate in new[] { "NativeSum(orders.total)", "NativeSum(orders.total * 2)", "NativeSum(orders.total * 2, 'orders.total > 10')", "NativeCount(orders.orderid)" })
+							fields.AddNewText().Contents = aggregate;
+						project.Save();
+					}
+				});
+				Assert.Equal("customerid\tname\tcountry\n1\tAlpha\tDE\n  orderid\tcustomerid\ttotal\n  10\t1\t99.50\t119.75\t239.5\t223\t4\n  11\t1\t12.00\t119.75\t239.5\t223\t4\n"
+					+ "2\tBeta\tFR\n  orderid\tcustomerid\ttotal\n  20\t2\t7.25\t119.75\t239.5\t223\t4\n3\tgamma\tDE\n", text);
+			}
+		}
 	}
 }

@@ -698,7 +698,7 @@ namespace evrilix.ListLabel24.DataProviders
 
         private void AddAggregateParameters(IDbCommand command, ExecuteNativeAggregateFunctionArguments args)
         {
-            if (!string.IsNullOrEmpty(args.Filter) && args.FilterParameters != null && string.IsNullOrEmpty(_advancedFilter))
+            if (args.FilterParameters != null && string.IsNullOrEmpty(_advancedFilter))
             {
                 for (int i = 0; i < args.FilterParameters.Length; i++)
                     AddParameter(command, FilterParameterPrefix + i.ToString(CultureInfo.InvariantCulture), args.FilterParameters[i]);

@@ -60,6 +60,8 @@ namespace evrilix.ListLabel24.DataProviders
 
         /// <summary>A filter in the table's syntax, or null.</summary>
         public string Filter { get; }
+
+        /// <summary>The values of the constants of the expression, then of the filter, in the order of their parameters.</summary>
         public object[] FilterParameters { get; }
 
         /// <summary>The original expression texts of the call.</summary>
