@@ -24,15 +24,6 @@ namespace evrilix.ListLabel24.Tests
 			return File.ReadAllText(Path.Combine(folder, "out.txt"));
 		}
 
-		private static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		/// <summary>A row as "column=content|…".</summary>
 		private static string Row(ITableRow row) => string.Join("|", row.Columns.Select(c => c.ColumnName + "=" + c.Content));
 
@@ -42,7 +33,7 @@ namespace evrilix.ListLabel24.Tests
 		private sealed class Server : IDisposable
 		{
 			private readonly Process _process;
-			public readonly int Port = FreePort();
+			public readonly int Port = TestData.FreePort();
 
 			public Server(string script, params string[] arguments)
 			{
@@ -147,7 +138,7 @@ namespace evrilix.ListLabel24.Tests
 				Assert.Equal("View \"suppliers\" not found in database \"shop\"", error.Message);
 			}
 
-			string nowhere = "http://127.0.0.1:" + FreePort();
+			string nowhere = "http://127.0.0.1:" + TestData.FreePort();
 			Assert.Throws<WebException>(() => new CouchDbDataProvider("127.0.0.1", "shop", "customers", nowhere.Split(':')[2]));
 			Assert.Throws<WebException>(() => ExportList(new RestDataProvider(nowhere + "/shops.json")));
 			var sharePoint = new SharePointDataProvider(nowhere);

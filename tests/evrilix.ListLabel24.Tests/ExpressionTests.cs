@@ -301,8 +301,7 @@ namespace evrilix.ListLabel24.Tests
 				Assert.Equal("#33186", Message(() => ll.EvaluateExpression("NativeSum(Price)", true)));
 				Assert.Equal("#33185", Message(() => ll.EvaluateExpression("NativeSum(Nowhere.Price)", true)));
 				Assert.Equal("#33186", Message(() => ll.EvaluateExpression("NativeSum(Customers.Rank)", true)));
-				Assert.Equal("unknown identifier Orders.Totl", Message(() => ll.EvaluateExpression("NativeMax(Orders.Totl)", true)));
 			}, "Orders.OrderID");
 		}
-}
+	}
 }

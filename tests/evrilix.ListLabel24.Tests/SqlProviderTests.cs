@@ -15,12 +15,11 @@ namespace evrilix.ListLabel24.Tests
 	/// </summary>
 	public class SqlProviderTests
 	{
-		private static readonly string ConnectionString = Environment.GetEnvironmentVariable("LL24_PG") ?? "Host=127.0.0.1;Username=ll24;Password=ll24;Database=ll24";
 		private static readonly Lazy<bool> Created = new Lazy<bool>(CreateTables);
 
 		private static bool CreateTables()
 		{
-			using (var connection = new NpgsqlConnection(ConnectionString))
+			using (var connection = new NpgsqlConnection(TestData.PostgreSqlConnectionString))
 			{
 				connection.Open();
 				using (var command = new NpgsqlCommand(@"DROP SCHEMA IF EXISTS ll24_sql CASCADE; CREATE SCHEMA ll24_sql;
@@ -36,7 +35,7 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 		private static NpgsqlCommand Sql(string sql)
 		{
 			Assert.True(Created.Value);
-			return new NpgsqlCommand(sql, new NpgsqlConnection(ConnectionString));
+			return new NpgsqlCommand(sql, new NpgsqlConnection(TestData.PostgreSqlConnectionString));
 		}
 
 		/// <summary>Customers and their orders, related by customerid.</summary>

@@ -2,12 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 
 namespace evrilix.ListLabel24.Tests
 {
-	/// <summary>Data the print tests share, and a scratch folder per test.</summary>
+	/// <summary>Data the print tests share, the tests' database, a free port and a scratch folder per test.</summary>
 	internal static class TestData
 	{
+		/// <summary>The PostgreSQL database of the tests: the environment variable LL24_PG, else the one .ci/run creates.</summary>
+		internal static readonly string PostgreSqlConnectionString = Environment.GetEnvironmentVariable("LL24_PG") ?? "Host=127.0.0.1;Username=ll24;Password=ll24;Database=ll24";
+
 		internal static DataSet CustomersWithOrders()
 		{
 			var ds = new DataSet("Shop");
@@ -32,6 +37,16 @@ namespace evrilix.ListLabel24.Tests
 			string folder = Path.Combine(Path.GetTempPath(), "ll24tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			return folder;
+		}
+
+		/// <summary>A port of 127.0.0.1 that no one listens on.</summary>
+		internal static int FreePort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
 		}
 
 		/// <summary>A component that exports without dialogs to a text file in <paramref name="folder"/>.</summary>

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Security.Claims;
 using System.Security.Principal;
 using System.Text;
@@ -37,10 +36,7 @@ namespace evrilix.ListLabel24.Tests
 
 		public WebDesignerTests()
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			_baseUrl = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
+			_baseUrl = "http://127.0.0.1:" + TestData.FreePort() + "/";
 			string folder = TestData.NewFolder();
 			_host = new WebHostBuilder()
 				.UseKestrel()
@@ -307,14 +303,13 @@ namespace evrilix.ListLabel24.Tests
 		[Fact]
 		public void TableOptionsAndDatasourceParametersReachTheServersTable()
 		{
-			string connectionString = Environment.GetEnvironmentVariable("LL24_PG") ?? "Host=127.0.0.1;Username=ll24;Password=ll24;Database=ll24";
-			using (var connection = new NpgsqlConnection(connectionString))
+			using (var connection = new NpgsqlConnection(TestData.PostgreSqlConnectionString))
 			{
 				connection.Open();
 				new NpgsqlCommand(@"DROP SCHEMA IF EXISTS ll24_web CASCADE; CREATE SCHEMA ll24_web; CREATE TABLE ll24_web.colors (name text, country text);
 INSERT INTO ll24_web.colors VALUES ('red', 'DE'), ('red', 'DE'), ('blue', 'FR');", connection).ExecuteNonQuery();
 			}
-			var command = new NpgsqlCommand("SELECT name FROM ll24_web.colors WHERE country = @country", new NpgsqlConnection(connectionString));
+			var command = new NpgsqlCommand("SELECT name FROM ll24_web.colors WHERE country = @country", new NpgsqlConnection(TestData.PostgreSqlConnectionString));
 			command.Parameters.AddWithValue("country", "{{Country=DE}}");
 			var sql = new DbCommandSetDataProvider();
 			sql.AddCommand(command, "colors");

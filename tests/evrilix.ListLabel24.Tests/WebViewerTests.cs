@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using evrilix.ListLabel24.Web;
 using Microsoft.AspNetCore.Builder;
@@ -28,12 +27,12 @@ namespace evrilix.ListLabel24.Tests
 
 		public WebHostsFixture()
 		{
-			int port = FreePort();
+			int port = TestData.FreePort();
 			Example = global::WebHost.Program.BuildWebHost(new[] { port.ToString() });
 			Example.Start();
 			ExampleUrl = "http://127.0.0.1:" + port + "/";
 
-			port = FreePort();
+			port = TestData.FreePort();
 			Viewer = new WebHostBuilder().UseKestrel().UseUrls("http://127.0.0.1:" + port)
 				.ConfigureServices(services => services.AddMvc())
 				.Configure(app => app.UsePathBase("/app").Run(context =>
@@ -45,15 +44,6 @@ namespace evrilix.ListLabel24.Tests
 				.Build();
 			Viewer.Start();
 			ViewerUrl = "http://127.0.0.1:" + port + "/";
-		}
-
-		internal static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 
 		public void Dispose()
@@ -98,7 +88,7 @@ namespace evrilix.ListLabel24.Tests
 		private static string InstanceId(string page) => Regex.Match(page, "var instanceId='([^']+)'").Groups[1].Value;
 
 		[Fact]
-		public void ExampleHost_ServesTheViewerPage_AndItsFullView()
+		public void TheExampleHostServesTheViewerPageAndItsFullView()
 		{
 			string page = Get(_hosts.ExampleUrl);
 			string id = InstanceId(page);
@@ -119,7 +109,7 @@ namespace evrilix.ListLabel24.Tests
 		}
 
 		[Fact]
-		public void Render_ExportLinks_Language_AndRoutePrefix()
+		public void ThePageShowsTheExportLinksTheLanguageAndTheRoutePrefixItIsGiven()
 		{
 			// links given in the options are shown as they are, attributes encoded
 			string page = ViewerPage(o => o.ExportLinks = new List<ViewerExportLink> { new ViewerExportLink("<b>Mine</b>", "/get?a=1&b=2", null, "_blank") });
@@ -178,7 +168,7 @@ namespace evrilix.ListLabel24.Tests
 		}
 
 		[Fact]
-		public void SetReportParameters_ChecksEachValueByItsRules()
+		public void ReportParameterValuesAreCheckedByTheirRules()
 		{
 			var parameters = new List<ReportParameterWithData>
 			{
