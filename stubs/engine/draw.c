@@ -83,36 +83,11 @@ static const Guid IID_ILlStream = { 0xB7D69C7F, 0xF295, 0x4D73, { 0xAA, 0xBD, 0x
 #define SLOT(o, i, T) ((T)((*(void ***)(o))[i]))
 
 static int com_qi(void *o, const Guid *iid, void **out) { return SLOT(o, 0, int (*)(void *, const Guid *, void **))(o, iid, out); }
-static void com_release(void *o) { if (o) SLOT(o, 2, unsigned (*)(void *))(o); }
 
 /* IDesignerObject slots (IDesignerObject.cs) */
 enum { DO_SETLLJOB = 3, DO_GETNAME = 4, DO_SETOPTION = 8, DO_SETPARAMETERS = 12, DO_GETPARAMETERS = 13, DO_CLONE = 14, DO_SHOW = 17 };
 #define OPTION_PLACEMENT 2        /* LlxObjectOptions.Placement: 1 in a table cell */
 #define DESTINATION_PRINT 2       /* the first print destination; lower ones are the designer's */
-
-/* a BSTR (UTF-16, 4-byte length prefix, allocated by the runtime with malloc) as UTF-8; frees it */
-static char *bstr_take(uint16_t *s)
-{
-	Buf b = { 0 };
-	buf_add(&b, "");
-	for (uint16_t *c = s; c && *c; c++)
-	{
-		unsigned u = *c;
-		if (u >= 0xd800 && u < 0xdc00 && c[1] >= 0xdc00 && c[1] < 0xe000)
-			u = 0x10000 + ((u - 0xd800) << 10) + (*++c - 0xdc00);
-		if (u < 0x80)
-			buf_addc(&b, (char)u);
-		else if (u < 0x800)
-			buf_printf(&b, "%c%c", 0xc0 | u >> 6, 0x80 | (u & 0x3f));
-		else if (u < 0x10000)
-			buf_printf(&b, "%c%c%c", 0xe0 | u >> 12, 0x80 | (u >> 6 & 0x3f), 0x80 | (u & 0x3f));
-		else
-			buf_printf(&b, "%c%c%c%c", 0xf0 | u >> 18, 0x80 | (u >> 12 & 0x3f), 0x80 | (u >> 6 & 0x3f), 0x80 | (u & 0x3f));
-	}
-	if (s)
-		free((char *)s - 4);
-	return buf_take(&b);
-}
 
 /* the engine's stream of a designer object's parameters (ILlStream: IUnknown, Read, Write, Seek) */
 typedef struct Stream Stream;
@@ -223,10 +198,11 @@ static DObjs dobjs_get(Job *j)
 		uint16_t *name = NULL;
 		l.v = realloc(l.v, (l.n + 1) * sizeof *l.v);
 		SLOT(o, DO_GETNAME, int (*)(void *, uint16_t **))(o, &name);
-		l.v[l.n++] = (DObj){ bstr_take(name), o };
+		l.v[l.n++] = (DObj){ bstr_text(name), o };
+		bstr_free(name);
 		o = NULL;
 	}
-	com_release(e);
+	llx_release(e);
 	return l;
 }
 
@@ -235,7 +211,7 @@ static void dobjs_free(DObjs *l)
 	for (int i = 0; i < l->n; i++)
 	{
 		free(l->v[i].name);
-		com_release(l->v[i].object);
+		llx_release(l->v[i].object);
 	}
 	free(l->v);
 	l->v = NULL;
@@ -254,7 +230,7 @@ static void *dobj_clone(Job *j, DObjs *l, Node *n, int inCell)
 		if (SLOT(l->v[i].object, DO_CLONE, int (*)(void *, void **))(l->v[i].object, &unk) != 0 || !unk)
 			return NULL;
 		com_qi(unk, &IID_IDesignerObject, &clone);
-		com_release(unk);
+		llx_release(unk);
 		if (clone)
 		{
 			SLOT(clone, DO_SETLLJOB, int (*)(void *, int, int))(clone, j->handle, 0);
@@ -288,7 +264,7 @@ static int store_parameters(Job *j, DObjs *l, Node *n)
 		stored++;
 	}
 	stream_release(s);
-	com_release(clone);
+	llx_release(clone);
 	return stored;
 }
 
@@ -382,7 +358,7 @@ void draw_page(Canvas *c, int page)
 	c->cur.page = page;
 	c->cur.bits = malloc(PAGE_W * PAGE_H * 4);
 	memset(c->cur.bits, 0xff, PAGE_W * PAGE_H * 4);
-	/* 32bpp RGB: GDI+ draws straight into the bits */
+	/* 32bpp RGB: libgdiplus draws straight into the bits */
 	gdip.fromScan0(PAGE_W, PAGE_H, PAGE_W * 4, 0x22009, c->cur.bits, &c->cur.bitmap);
 	gdip.setResolution(c->cur.bitmap, DPI, DPI);
 	gdip.graphicsOf(c->cur.bitmap, &c->graphics);
@@ -460,7 +436,7 @@ static void show(Canvas *c, Node *field, Rect px)
 	const int unit = 1000 / DPI;
 	Rect r = { px.left * unit, px.top * unit, px.right * unit, px.bottom * unit };
 	SLOT(clone, DO_SHOW, int (*)(void *, void *, Rect *, void *, void *, int, int, int))(clone, c->hdc, &r, NULL, NULL, 0, DESTINATION_PRINT, 0);
-	com_release(clone);
+	llx_release(clone);
 }
 
 /* the queued lines go to the page from row on (row < 0: they are dropped); the table line and field

@@ -145,7 +145,7 @@ Variant variant_of(const Value *v);
 Value variant_value(const Variant *v, int type);    /* type 0: as the VARIANT comes */
 void variant_clear(Variant *v);
 void *llx_function(Job *j, const char *name);       /* IDesignerFunction (to release) or NULL */
-void llx_release(void *fn);
+void llx_release(void *p);                          /* Release of a COM pointer */
 void llx_para_count(void *fn, int *min, int *max);
 int llx_para_types(void *fn, int types[4]);         /* result type; LlParamType flags */
 int llx_native_source(void *fn);                    /* 1: the arguments go as their source text */

@@ -280,7 +280,7 @@ static int static_type(Parser *ps, ENode *n)
 	switch (n->kind)
 	{
 	case E_NUM: case E_NEG: return LL_TYPE_NUMERIC;
-	case E_STR: return LL_TYPE_TEXT;
+	case E_STR: case E_EXTERNAL: return LL_TYPE_TEXT;
 	case E_BOOL: return LL_TYPE_BOOLEAN;
 	case E_ID:
 	{
@@ -489,7 +489,7 @@ static Value eval(Job *j, ENode *n, int fields);
 /* an expression of constants only */
 static int constant(ENode *n)
 {
-	return !n || (n->kind != E_ID && n->kind != E_CALL && constant(n->a) && constant(n->b));
+	return !n || (n->kind != E_ID && n->kind != E_CALL && n->kind != E_EXTERNAL && constant(n->a) && constant(n->b));
 }
 
 static void call_args(ENode *n, Value *v, Job *j, int fields, int evaluate)

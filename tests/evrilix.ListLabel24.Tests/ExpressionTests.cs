@@ -122,6 +122,8 @@ namespace evrilix.ListLabel24.Tests
 				ll.Variables.Add("Price", 4.5);
 				Assert.Equal("-0", ll.EvaluateExpression("Upper()", false));
 				Assert.Equal("ABC2", ll.EvaluateExpression("upper(Name, Price)", false));
+				ll.Evaluate += (s, e) => e.NewValue = e.Contents;
+				Assert.Equal("X1", ll.EvaluateExpression("Upper(External$('x'))", false));
 				Assert.Equal("unknown function Lower", Message(() => ll.EvaluateExpression("Lower(Name)", false)));
 				Assert.Equal("wrong type of parameter 1 of Twice", Message(() => ll.EvaluateExpression("Twice(Name)", false)));
 				Assert.Equal("wrong type of parameter 2 of Upper", Message(() => ll.EvaluateExpression("Upper(Name, 'x')", false)));

@@ -491,7 +491,20 @@ namespace evrilix.ListLabel24.DataProviders
             {
                 if (table.TableName == tableName)
                 {
-                    ResolveCommandParameters(tableName);
+                    // Command parameters are handed to the binder once per table name, on first
+                    // request rather than in AddCommand. CommandMap always has an entry here,
+                    // because AddCommand adds to both collections.
+                    if (!_tablesWithResolvedParameters.Contains(tableName))
+                    {
+                        // the parameters of the command will not have been processed by LL because they were part of the command, not the provider
+                        // so we need to do it on first access of the table
+                        var tableCommand = CommandMap[tableName];
+
+                        // the base command was saved in the CommandMap, so this will actually work
+                        BuildDatasourceParametersForCommandParameters(tableCommand);
+                        
+                        _tablesWithResolvedParameters.Add(tableName);
+                    }
                     // Each caller gets a clone, so the master instance in _tables is never handed
                     // out.
                     return table.Clone();
@@ -500,26 +513,6 @@ namespace evrilix.ListLabel24.DataProviders
 
             // An unknown name gives null, as it does in GetRelation.
             return null;
-        }
-
-        /// <summary>
-        /// Command parameters are handed to the binder once per table name, on first request of the
-        /// table or of the provider's parameters rather than in AddCommand. CommandMap always has an
-        /// entry here, because AddCommand adds to both collections.
-        /// </summary>
-        private void ResolveCommandParameters(string tableName)
-        {
-            if (!_tablesWithResolvedParameters.Contains(tableName))
-            {
-                // the parameters of the command will not have been processed by LL because they were part of the command, not the provider
-                // so we need to do it on first access of the table
-                var tableCommand = CommandMap[tableName];
-
-                // the base command was saved in the CommandMap, so this will actually work
-                BuildDatasourceParametersForCommandParameters(tableCommand);
-
-                _tablesWithResolvedParameters.Add(tableName);
-            }
         }
 
         private void BuildDatasourceParametersForCommandParameters(IDbCommand command)
@@ -1233,11 +1226,11 @@ namespace evrilix.ListLabel24.DataProviders
         bool ISupportsParameters.IsParametrized
         {
             // The component asks before it reads any table (fields load delayed), so the
-            // parameters of every table are bound first.
+            // parameters of every table are bound first, as GetTable binds them.
             get
             {
                 foreach (DbCommandWrapper table in _tables)
-                    ResolveCommandParameters(table.TableName);
+                    ((IDataProvider)this).GetTable(table.TableName);
                 return _parameterBinder.HasBindings;
             }
         }

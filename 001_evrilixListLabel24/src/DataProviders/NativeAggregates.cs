@@ -55,7 +55,7 @@ namespace evrilix.ListLabel24.DataProviders
         /// <summary>The variables and fields the original expression uses.</summary>
         public string[] UsedVariables { get; }
 
-        /// <summary>Whether only distinct values are aggregated.</summary>
+        /// <summary>The call's third parameter, read as forceTotalRow (it does not ask for DISTINCT).</summary>
         public bool Distinct { get; }
 
         /// <summary>A filter in the table's syntax, or null.</summary>
