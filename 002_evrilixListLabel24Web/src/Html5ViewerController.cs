@@ -12,17 +12,9 @@ namespace evrilix.ListLabel24.Web
 		/// <summary>The route prefix the viewer's client script sends its requests to.</summary>
 		public static string RoutePrefix { get; set; } = "Html5Viewer";
 
-		private static ILlLogger _defaultLogger;
-
 		internal static ILlLogger Logger
 		{
-			get { return _defaultLogger ?? LoggingHelper.LlCoreDebugOutputLogger; }
-		}
-
-		public static void SetLogger(ILlLogger logger, bool overrideExisting)
-		{
-			if (_defaultLogger == null || overrideExisting)
-				_defaultLogger = logger;
+			get { return LoggingHelper.LlCoreDebugOutputLogger; }
 		}
 
 		internal static void EnsureIsConfigured()
@@ -42,7 +34,6 @@ namespace evrilix.ListLabel24.Web
 
 		private class ViewerInstance
 		{
-			public string ReportName;
 			public Html5ViewerOptions Options;
 			public ListLabel ListLabel;
 		}
@@ -54,7 +45,7 @@ namespace evrilix.ListLabel24.Web
 			if (args.NewInstance == null)
 				throw new ListLabelException("The viewer's OnListLabelRequest handler did not provide a ListLabel instance.");
 
-			var instance = new ViewerInstance { ReportName = reportName, Options = options, ListLabel = args.NewInstance };
+			var instance = new ViewerInstance { Options = options, ListLabel = args.NewInstance };
 			string id = Guid.NewGuid().ToString("N");
 			MemoryCacheHelper.Default.Set(id, instance, new MemoryCacheEntryOptions
 			{
