@@ -94,6 +94,7 @@ typedef struct Job
 	int outputCount;                     /* printer output files written so far */
 	Expr *exprs;                         /* parsed expressions not yet freed */
 	char *exprError;
+	int nativeArgs;                      /* >0 while the host checks or computes a native aggregate's arguments */
 	Action *actions; int nactions;       /* the designer's actions, its menu */
 	char *scratch[S_COUNT];
 } Job;

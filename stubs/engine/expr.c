@@ -165,7 +165,7 @@ static ENode *parse_primary(Parser *ps)
 		if (*ps->p == '(')
 			return parse_call(ps, name);
 		int boolean = strcmp(name, "True") == 0 || strcmp(name, "False") == 0;
-		if (!boolean && ps->j && !def_find(&ps->j->vars, name) && !(ps->fields && def_find(&ps->j->fields, name)))
+		if (!boolean && ps->j && !ps->j->nativeArgs && !def_find(&ps->j->vars, name) && !(ps->fields && def_find(&ps->j->fields, name)))
 		{
 			fail(ps, "unknown identifier %s", name);
 			free(name);
@@ -317,6 +317,12 @@ static ENode *parse_call(Parser *ps, char *name)
 	n->s = name;
 	ps->p++;
 	skip(ps);
+	/* a native aggregate's arguments go to the data source as text: their identifiers are not checked,
+	   neither here nor when the host parses them */
+	n->fn = ps->j ? llx_function(ps->j, name) : NULL;
+	n->native = n->fn && llx_native_source(n->fn);
+	if (n->native)
+		ps->j->nativeArgs++;
 	while (*ps->p != ')' && !ps->error)
 	{
 		skip(ps);
@@ -346,14 +352,13 @@ static ENode *parse_call(Parser *ps, char *name)
 	if (!ps->error && ps->j)
 	{
 		int min, max, types[4];
-		if (!(n->fn = llx_function(ps->j, name)))
+		if (!n->fn)
 			fail(ps, "unknown function %s", name);
 		else if (llx_para_count(n->fn, &min, &max), n->nargs < min || n->nargs > max)
 			fail(ps, "wrong number of parameters for %s: %d given, %d to %d expected", name, n->nargs, min, max);
 		else
 		{
 			llx_para_types(n->fn, types);
-			n->native = llx_native_source(n->fn);
 			for (int i = 0; i < n->nargs && !ps->error; i++)
 			{
 				int type = param_flag(static_type(ps, n->args[i]));
@@ -373,6 +378,8 @@ static ENode *parse_call(Parser *ps, char *name)
 			}
 		}
 	}
+	if (n->native)
+		ps->j->nativeArgs--;
 	if (ps->error)
 	{
 		enode_free(n);
@@ -518,7 +525,9 @@ static Value eval(Job *j, ENode *n, int fields)
 			return vtext(strdup(""), LL_TYPE_TEXT);
 		Value v[4];
 		call_args(n, v, j, fields, 1);
+		j->nativeArgs += n->native;
 		Value r = llx_execute(n->fn, n->nargs, v);
+		j->nativeArgs -= n->native;
 		for (int i = 0; i < n->nargs; i++)
 			value_free(&v[i]);
 		return r;

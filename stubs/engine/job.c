@@ -568,7 +568,7 @@ int LlDbAddTableRelation(int hJob, const char *child, const char *parent, const 
 	const char *childColumns, const char *parentColumns)
 {
 	JOB_BEGIN(hJob);
-	if (empty(child) || empty(parent) || !table_find(j, child) || !table_find(j, parent))
+	if (empty(child) || empty(parent) || !table_find(j, child))
 		JOB_RETURN(LL_ERR_PARAMETER);
 	j->rels = realloc(j->rels, (j->nrels + 1) * sizeof *j->rels);
 	j->rels[j->nrels++] = (DbRelation){ xstrdup(child), xstrdup(parent), xstrdup(relationId),

@@ -437,7 +437,7 @@ void print_free(Job *j)
 
 /* ---- report parameters ---- */
 /* The values of the project's report parameters: CurrentContents when set, else the value of the
-   DefaultValues formula. Each one is defined as the variable named by the parameter's Identifier, and the
+   DefaultValues formula, whose type both take. Each one is defined as the variable named by the parameter's Identifier, and the
    stream handed to the host has one line per parameter: '&' + name, a tab, the value (\t, \n and \\
    escaped). */
 static char *collect_report_parameters(Job *j, Node *root)
@@ -452,7 +452,12 @@ static char *collect_report_parameters(Job *j, Node *root)
 			continue;
 		int type = LL_TYPE_TEXT;
 		Node *defaults = node_find(rp, "DefaultValues");
-		char *value = *current || !defaults ? xstrdup(current) : eval_text(j, node_get(defaults, "Data"), &type);
+		char *value = defaults ? eval_text(j, node_get(defaults, "Data"), &type) : NULL;
+		if (*current || !defaults)      /* a changed value keeps the type of the parameter's default */
+		{
+			free(value);
+			value = xstrdup(current);
+		}
 		LlDefineVariableExt(j->handle, id, value, type);
 		buf_printf(&b, "&%s\t", id[0] == '@' ? id + 1 : id);
 		for (const char *c = value; *c; c++)
@@ -463,13 +468,19 @@ static char *collect_report_parameters(Job *j, Node *root)
 	return buf_take(&b);
 }
 
-/* hands the parameters to the host when it asked for them; after CheckConsistency (1) they are read again */
+/* defines the parameters and hands them to the host when it asked for them; after CheckConsistency (1) they
+   are read again */
 static void report_parameters(Job *j, Node *root)
 {
 	intptr_t *wanted = intopt(&j->opts, &j->nopts, LL_OPTION_REPORTPARAMETERNOTIFICATIONS, 0);
-	if (!wanted || !*wanted || !node_find(root, "ReportParameters") || !node_find(root, "ReportParameters")->nitems)
+	if (!node_find(root, "ReportParameters") || !node_find(root, "ReportParameters")->nitems)
 		return;
 	struct { char *streamRPContents; } collected = { collect_report_parameters(j, root) };
+	if (!wanted || !*wanted)
+	{
+		free(collected.streamRPContents);
+		return;
+	}
 	if (notify(j, LL_NTFYREPORTPARAMETERSCOLLECTED, (intptr_t)&collected) == 1)
 	{
 		free(collected.streamRPContents);

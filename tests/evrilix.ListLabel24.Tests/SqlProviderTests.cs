@@ -286,5 +286,48 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 					+ "2\tBeta\tFR\n  orderid\tcustomerid\ttotal\n  20\t2\t7.25\t119.75\t239.5\t223\t4\n3\tgamma\tDE\n", text);
 			}
 		}
+
+		[Fact]
+		public void AListOfTheChildTableOnlyAChangedReportParameterAndAParentsAggregateOverItsChildTable()
+		{
+			using (var provider = Shop())
+			{
+				// orders only: the relation is passed with its parent table undeclared (DelayLoad);
+				// the changed report parameter keeps the number type of its default (7.25 < 20)
+				string text = Export(provider, (ll, file) =>
+				{
+					using (var project = new ProjectList(ll))
+					{
+						project.Create(file);
+						ReportParameter minimum = project.ReportParameters.AddNew();
+						minimum.Identifier = "MinTotal";
+						minimum.DefaultValues.Data = "10";
+						minimum.CurrentContents = "20";
+						SubItemTable orders = project.Objects.AddNewReportContainer().SubItems.AddNewTable();
+						orders.TableId = "orders";
+						TableLineData line = orders.Lines.Data.AddNew();
+						line.Condition = "orders.total >= MinTotal";
+						line.Fields.AddNewText().Contents = "orders.orderid";
+						project.Save();
+					}
+				});
+				Assert.Equal("10\n", text);
+
+				// a native aggregate over the child table on the parent's line, from the first parent row on
+				text = Export(provider, (ll, file) =>
+				{
+					ll.Design(LlProject.List, file);
+					using (var project = new ProjectList(ll))
+					{
+						project.Open(file);
+						var customers = (SubItemTable)((ObjectReportContainer)project.Objects[0]).SubItems[0];
+						customers.Lines.Data[0].Fields.AddNewText().Contents = "NativeSum(orders.total)";
+						customers.SubItems.Remove(customers.SubItems[0]);
+						project.Save();
+					}
+				});
+				Assert.Equal("customerid\tname\tcountry\n1\tAlpha\tDE\t119.75\n2\tBeta\tFR\t119.75\n3\tgamma\tDE\t119.75\n", text);
+			}
+		}
 	}
 }
