@@ -11,8 +11,9 @@ namespace WebHost
 {
 	/// <summary>
 	/// Starts web designer sessions: a GET on the path creates a designer instance over the data the
-	/// host makes, with the project "report.lst" and a repository in the folder, adds it to
-	/// WebDesignerConfig.ClientManager and answers the designer's launch link.
+	/// host makes, with the project "report.lst" (while there is none, a copy of the example's report
+	/// Reports/customers.lst) and a repository in the folder, adds it to WebDesignerConfig.ClientManager
+	/// and answers the designer's launch link.
 	/// </summary>
 	public static class DesignerSetup
 	{
@@ -28,6 +29,8 @@ namespace WebHost
 					ProjectFile = Path.Combine(folder, "report.lst"),
 					FileRepository = new FolderRepository(Path.Combine(folder, "repository")),
 				};
+				if (!File.Exists(instance.ProjectFile))
+					File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Reports", "customers.lst"), instance.ProjectFile);
 				instance.UploadCompleteAction = project => File.WriteAllBytes(instance.ProjectFile, project);
 				instance.FilePath["report.lst"] = instance.ProjectFile;
 				// what the designer reads first: where the data is served, and the project

@@ -130,6 +130,17 @@ namespace evrilix.ListLabel24.Tests
 		}
 
 		[Fact]
+		public void ASharePointListPrintedSortedIsUnsortedInTheNextPrintWithoutASortOrder()
+		{
+			using (var site = new Server("sharepoint/sharepoint.py"))
+			{
+				var provider = new SharePointDataProvider(site.Url);
+				Assert.StartsWith(Lines("Id\tTitle\tSince", "3\tGamma\t"), PrintRuleTests.ExportEdited(provider, project => PrintRuleTests.FirstTable(project).SortOrderId = "Title DESC"));
+				Assert.StartsWith(Lines("Id\tTitle\tSince", "1\tBeta\t2021-03-04"), ExportList(provider));
+			}
+		}
+
+		[Fact]
 		public void HarmlessMistakesGiveTheProvidersErrors()
 		{
 			using (var couch = new Server("couchdb/couchdb.py"))

@@ -301,7 +301,7 @@ namespace evrilix.ListLabel24.Tests
 				Assert.Equal("invalid call of NativeSum", Message(() => ll.EvaluateExpression("NativeSum(Orders.Total * 2)", true)));
 				Assert.Equal("#33186", Message(() => ll.EvaluateExpression("NativeSum(Orders.Total, 'Orders.Total <> 10')", true)));
 				Assert.Equal("#33186", Message(() => ll.EvaluateExpression("NativeSum(Price)", true)));
-				Assert.Equal("#33185", Message(() => ll.EvaluateExpression("NativeSum(Nowhere.Price)", true)));
+				Assert.Equal("#33200", Message(() => ll.EvaluateExpression("NativeSum(Nowhere.Price)", true)));
 				Assert.Equal("#33186", Message(() => ll.EvaluateExpression("NativeSum(Customers.Rank)", true)));
 			}, "Orders.OrderID");
 		}

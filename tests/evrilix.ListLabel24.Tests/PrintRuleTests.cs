@@ -40,7 +40,7 @@ namespace evrilix.ListLabel24.Tests
 		}
 	
 		/// <summary>Prints the default project of the data after <paramref name="edit"/> changed it.</summary>
-		private static string ExportEdited(object dataSource, System.Action<ProjectList> edit)
+		internal static string ExportEdited(object dataSource, System.Action<ProjectList> edit)
 		{
 			string folder = TestData.NewFolder();
 			string file = Path.Combine(folder, "report.lst");
@@ -58,7 +58,7 @@ namespace evrilix.ListLabel24.Tests
 			return File.ReadAllText(Path.Combine(folder, "out.txt"));
 		}
 
-		private static SubItemTable FirstTable(ProjectList project) => (SubItemTable)((ObjectReportContainer)project.Objects[0]).SubItems[0];
+		internal static SubItemTable FirstTable(ProjectList project) => (SubItemTable)((ObjectReportContainer)project.Objects[0]).SubItems[0];
 
 		[Fact]
 		public void TheSortOrderOfTheProjectsTableSortsItsRows()

@@ -115,6 +115,10 @@ namespace evrilix.ListLabel24.Tests
 		public void AProjectIsUploadedAndReadBack()
 		{
 			string id = (string)StartDesigner()["Instance"];
+			// a new session's project is the example's report
+			byte[] report = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Reports", "customers.lst"));
+			Assert.Equal(Convert.ToBase64String(report), Get("WebDesignerHandler/WebDesignerHandler/GetFile/" + id + "?fileName=report.lst").Body);
+			Assert.Equal(Encoding.UTF8.GetString(report), Get("WebDesignerHandler/WebDesignerHandler/GetProject/" + id).Body);
 			byte[] project = Encoding.UTF8.GetBytes("a project\n");
 			string uploaded = null;
 			EventHandler<UploadCompleteEventArgs> onUpload = (sender, e) => uploaded = e.ReportPath;
@@ -175,7 +179,7 @@ namespace evrilix.ListLabel24.Tests
 			Assert.Equal(HttpStatusCode.OK, Get(handler + "TryConnection").Status);
 			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetClientConfig/" + id).Status);
 			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetClientConfig/" + unknown).Status);
-			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetProject/" + id).Status);
+			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetProject/" + unknown).Status);
 			Assert.Equal(HttpStatusCode.Gone, Get(handler + "GetJobState/" + id).Status);
 			Assert.Equal(HttpStatusCode.Gone, Post(handler + "Upload/" + unknown, "AA==").Status);
 			Assert.Equal(HttpStatusCode.BadRequest, Post(handler + "Upload/" + id, "").Status);

@@ -191,7 +191,7 @@ namespace evrilix.ListLabel24.DataProviders
 			foreach (ITable llTable in _listSchemas)
 			{
 				if (llTable.TableName == tableName)
-					return llTable;
+					return new SharePointList((SharePointList)llTable);
 			}
 			// table not found!
 			return null;

@@ -63,7 +63,7 @@ namespace evrilix.ListLabel24.DataProviders
                 _fields.Insert(0, new SharePointField("Id", "Counter", false));
         }
 
-        private SharePointList(SharePointList template)
+        internal SharePointList(SharePointList template)
         {
             TableName = template.TableName;
             _provider = template._provider;
