@@ -3,7 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using evrilix.ListLabel24.DataProviders;
 using evrilix.ListLabel24.DesignerExtensions;
 
@@ -308,7 +310,7 @@ namespace evrilix.ListLabel24
 					{
 						ProjectFile = e.ProjectFileName,
 						OriginalProjectFile = e.OriginalProjectFileName,
-						Destination = string.IsNullOrEmpty(e.ExportFormat) ? LlPrintMode.Preview : LlPrintMode.Export,
+						Destination = string.IsNullOrEmpty(e.ExportFormat) ? LlPrintMode.PreviewControl : LlPrintMode.Export,
 						BoxType = LlBoxType.None,
 						FixedExportFormat = e.ExportFormat,
 						SuppressDialog = e.WithoutDialog,
@@ -387,6 +389,27 @@ namespace evrilix.ListLabel24
 				drillDownWorker[e.JobId] = worker;
 			worker.Run();
 			e.ReturnValue = 1;
+		}
+
+		/// <summary>
+		/// Restricts the table of a drilldown job to the children of the clicked row: a table with advanced
+		/// filtering gets the key condition in its own syntax, with the key value (of the key column's type) as
+		/// parameter; any other table, or a key that is no column of the table, the filter text.
+		/// </summary>
+		private static void ApplyDrilldownFilter(ITable table, DrilldownPrintJobOptions options)
+		{
+			var filtering = table as IAdvancedFiltering;
+			ITableColumn column = filtering == null ? null : table.SchemaRow.Columns.FirstOrDefault(c => c.ColumnName == options.ChildKey);
+			if (column == null)
+			{
+				table.ApplyFilter(options.FilterString);
+				return;
+			}
+			object name = null, index = 0;
+			object field = filtering.TranslateFilterSyntax(LlExpressionPart.Field, ref name, 1, new object[] { options.ChildKey });
+			object value = filtering.TranslateFilterSyntax(LlExpressionPart.Text, ref index, 1, new object[] { options.KeyValue });
+			string condition = (string)filtering.TranslateFilterSyntax(LlExpressionPart.RelationEqual, ref name, 2, new[] { field, value });
+			filtering.ApplyAdvancedFilter(condition, new[] { Convert.ChangeType(options.KeyValue, column.DataType, CultureInfo.InvariantCulture) });
 		}
 
 		#region IDesignerFunctionEnumeration, IDesignerObjectEnumeration

@@ -397,7 +397,7 @@ namespace evrilix.ListLabel24
 											// started for; other tables print unfiltered.
 											if (drilldownJobOptions.TableName == detailTable.TableName)
 											{
-												detailTable.ApplyFilter(drilldownJobOptions.FilterString);
+												ApplyDrilldownFilter(detailTable.Table, drilldownJobOptions);
 											}
 										}
 										if (!string.IsNullOrEmpty(sSortOrder) && detailTable != null)

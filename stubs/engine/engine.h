@@ -156,6 +156,8 @@ Value llx_execute(void *fn, int n, const Value *args);
 Node *default_project(Job *j, int type);
 char *host_evaluate(Job *j, const char *contents, int *error);   /* External$: LL_NTFYEVALUATE, malloc'ed */
 uint16_t *utf16(const char *s);                               /* malloc'ed UTF-16 copy */
+void designer_preview(Job *j);                                /* the host prints a copy of the designer's project */
+void drilldown_job(Job *j, const char *preview, const char *relation, const char *key);   /* the host prints the key's children */
 char *utf8(const uint16_t *w);                                /* malloc'ed UTF-8 copy of a NUL-terminated text */
 
 /* ---- page bitmaps, drawing notifications, designer objects (draw.c); NULL canvas: no drawing ---- */
@@ -174,7 +176,7 @@ int designer_store_parameters(Job *j, Node *root);            /* designer: param
 
 /* ---- designer menu and actions, viewer buttons (ui.c) ---- */
 void designer_session(Job *j);   /* builds the menu, then runs what LL24_STANDIN_ACTIONS says a person does */
-void viewer_session(Job *j);
+void viewer_session(Job *j, const char *file);
 void actions_free(Job *j);
 
 #pragma GCC visibility pop

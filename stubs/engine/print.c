@@ -899,9 +899,9 @@ int LlPreviewDisplay(int hJob, const char *file, const char *path, void *hWnd)
 		JOB_RETURN(LL_ERR_PARAMETER);
 	char *f = preview_file(file, path);
 	int exists = file_exists(f);
-	free(f);
 	if (exists)
-		viewer_session(j);
+		viewer_session(j, f);
+	free(f);
 	JOB_RETURN(exists ? 0 : LL_ERR_CFGNOTFOUND);
 }
 
@@ -925,17 +925,18 @@ typedef struct
 	uint16_t *projectFileName, *exportFormat;
 } DrilldownJobInfo;
 
+static int g_lastJobId;   /* the jobs handed to the host: drilldown reports and triggered exports */
+
 /* A triggered export is a job the engine hands to the host like a drilldown report: the host prints
    the report (reportId) and exports it; then the job is finalized. */
 int LlTriggerExport(int hJob, int sessionHandle, const char *reportId, const char *exportFormat, int flags)
 {
-	static int lastJobId;
 	JOB_BEGIN(hJob);
 	(void)flags;
 	if (empty(reportId) || empty(exportFormat))
 		JOB_RETURN(LL_ERR_PARAMETER);
 	uint16_t *none = utf16("");
-	DrilldownJobInfo info = { 1, ++lastJobId, sessionHandle, none, none, none, none, none, none, none, none,
+	DrilldownJobInfo info = { 1, ++g_lastJobId, sessionHandle, none, none, none, none, none, none, none, none,
 		0, 0, utf16(reportId), utf16(exportFormat) };
 	intptr_t started = notify(j, LL_NTFYDRILLDOWNJOB, (intptr_t)&info);
 	info.function = 2;
@@ -944,6 +945,67 @@ int LlTriggerExport(int hJob, int sessionHandle, const char *reportId, const cha
 	free(info.projectFileName);
 	free(info.exportFormat);
 	JOB_RETURN(started ? 0 : LL_ERR_INVALIDOPERATION);
+}
+
+/* the key columns of one side of a relation as declared ("Table.Column", tab-separated) without the table */
+static uint16_t *key_columns(const char *columns, const char *table)
+{
+	Buf b = { 0 };
+	size_t n = strlen(table);
+	buf_add(&b, "");
+	for (const char *c = columns; *c; )
+	{
+		if (strncmp(c, table, n) == 0 && c[n] == '.')
+			c += n + 1;
+		size_t k = strcspn(c, "\t");
+		k += c[k] == '\t';
+		buf_addn(&b, c, k);
+		c += k;
+	}
+	char *s = buf_take(&b);
+	uint16_t *w = utf16(s);
+	free(s);
+	return w;
+}
+
+/* A drilldown link followed in the preview: the host prints the children of the parent row whose key is key
+   (the relation's child table, with its tables and keys as the host declared them) into a preview file of
+   its own, "<preview>-<relation>.ll". The report is a list over the child table, written for the job as
+   "<preview>-<relation>.lst" and removed after it. */
+void drilldown_job(Job *j, const char *preview, const char *relation, const char *key)
+{
+	DbRelation *r = NULL;
+	for (int i = 0; i < j->nrels && !r; i++)
+		if (strcmp(j->rels[i].id, relation) == 0)
+			r = &j->rels[i];
+	if (!r)
+	{
+		eng_debug("viewer: drilldown over the unknown relation '%s'", relation);
+		return;
+	}
+	char *base = change_ext(preview, "");
+	Buf b = { 0 };
+	buf_printf(&b, "%s-%s.lst", base, relation);
+	char *project = buf_take(&b);
+	buf_printf(&b, "%s-%s.ll", base, relation);
+	char *file = buf_take(&b);
+	Node *root = node_new("Project");
+	node_set(root, "ProjectType", project_type_name(LL_PROJECT_LIST));
+	int *path = calloc(j->nrels + 1, sizeof *path);
+	add_table(j, node_child(node_add(node_child(root, "Objects"), "ReportContainer"), "SubItems"), r->child, NULL, path, 0);
+	int saved = node_save(root, project);
+	uint16_t *none = utf16("");
+	DrilldownJobInfo info = { 1, ++g_lastJobId, 0, utf16(r->child), utf16(r->id), utf16(r->parent),
+		key_columns(r->parentCols, r->parent), key_columns(r->childCols, r->child), utf16(key), utf16(file), none,
+		0, 0, utf16(project), none };
+	intptr_t started = saved < 0 ? 0 : notify(j, LL_NTFYDRILLDOWNJOB, (intptr_t)&info);   /* redeclares the tables */
+	info.function = 2;
+	notify(j, LL_NTFYDRILLDOWNJOB, (intptr_t)&info);
+	eng_debug("viewer: drilldown %s=%s %s '%s'", relation, key, started ? "printed by the host into" : "not started by the host for", file);
+	unlink(project);
+	free(info.tableName); free(info.relationName); free(info.parentTableName); free(info.parentKey);
+	free(info.childKey); free(info.keyValue); free(info.previewFileName); free(info.projectFileName);
+	free(none); free(path); node_free(root); free(base); free(project); free(file);
 }
 
 /* ---- designer ---- */
@@ -982,6 +1044,37 @@ uint16_t *utf16(const char *s)
 	}
 	*o = 0;
 	return w;
+}
+
+/* The designer's preview, when the host prints it (LL_OPTION_DESIGNERPREVIEWPARAMETER): the designer hands the
+   host a copy of its project, "<project>-preview.<ext>", starts the job, asks whether it still runs and ends
+   it (LL_NTFYDESIGNERPRINTJOB, LlDesignerPrintJobInfo in CallbackStructs.cs). The host prints the copy into
+   the preview file the designer shows; the copy is removed. */
+void designer_preview(Job *j)
+{
+	intptr_t *offered = intopt(&j->opts, &j->nopts, LL_OPTION_DESIGNERPREVIEWPARAMETER, 0);
+	if (!offered || !*offered)
+	{
+		eng_debug("designer: preview not printed by the host");
+		return;
+	}
+	const char *ext = strrchr(base_of(j->projectFile), '.');
+	char *base = change_ext(j->projectFile, "");
+	Buf b = { 0 };
+	buf_printf(&b, "%s-preview%s", base, ext ? ext : "");
+	char *copy = buf_take(&b);
+	struct { int userParameter, function, pages, withoutDialog; uint16_t *projectFileName, *originalProjectFileName, *exportFormat; void *hWndPreviewControl, *hEvent; }
+		info = { 0, 1, 0, 1, utf16(copy), utf16(j->projectFile), utf16(""), NULL, NULL };
+	intptr_t started = node_save(j->project, copy) < 0 ? 0 : notify(j, LL_NTFYDESIGNERPRINTJOB, (intptr_t)&info);
+	info.function = 3;
+	intptr_t running = started ? notify(j, LL_NTFYDESIGNERPRINTJOB, (intptr_t)&info) : 0;
+	info.function = 4;
+	if (started)
+		notify(j, LL_NTFYDESIGNERPRINTJOB, (intptr_t)&info);
+	eng_debug("designer: preview of '%s' %s", copy, !started ? "not started by the host" : running ? "still running when ended" : "printed by the host");
+	unlink(copy);
+	free(info.projectFileName); free(info.originalProjectFileName); free(info.exportFormat);
+	free(base); free(copy);
 }
 
 int LlDefineLayout(int hJob, void *hWnd, const char *title, int projectType, const char *file)

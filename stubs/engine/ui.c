@@ -5,9 +5,11 @@
  * opens no window: the designer's menu is the list of the actions the host added (LlDesignerAddAction)
  * and the viewer has a fixed row of buttons. What a person would do in them is read, at each designer
  * or preview run, from the environment variable LL24_STANDIN_ACTIONS: items separated by ';', each
- * "help:<context id>" (press help), "menu:<menu id>" (pick a menu item) or "viewerbutton:<button id>"
- * (press a viewer button); the designer takes the first two, the viewer the last. The notifications go
- * to the host as the engine sends them, and what came of each is written to the debug output.
+ * "help:<context id>" (press help), "menu:<menu id>" (pick a menu item), "preview" (open the designer's
+ * preview), "viewerbutton:<button id>" (press a viewer button) or "drilldown:<relation>=<key value>"
+ * (follow a drilldown link of the relation on the parent row of that key); the designer takes the first
+ * three, the viewer the others. The notifications go to the host as the engine sends them, and what came
+ * of each is written to the debug output.
  */
 #include "engine.h"
 #include <stdlib.h>
@@ -61,8 +63,8 @@ int LlDesignerAddAction(int hJob, int id, int flags, const char *menuText, const
 	JOB_RETURN(0);
 }
 
-/* calls step with the kind and number of each item "<kind>:<number>" of LL24_STANDIN_ACTIONS, in order */
-static void each_step(Job *j, void (*step)(Job *, const char *, int, int *), int *states)
+/* calls step with the kind and the text after ':' ("" without one) of each item of LL24_STANDIN_ACTIONS, in order */
+static void each_step(Job *j, void (*step)(Job *, const char *, const char *, void *), void *ctx)
 {
 	char *steps = xstrdup(getenv("LL24_STANDIN_ACTIONS")), *s = steps;   /* a handler may change it */
 	while (*(s += strspn(s, " ;")))
@@ -70,19 +72,23 @@ static void each_step(Job *j, void (*step)(Job *, const char *, int, int *), int
 		size_t n = strcspn(s, ";");
 		char *item = strndup(s, n), *colon = strchr(item, ':');
 		if (colon)
-		{
 			*colon = 0;
-			step(j, item, atoi(colon + 1), states);
-		}
+		step(j, item, colon ? colon + 1 : "", ctx);
 		free(item);
 		s += n;
 	}
 	free(steps);
 }
 
-static void designer_step(Job *j, const char *kind, int id, int *states)
+static void designer_step(Job *j, const char *kind, const char *arg, void *ctx)
 {
-	(void)states;
+	(void)ctx;
+	int id = atoi(arg);
+	if (strcmp(kind, "preview") == 0)
+	{
+		designer_preview(j);
+		return;
+	}
 	if (strcmp(kind, "help") == 0)
 	{
 		intptr_t shown = notify(j, LL_NTFYDESIGNERHELP, (HELP_CONTEXT << 16) | (id & 0xffff));
@@ -116,14 +122,29 @@ void designer_session(Job *j)
 	each_step(j, designer_step, NULL);
 }
 
-static void viewer_step(Job *j, const char *kind, int id, int *states)
+typedef struct { int states[NBUTTONS]; const char *file; } Viewer;
+
+static void viewer_step(Job *j, const char *kind, const char *arg, void *ctx)
 {
+	Viewer *v = ctx;
+	if (strcmp(kind, "drilldown") == 0)
+	{
+		intptr_t *available = intopt(&j->opts, &j->nopts, LL_OPTION_DRILLDOWNAVAILABLE, 0);
+		size_t n = strcspn(arg, "=");
+		char *relation = strndup(arg, n);
+		if (!available || !*available || notify(j, LL_NTFYQUERYDRILLDOWNDENIED, 0))
+			eng_debug("viewer: drilldown %s denied", arg);
+		else
+			drilldown_job(j, v->file, relation, arg[n] ? arg + n + 1 : "");
+		free(relation);
+		return;
+	}
 	if (strcmp(kind, "viewerbutton") != 0)
 		return;
-	int i = 0;
+	int i = 0, id = atoi(arg);
 	while (i < NBUTTONS && g_buttons[i].id != id)
 		i++;
-	if (i == NBUTTONS || states[i] != BUTTON_ENABLED)
+	if (i == NBUTTONS || v->states[i] != BUTTON_ENABLED)
 	{
 		eng_debug("viewer: button %d cannot be pressed", id);
 		return;
@@ -132,14 +153,15 @@ static void viewer_step(Job *j, const char *kind, int id, int *states)
 	eng_debug("viewer: button %d (%s) %s", id, g_buttons[i].name, done ? "done by the host" : "not handled by the host");
 }
 
-/* the viewer asks the host for the state of each button, then a person presses buttons */
-void viewer_session(Job *j)
+/* the viewer of the preview file asks the host for the state of each button, then a person presses buttons
+   and follows drilldown links */
+void viewer_session(Job *j, const char *file)
 {
-	int states[NBUTTONS];
+	Viewer v = { .file = file };
 	for (int i = 0; i < NBUTTONS; i++)
 	{
 		int state = (int)notify(j, LL_NTFYVIEWERBUTTONSTATE, (g_buttons[i].id << 16) | BUTTON_ENABLED);
-		states[i] = state >= BUTTON_ENABLED && state <= BUTTON_HIDDEN ? state : BUTTON_ENABLED;
+		v.states[i] = state >= BUTTON_ENABLED && state <= BUTTON_HIDDEN ? state : BUTTON_ENABLED;
 	}
-	each_step(j, viewer_step, states);
+	each_step(j, viewer_step, &v);
 }

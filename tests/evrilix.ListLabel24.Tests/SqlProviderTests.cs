@@ -252,6 +252,29 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 		}
 
 		[Fact]
+		public void ADrilldownInThePreviewPrintsTheChildrenOfTheKeyBoundAsParameter()
+		{
+			var sql = new List<string>();
+			string folder = TestData.NewFolder();
+			Environment.SetEnvironmentVariable("LL24_STANDIN_ACTIONS", "drilldown:customers2orders=1");
+			try
+			{
+				using (var provider = Shop(p => p.ExecuteDbCommand += (sender, e) => sql.Add(e.Command.CommandText + " " + string.Join(",", e.Command.Parameters.Cast<NpgsqlParameter>().Select(x => x.ParameterName + "=" + x.Value)))))
+				using (var ll = TestData.Exporting(provider, folder))
+				{
+					ll.CheckUsedIdentifiers = false;   // all tables declared: the engine takes no relation without its parent table yet (issue 15, item 1)
+					ll.Print(LlProject.List, Path.Combine(folder, "report.lst"), false, LlPrintMode.Preview);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("LL24_STANDIN_ACTIONS", null);
+			}
+			Assert.Equal("orderid\tcustomerid\ttotal\n10\t1\t99.50\n11\t1\t12.00\n", File.ReadAllText(Path.Combine(folder, "report-customers2orders.ll")));
+			Assert.Contains(sql, s => s.EndsWith(") LL_T WHERE ((\"customerid\" = @LLFP0)) @LLFP0=1"));
+		}
+
+		[Fact]
 		public void MistakesTheProviderChecksForAreHarmless()
 		{
 			using (var provider = new DbCommandSetDataProvider())

@@ -8,15 +8,15 @@ namespace evrilix.ListLabel24.Tests
 	/// <summary>Designer and preview sessions: what a person does comes from LL24_STANDIN_ACTIONS.</summary>
 	public class WindowNotificationTests
 	{
-		/// <summary>Runs a design (or a preview) with the session's steps and returns the engine's debug log.</summary>
-		private static string Run(string steps, Action<ListLabel> handlers, bool preview = false)
+		/// <summary>Runs a design (or a preview) of report.lst in folder with the session's steps and returns the engine's debug log.</summary>
+		private static string Run(string steps, Action<ListLabel> handlers, bool preview = false, object data = null, string folder = null)
 		{
-			string folder = TestData.NewFolder();
+			folder = folder ?? TestData.NewFolder();
 			string project = Path.Combine(folder, "report.lst"), log = Path.Combine(folder, "engine.log");
 			Environment.SetEnvironmentVariable("LL24_STANDIN_ACTIONS", steps);
 			try
 			{
-				using (var ll = TestData.Exporting(TestData.CustomersWithOrders().Tables["Customers"], folder))
+				using (var ll = TestData.Exporting(data ?? TestData.CustomersWithOrders().Tables["Customers"], folder))
 				{
 					ll.DebugLogFilePath = log;
 					ll.Debug = LlDebug.Enabled | LlDebug.LogToFile;
@@ -110,6 +110,26 @@ namespace evrilix.ListLabel24.Tests
 			Assert.Contains("designer: action 502 'Off' in '' disabled", log);
 			Assert.Contains("designer: menu 501 done by the host", log);
 			Assert.Contains("designer: menu 502 disabled", log);
+		}
+
+		[Fact]
+		public void TheDesignersPreviewIsPrintedByTheComponentOverTheDataSource()
+		{
+			string folder = TestData.NewFolder();
+			string log = Run("preview", ll => { }, data: TestData.CustomersWithOrders(), folder: folder);
+			Assert.Contains("designer: preview of '" + Path.Combine(folder, "report-preview.lst") + "' printed by the host", log);
+			Assert.Equal("CustomerID\tName\n1\tAlpha\n  OrderID\tCustomerID\tTotal\n  10\t1\t99.5\n  11\t1\t12\n2\tBeta\n  OrderID\tCustomerID\tTotal\n  20\t2\t7.25\n",
+				File.ReadAllText(Path.Combine(folder, "report-preview.ll")));
+		}
+
+		[Fact]
+		public void ADrilldownLinkFollowedInThePreviewPrintsTheChildRowsOfTheClickedKey()
+		{
+			string folder = TestData.NewFolder();
+			// all tables declared: the engine takes no relation without its parent table yet (issue 15, item 1)
+			string log = Run("drilldown:Customers2Orders=2", ll => ll.CheckUsedIdentifiers = false, preview: true, data: TestData.CustomersWithOrders(), folder: folder);
+			Assert.Contains("viewer: drilldown Customers2Orders=2 printed by the host", log);
+			Assert.Equal("OrderID\tCustomerID\tTotal\n20\t2\t7.25\n", File.ReadAllText(Path.Combine(folder, "report-Customers2Orders.ll")));
 		}
 	}
 }
