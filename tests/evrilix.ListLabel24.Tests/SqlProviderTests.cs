@@ -262,7 +262,6 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 				using (var provider = Shop(p => p.ExecuteDbCommand += (sender, e) => sql.Add(e.Command.CommandText + " " + string.Join(",", e.Command.Parameters.Cast<NpgsqlParameter>().Select(x => x.ParameterName + "=" + x.Value)))))
 				using (var ll = TestData.Exporting(provider, folder))
 				{
-					ll.CheckUsedIdentifiers = false;   // all tables declared: the engine takes no relation without its parent table yet (issue 15, item 1)
 					ll.Print(LlProject.List, Path.Combine(folder, "report.lst"), false, LlPrintMode.Preview);
 				}
 			}

@@ -126,8 +126,7 @@ namespace evrilix.ListLabel24.Tests
 		public void ADrilldownLinkFollowedInThePreviewPrintsTheChildRowsOfTheClickedKey()
 		{
 			string folder = TestData.NewFolder();
-			// all tables declared: the engine takes no relation without its parent table yet (issue 15, item 1)
-			string log = Run("drilldown:Customers2Orders=2", ll => ll.CheckUsedIdentifiers = false, preview: true, data: TestData.CustomersWithOrders(), folder: folder);
+			string log = Run("drilldown:Customers2Orders=2", ll => { }, preview: true, data: TestData.CustomersWithOrders(), folder: folder);
 			Assert.Contains("viewer: drilldown Customers2Orders=2 printed by the host", log);
 			Assert.Equal("OrderID\tCustomerID\tTotal\n20\t2\t7.25\n", File.ReadAllText(Path.Combine(folder, "report-Customers2Orders.ll")));
 		}
