@@ -8,59 +8,10 @@ namespace evrilix.ListLabel24
 	/// </summary>
 	public class DesignerActionCollection : CollectionBase
 	{
-		/// <summary>
-		/// Gets or sets a <see cref="DesignerAction"/> object
-		/// </summary>
-		public DesignerAction this[int index]
-		{
-			get
-			{
-				if (index > List.Count - 1)
-					throw new System.IndexOutOfRangeException();
-
-				return (DesignerAction)List[index];
-			}
-			set { List[index] = value; }
-		}
-
 		/// <summary>Adds a designer action and returns its index.</summary>
 		public int Add(DesignerAction value)
 		{
 			return List.Add(value);
-		}
-
-		/// <summary>Adds the designer actions of an array.</summary>
-		public void AddRange(DesignerAction[] value)
-		{
-			for (int i = 0; i < value.Length; i++)
-				Add(value[i]);
-		}
-
-		/// <summary>Adds the designer actions of another collection.</summary>
-		public void AddRange(DesignerActionCollection value)
-		{
-			for (int i = 0; i < value.Count; i++)
-				Add(value[i]);
-		}
-
-		public bool Contains(DesignerAction value)
-		{
-			return List.Contains(value);
-		}
-
-		public void CopyTo(DesignerAction[] array, int index)
-		{
-			List.CopyTo(array, index);
-		}
-
-		public int IndexOf(DesignerAction value)
-		{
-			return List.IndexOf(value);
-		}
-
-		public void Insert(int index, DesignerAction value)
-		{
-			List.Insert(index, value);
 		}
 
 		/// <summary>
@@ -69,11 +20,6 @@ namespace evrilix.ListLabel24
 		public DesignerActionEnumerator GetEnumerator()
 		{
 			return new DesignerActionEnumerator(this);
-		}
-
-		public void Remove(DesignerAction value)
-		{
-			List.Remove(value);
 		}
 
 		/// <summary>Hands the actions to the designer of the job; the actions an earlier run added are removed first.</summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 
 using evrilix.ListLabel24.DesignerExtensions;
@@ -10,59 +9,10 @@ namespace evrilix.ListLabel24
 	/// </summary>
 	public class DesignerObjectCollection : CollectionBase
 	{
-		/// <summary>
-		/// Gets or sets a <see cref="IDesignerObject"/> object
-		/// </summary>
-		public IDesignerObject this[int index]
-		{
-			get
-			{
-				if (index > List.Count - 1)
-					throw new System.IndexOutOfRangeException();
-
-				return (IDesignerObject)List[index];
-			}
-			set { List[index] = value; }
-		}
-
 		/// <summary>Adds a designer object and returns its index.</summary>
 		public int Add(IDesignerObject value)
 		{
 			return List.Add(value);
-		}
-
-		/// <summary>Adds the designer objects of an array.</summary>
-		public void AddRange(IDesignerObject[] value)
-		{
-			for (int i = 0; i < value.Length; i++)
-				Add(value[i]);
-		}
-
-		/// <summary>Adds the designer objects of another collection.</summary>
-		public void AddRange(DesignerObjectCollection value)
-		{
-			for (int i = 0; i < value.Count; i++)
-				Add(value[i]);
-		}
-
-		public bool Contains(IDesignerObject value)
-		{
-			return List.Contains(value);
-		}
-
-		public void CopyTo(IDesignerObject[] array, int index)
-		{
-			List.CopyTo(array, index);
-		}
-
-		public int IndexOf(IDesignerObject value)
-		{
-			return List.IndexOf(value);
-		}
-
-		public void Insert(int index, IDesignerObject value)
-		{
-			List.Insert(index, value);
 		}
 
 		/// <summary>
@@ -71,11 +21,6 @@ namespace evrilix.ListLabel24
 		public DesignerObjectEnumerator GetEnumerator()
 		{
 			return new DesignerObjectEnumerator(this);
-		}
-
-		public void Remove(IDesignerObject value)
-		{
-			List.Remove(value);
 		}
 
 		/// <summary>

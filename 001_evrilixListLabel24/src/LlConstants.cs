@@ -268,8 +268,6 @@ namespace evrilix.ListLabel24
 	internal static class LlErrorCode
 	{
 		internal const int BadJobHandle = -1;
-		internal const int TaskActive = -2;
-		internal const int BadObjectType = -3;
 		internal const int NotYetPrinting = -7;
 		internal const int NoProject = -10;
 		internal const int Printing = -12;

@@ -57,7 +57,7 @@ int starts_with(const char *s, const char *prefix) { return strncmp(s, prefix, s
 static pthread_mutex_t g_mutex;
 static pthread_once_t g_once = PTHREAD_ONCE_INIT;
 static Job **g_jobs;
-static int g_njobs, g_nextHandle = 1, g_debug, g_dlgboxMode;
+static int g_njobs, g_nextHandle = 1, g_debug;
 /* options set without a job (handle -1): the defaults of the jobs opened later */
 static IntOpt *g_opts; static int g_nopts;
 static StrOpt *g_sopts; static int g_nsopts;
@@ -302,7 +302,7 @@ void LlJobClose(int hJob)
 
 int LlGetLanguage(int hJob) { JOB_BEGIN(hJob); JOB_RETURN(j->language); }
 
-int LlSetDlgboxMode(int mode) { eng_lock(); g_dlgboxMode = mode; eng_unlock(); return 0; }
+int LlSetDlgboxMode(int mode) { (void)mode; return 0; }   /* the stand-in shows no dialog boxes */
 
 int LlSetOption(int hJob, int option, intptr_t value)
 {

@@ -80,16 +80,6 @@ namespace evrilix.ListLabel24.Tests
 		}
 
 		[Fact]
-		public void AFunctionCalledWithTheWrongNumberOfParametersIsReported()
-		{
-			using (var ll = new ListLabel())
-			{
-				ll.DesignerFunctions.Add(Twice());
-				Assert.Equal("wrong number of parameters for Twice: 2 given, 1 to 1 expected", Message(() => ll.EvaluateExpression("Twice(1, 2)", false)));
-			}
-		}
-
-		[Fact]
 		public void AnUnknownIdentifierIsReported()
 		{
 			using (var ll = new ListLabel())
@@ -125,6 +115,7 @@ namespace evrilix.ListLabel24.Tests
 				ll.Evaluate += (s, e) => e.NewValue = e.Contents;
 				Assert.Equal("X1", ll.EvaluateExpression("Upper(External$('x'))", false));
 				Assert.Equal("unknown function Lower", Message(() => ll.EvaluateExpression("Lower(Name)", false)));
+				Assert.Equal("wrong number of parameters for Twice: 2 given, 1 to 1 expected", Message(() => ll.EvaluateExpression("Twice(1, 2)", false)));
 				Assert.Equal("wrong type of parameter 1 of Twice", Message(() => ll.EvaluateExpression("Twice(Name)", false)));
 				Assert.Equal("wrong type of parameter 2 of Upper", Message(() => ll.EvaluateExpression("Upper(Name, 'x')", false)));
 				Assert.Equal("wrong type of parameter 1 of Twice", Message(() => ll.EvaluateExpression("Twice(Upper(Name))", false)));

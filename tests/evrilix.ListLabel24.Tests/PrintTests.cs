@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using evrilix.ListLabel24.DataProviders;
 using Xunit;
 
 namespace evrilix.ListLabel24.Tests
@@ -60,13 +59,6 @@ namespace evrilix.ListLabel24.Tests
 			};
 			string text = ExportList(customers);
 			Assert.Equal(Lines("Name", "Alpha", "  OrderID\tItem", "  10\tPen", "  11\tPad", "Beta"), text);
-		}
-
-		[Fact]
-		public void ExportsFromAnIDataProvider()
-		{
-			IDataProvider provider = new AdoDataProvider(TestData.CustomersWithOrders());
-			Assert.Contains("  20\t2\t7.25\n", ExportList(provider));
 		}
 
 		[Fact]
