@@ -437,9 +437,9 @@ void print_free(Job *j)
 
 /* ---- report parameters ---- */
 /* The values of the project's report parameters: CurrentContents when set, else the value of the
-   DefaultValues formula, whose type both take. Each one is defined as the variable named by the parameter's Identifier, and the
-   stream handed to the host has one line per parameter: '&' + name, a tab, the value (\t, \n and \\
-   escaped). */
+   DefaultValues formula, whose type both take. Each one is defined as the variable named by the parameter's
+   Identifier, and the stream handed to the host has one line per parameter: '&' + name, a tab, the value
+   (\t, \n and \\ escaped). */
 static char *collect_report_parameters(Job *j, Node *root)
 {
 	Node *list = node_find(root, "ReportParameters");
