@@ -377,10 +377,10 @@ int LlUtilsGetProjectType(int hJob, const char *file)
 	JOB_RETURN(r);
 }
 
-/* the TableIDs of all tables under n, each once, in tree order */
+/* the TableIDs of all tables under n and the child tables of its drilldown links, each once, in tree order */
 static void collect_tables(Node *n, const char ***ids, int *count)
 {
-	const char *id = strcmp(n->type, "Table") == 0 ? node_get(n, "TableID") : "";
+	const char *id = node_get(n, strcmp(n->type, "Table") == 0 ? "TableID" : "ChildTableID");
 	int seen = !*id;
 	for (int i = 0; i < *count && !seen; i++)
 		seen = strcmp((*ids)[i], id) == 0;

@@ -91,6 +91,7 @@ typedef struct Job
 	Node *project; char *projectFile;    /* the project opened with LlProjectOpen */
 	Print *print;                        /* the running print job, NULL when not printing */
 	char *previewPath;
+	char *previewProject;                /* the project of the last preview written: the viewer follows its drilldown links */
 	int outputCount;                     /* printer output files written so far */
 	Expr *exprs;                         /* parsed expressions not yet freed */
 	char *exprError;

@@ -292,7 +292,7 @@ void LlJobClose(int hJob)
 		for (int k = 0; k < j->ndict; k++) { free(j->dict[k].key); free(j->dict[k].value); }
 		for (int k = 0; k < S_COUNT; k++) free(j->scratch[k]);
 		free(j->opts); free(j->sopts); free(j->popts); free(j->psopts); free(j->xparams); free(j->dict);
-		free(j->previewPath); free(j->exprError);
+		free(j->previewPath); free(j->previewProject); free(j->exprError);
 		free(j);
 		g_jobs[i] = g_jobs[--g_njobs];
 		break;

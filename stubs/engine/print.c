@@ -785,6 +785,8 @@ int LlPrintEnd(int hJob, int pages)
 		ok = 0;
 	eng_debug("LlPrintEnd(job %d) -> '%s' (%d pages)%s", hJob, path ? path : "", p->npages, ok ? "" : " failed");
 	notify_output(j, p, path, ok);
+	if (p->mode == LL_PRINTMODE_PREVIEW || p->mode == LL_PRINTMODE_PREVIEWCONTROL)
+		set_str(&j->previewProject, p->file);
 	free(out.s);
 	free(path);
 	int r = ok ? 0 : LL_ERR_CANNOTCREATETEMPFILE;
@@ -979,10 +981,32 @@ static uint16_t *key_columns(const char *columns, const char *table)
 	return w;
 }
 
+/* the report file that the shown project's drilldown link over the relation names, beside the project; NULL if none */
+static char *linked_report(Job *j, const char *relation)
+{
+	Node *root, *links;
+	char *report = NULL;
+	if (empty(j->previewProject) || node_load(j->previewProject, &root) < 0)
+		return NULL;
+	for (int i = 0; (links = node_find(root, "DrillDownLinks")) && i < links->nitems && !report; i++)
+	{
+		const char *file = node_get(links->items[i], "ProjectFileName");
+		if (*file && strcmp(node_get(links->items[i], "RelationID"), relation) == 0)
+		{
+			char *dir = dir_of(j->previewProject);
+			report = join(dir, file);
+			free(dir);
+		}
+	}
+	node_free(root);
+	return report;
+}
+
 /* A drilldown link followed in the preview: the host prints the children of the parent row whose key is key
    (the relation's child table, with its tables and keys as the host declared them) into a preview file of
-   its own, "<preview>-<relation>.ll". The report is a list over the child table, written for the job as
-   "<preview>-<relation>.lst" and removed after it. */
+   its own, "<preview>-<relation>.ll". The report is the one that the shown project's link over the relation
+   names; without one, a list over the child table, written for the job as "<preview>-<relation>.lst" and
+   removed after it. */
 void drilldown_job(Job *j, const char *preview, const char *relation, const char *key)
 {
 	DbRelation *r = NULL;
@@ -994,26 +1018,35 @@ void drilldown_job(Job *j, const char *preview, const char *relation, const char
 		eng_debug("viewer: drilldown over the unknown relation '%s'", relation);
 		return;
 	}
-	char *base = change_ext(preview, "");
+	char *base = change_ext(preview, ""), *shown = j->previewProject, *project = linked_report(j, relation);
 	Buf b = { 0 };
-	buf_printf(&b, "%s-%s.lst", base, relation);
-	char *project = buf_take(&b);
 	buf_printf(&b, "%s-%s.ll", base, relation);
 	char *file = buf_take(&b);
-	Node *root = node_new("Project");
-	node_set(root, "ProjectType", project_type_name(LL_PROJECT_LIST));
-	int *path = calloc(j->nrels + 1, sizeof *path);
-	add_table(j, node_child(node_add(node_child(root, "Objects"), "ReportContainer"), "SubItems"), r->child, NULL, path, 0);
-	int saved = node_save(root, project);
+	Node *root = NULL;
+	int *path = NULL, saved = 0;
+	if (!project)
+	{
+		buf_printf(&b, "%s-%s.lst", base, relation);
+		project = buf_take(&b);
+		root = node_new("Project");
+		node_set(root, "ProjectType", project_type_name(LL_PROJECT_LIST));
+		path = calloc(j->nrels + 1, sizeof *path);
+		add_table(j, node_child(node_add(node_child(root, "Objects"), "ReportContainer"), "SubItems"), r->child, NULL, path, 0);
+		saved = node_save(root, project);
+	}
 	uint16_t *none = utf16("");
 	DrilldownJobInfo info = { 1, ++g_lastJobId, 0, utf16(r->child), utf16(r->id), utf16(r->parent),
 		key_columns(r->parentCols, r->parent), key_columns(r->childCols, r->child), utf16(key), utf16(file), none,
 		0, 0, utf16(project), none };
+	j->previewProject = NULL;   /* the drilldown's own preview is not the one shown */
 	intptr_t started = saved < 0 ? 0 : notify(j, LL_NTFYDRILLDOWNJOB, (intptr_t)&info);   /* redeclares the tables */
 	info.function = 2;
 	notify(j, LL_NTFYDRILLDOWNJOB, (intptr_t)&info);
+	free(j->previewProject);
+	j->previewProject = shown;
 	eng_debug("viewer: drilldown %s=%s %s '%s'", relation, key, started ? "printed by the host into" : "not started by the host for", file);
-	unlink(project);
+	if (root)
+		unlink(project);
 	free(info.tableName); free(info.relationName); free(info.parentTableName); free(info.parentKey);
 	free(info.childKey); free(info.keyValue); free(info.previewFileName); free(info.projectFileName);
 	free(none); free(path); node_free(root); free(base); free(project); free(file);

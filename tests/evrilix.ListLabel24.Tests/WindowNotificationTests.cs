@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using evrilix.ListLabel24.Dom;
 using Xunit;
 
 namespace evrilix.ListLabel24.Tests
@@ -123,12 +124,35 @@ namespace evrilix.ListLabel24.Tests
 		}
 
 		[Fact]
-		public void ADrilldownLinkFollowedInThePreviewPrintsTheChildRowsOfTheClickedKey()
+		public void ADrilldownLinkFollowedInThePreviewPrintsTheLinkedReportWithTheChildRowsOfTheClickedKey()
 		{
 			string folder = TestData.NewFolder();
-			string log = Run("drilldown:Customers2Orders=2", ll => { }, preview: true, data: TestData.CustomersWithOrders(), folder: folder);
+			string log = Run("drilldown:Customers2Orders=2", ll =>
+			{
+				CreateList(ll, Path.Combine(folder, "orders.lst"), "Orders", "Orders.OrderID", "Orders.Total").Dispose();
+				using (ProjectList customers = CreateList(ll, Path.Combine(folder, "report.lst"), "Customers", "Customers.Name"))
+				{
+					new DrillDownLink(customers.DrillDownLinks) { RelationId = "Customers2Orders", ParentTableId = "Customers", ChildTableId = "Orders",
+						ParentKeyField = "Customers.CustomerID", ChildKeyField = "Orders.CustomerID", ProjectFileName = "orders.lst" };
+					customers.Save();
+				}
+			}, preview: true, data: TestData.CustomersWithOrders(), folder: folder);
 			Assert.Contains("viewer: drilldown Customers2Orders=2 printed by the host", log);
-			Assert.Equal("OrderID\tCustomerID\tTotal\n20\t2\t7.25\n", File.ReadAllText(Path.Combine(folder, "report-Customers2Orders.ll")));
+			Assert.Equal("20\t7.25\n", File.ReadAllText(Path.Combine(folder, "report-Customers2Orders.ll")));
+		}
+
+		/// <summary>A saved list over one table whose data line shows the fields.</summary>
+		private static ProjectList CreateList(ListLabel ll, string file, string table, params string[] fields)
+		{
+			var project = new ProjectList(ll);
+			project.Create(file);
+			SubItemTable list = project.Objects.AddNewReportContainer().SubItems.AddNewTable();
+			list.TableId = table;
+			TableLineData data = list.Lines.Data.AddNew();
+			foreach (string field in fields)
+				data.Fields.AddNewText().Contents = field;
+			project.Save();
+			return project;
 		}
 	}
 }
