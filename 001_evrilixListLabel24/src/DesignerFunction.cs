@@ -71,19 +71,19 @@ namespace evrilix.ListLabel24
 		/// </summary>
 		public void CleanUp()
 		{
-			// The first failing delete ends the loop and is only logged, so later files stay on
-			// disk. Entries are not removed, so a second call tries the same paths again.
-			try
+			// A failing delete is only logged, and the next file is tried. Entries are not removed,
+			// so a second call tries the same paths again.
+			foreach (KeyValuePair<string, FunctionBitmapResultCache> pair in _funcBitmapResultCache)
 			{
-				foreach (KeyValuePair<string, FunctionBitmapResultCache> pair in _funcBitmapResultCache)
+				try
 				{
 					// pVarRes of a cache entry is always the temp file path string.
 					System.IO.File.Delete(pair.Value.pVarRes.ToString());
 				}
-			}
-			catch (Exception e)
-			{
-				LoggingHelper.LogExceptionDetails(e, null);
+				catch (Exception e)
+				{
+					LoggingHelper.LogExceptionDetails(e, null);
+				}
 			}
 		}
 
@@ -113,9 +113,8 @@ namespace evrilix.ListLabel24
 
 				case LLDESIGN_GLOBALGET_NATIVESOURCE:
 					// Answers 1 only when the name starts with "Native" and the object behind the
-					// evaluation handler is a ListLabel. The handler is inspected only when the
-					// name matches.
-					pnValue = this.FunctionName.StartsWith("Native") && typeof(ListLabel).IsAssignableFrom(this.EvaluateFunction.Target.GetType()) ? 1 : 0;
+					// evaluation handler is a ListLabel; no handler, or a static one, answers 0.
+					pnValue = this.FunctionName.StartsWith("Native") && typeof(ListLabel).IsAssignableFrom(this.EvaluateFunction?.Target?.GetType()) ? 1 : 0;
 					break;
 
 				default:
@@ -300,8 +299,8 @@ namespace evrilix.ListLabel24
 						if (e.ResultValue is Bitmap)
 						{
 							// Null arguments become empty strings. For example, arguments 5, null,
-							// "a" and null give the key "5__a_".
-							string funcArgs = string.Format("{0}_{1}_{2}_{3}",
+							// "a" and null give the key "5\0\0a\0".
+							string funcArgs = string.Format("{0}\0{1}\0{2}\0{3}",
 								VarArg1 != null ? VarArg1.ToString() : string.Empty,
 								VarArg2 != null ? VarArg2.ToString() : string.Empty,
 								VarArg3 != null ? VarArg3.ToString() : string.Empty,

@@ -10,7 +10,9 @@ namespace evrilix.ListLabel24
     using System.Drawing.Imaging;
     using System.Reflection;
     using System.Runtime;
+    using System.Linq;
     using System.Runtime.InteropServices;
+    using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
 
     [CLSCompliant(true), ComVisible(true)]
@@ -224,12 +226,14 @@ namespace evrilix.ListLabel24
 
 
                 case ObjectOptionRibbonSmallBitmapHBITMAP:
-                    pnValue = SmallRibbonImage != null ? new Bitmap(SmallRibbonImage).GetHbitmap() : IntPtr.Zero;
+                    using (Bitmap bitmap = SmallRibbonImage != null ? new Bitmap(SmallRibbonImage) : null)
+                        pnValue = bitmap != null ? bitmap.GetHbitmap() : IntPtr.Zero;
                     break;
 
 
                 case ObjectOptionRibbonLargeBitmapHBITMAP:
-                    pnValue = LargeRibbonImage != null ? new Bitmap(LargeRibbonImage).GetHbitmap() : IntPtr.Zero;
+                    using (Bitmap bitmap = LargeRibbonImage != null ? new Bitmap(LargeRibbonImage) : null)
+                        pnValue = bitmap != null ? bitmap.GetHbitmap() : IntPtr.Zero;
                     break;
 
                 case ObjectOptionDesignerObjectForceUseOfSetOptionString:
@@ -310,17 +314,58 @@ namespace evrilix.ListLabel24
                 using (LlMemoryStream strm = new LlMemoryStream(llStrm))
                 {
                     AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
-                    BinaryFormatter bf = new BinaryFormatter();
-                    this._objectProperties = (System.Collections.IDictionary)bf.Deserialize(strm);
-                    OnObjectPropertiesLoaded();
-                    AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+                    try
+                    {
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new ObjectPropertiesBinder(GetType().Assembly) };
+                        this._objectProperties = (System.Collections.IDictionary)bf.Deserialize(strm);
+                        OnObjectPropertiesLoaded();
+                    }
+                    finally
+                    {
+                        AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+                    }
                 }
             }
             catch (Exception ex)
             {
                 LoggingHelper.LogExceptionDetails(ex, null);
+                return E_FAIL;
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Binds the types an object's properties are stored with: plain values (primitives, strings, decimals,
+        /// dates, time spans, GUIDs, enums), the framework's collections of them, System.Drawing's types and the
+        /// types of the designer object's own assembly. Any other type in the stream is refused.
+        /// </summary>
+        private sealed class ObjectPropertiesBinder : SerializationBinder
+        {
+            private readonly Assembly _ownAssembly;
+
+            internal ObjectPropertiesBinder(Assembly ownAssembly)
+            {
+                _ownAssembly = ownAssembly;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("The type '" + typeName + "' is not allowed in the properties of a designer object.");
+                return type;
+            }
+
+            private bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType && !type.GetGenericArguments().All(IsAllowed))
+                    return false;
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid)
+                    || (type.Assembly == typeof(object).Assembly && (type.Namespace == "System.Collections" || type.Namespace == "System.Collections.Generic"))
+                    || type.Assembly == typeof(Color).Assembly || type.Assembly == _ownAssembly;
+            }
         }
 
         private static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
@@ -572,6 +617,7 @@ namespace evrilix.ListLabel24
 
         int IDesignerObject.SetFont(IntPtr pLF, int nSize, IntPtr rgbColor)
         {
+            this.Font?.Dispose();
             this.Font = Font.FromLogFont(pLF);
             return 0;
         }

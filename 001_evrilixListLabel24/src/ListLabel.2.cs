@@ -781,11 +781,9 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                                 string originalRelationNameParentTableColumn = relation.ParentTableName + "." + relation.ParentColumnName;
                                 this._originalRelationQualifiersDictionary[originalRelationNameChildTableColumn.Replace('\t', '_')] = originalRelationNameChildTableColumn;
                                 this._originalRelationQualifiersDictionary[originalRelationNameParentTableColumn.Replace('\t', '_')] = originalRelationNameParentTableColumn;
-
-                                baseName = baseName.Replace('\t', '_');
                             }
 
-                            key = baseName + ":";
+                            key = baseName.Replace('\t', '_') + ":";
                         }
                         else
                         {

@@ -639,12 +639,12 @@ namespace evrilix.ListLabel24
             if (!WebDesignerMode)
             {
                 // The file dialog may replace tempProjFile. The layout is then opened under the
-                // chosen name, while SaveFilename still gets the passed name.
+                // chosen name, which SaveFilename gets as well.
                 if (showFileSelect)
                     Core.LlSelectFileDlgTitleEx(Core.GetActiveWindow(), designerTitle, projectType, ref tempProjFile);
 
                 if (SaveFilename != null)
-                    OnSaveFilename(new SaveFilenameEventArgs(projectFile, false));
+                    OnSaveFilename(new SaveFilenameEventArgs(tempProjFile, false));
             }
 
             DisposableTable dt;

@@ -501,16 +501,15 @@ namespace evrilix.ListLabel24
                             _logger = null;
                     }
 
-                    // Temporary files are deleted on a best-effort basis. An IOException is
-                    // swallowed, but any other exception, such as an access error, leaves Dispose
-                    // from here on.
+                    // Temporary files are deleted on a best-effort basis: a file in use or without
+                    // access rights stays.
                     foreach(string fileName in _filesToDelete)
                     {
                         try
                         {
                             File.Delete(fileName);
                         }
-                        catch(IOException)
+                        catch(Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                         {
                             // ignore
                         }

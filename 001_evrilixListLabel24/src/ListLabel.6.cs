@@ -738,11 +738,11 @@ namespace evrilix.ListLabel24
                     StreamSerializationHelper.FileToStream(exportConfiguration.Path, exportConfiguration.ExportStream, true);
                 }
                 #endregion
-                // reset options
-                Core.Options = null;
             }
             finally
             {
+                // reset options, also when printing failed
+                Core.Options = null;
                 // remove temp result file
                 if (exportConfiguration != null && exportConfiguration.ExportStream != null && File.Exists(exportConfiguration.Path))
                 {
@@ -1377,9 +1377,10 @@ namespace evrilix.ListLabel24
             #region export.target message overring
             // Thrown only in web apps on the path without ExportPrintJobOptions, when exporting
             // with neither ExportOptions entries nor a DefinePrintOptions handler that could
-            // supply a target. The print job has already been started at this point.
+            // supply a target. The print job has already been started at this point and is ended.
             if (!(Core.Options is ExportPrintJobOptions) && IsRunningInWebApp() && printMode == LlPrintMode.Export && ExportOptions.Count == 0 && DefinePrintOptions == null)
             {
+                Core.LlPrintAbort();
                 throw new LL_NoDestination_Exception("No destination error - make sure to add \"Export.File\", \"Export.Target\" and \"Export.Path\" to the ExportOptions enumeration!");
             }
             #endregion

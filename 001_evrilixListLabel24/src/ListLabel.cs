@@ -276,7 +276,7 @@ namespace evrilix.ListLabel24
 				{
 					RowsSub = currentTable.Rows.GetEnumerator();
 					// Master-as-variables needs at least one master row; an empty table ends the
-					// job with a no-data error.
+					// job it started with a no-data error.
 					if (RowsSub.MoveNext())
 					{
 						using (var currentRowWrapper = new DisposableTableRow(RowsSub.Current))
@@ -286,6 +286,8 @@ namespace evrilix.ListLabel24
 					}
 					else
 					{
+						RowsSub.Dispose();
+						Core.LlPrintAbort();
 						throw new LL_NoData_Exception("Database contains no data or is not accessible.");
 					}
 				}
@@ -356,6 +358,8 @@ namespace evrilix.ListLabel24
 								{
 									string sSortOrder = Core.LlPrintDbGetCurrentTableSortOrder();
 									IEnumerator<ITableRow> detailRows;
+									// the table of the previous root table is done
+									DisposableTable.TryDispose(ref detailTable);
 
 									lock (_lockObject)
 									{
@@ -832,7 +836,7 @@ namespace evrilix.ListLabel24
 				}
 				if (SaveFilename != null)
 				{
-					OnSaveFilename(new SaveFilenameEventArgs(projectFile, false));
+					OnSaveFilename(new SaveFilenameEventArgs(actualProjectFile, false));
 				}
 			}
 

@@ -269,10 +269,9 @@ namespace evrilix.ListLabel24
             IntPtr len = IntPtr.Zero;
             LlFieldType fieldtype = LlFieldType.Unknown;
 
-            // The do-while reads the first entry before the context is tested, so it assumes
-            // LlEnumGetFirstField returns at least one entry.
+            // No field of the type gives a zero context and no entry.
             IntPtr context = Core.LlEnumGetFirstField(fieldType);
-            do
+            while (context != IntPtr.Zero)
             {
                 Core.LlEnumGetEntry(context, ref name, ref type, ref len, ref fieldtype);
 
@@ -281,7 +280,7 @@ namespace evrilix.ListLabel24
 
                 context = Core.LlEnumGetNextEntry(context, fieldType);
 
-            } while (context != IntPtr.Zero);
+            }
         }
 
         void designerFunction_ParameterAutoCompleteNumeric(object sender, ParameterAutoCompleteEventArgs e)
@@ -516,26 +515,22 @@ namespace evrilix.ListLabel24
             else
             {
                 string id = string.Empty;
-                // Only while printing is a row id fetched, and only when lastId is non-empty;
-                // otherwise id stays empty, and the fetched id is kept in lastId so the next
-                // evaluation of the same expression reuses the non-empty check.
+                // Only while printing is a row id fetched; otherwise id stays empty. The fetched
+                // id is kept in lastId.
                 if (this.Core.IsPrinting) //对于需要拉取条目信息的请求，只有在打印会话状态下才可以取得ID信息。除此之外的统一返回空的ID。
                 {
-                    if (lastId.Length > 0)
+                    // The id is read from the "__LL__ID" field of the table currently being
+                    // printed, so it reflects the row that is current at the moment of
+                    // evaluation.
+                    // a table without that field (a DbCommandSetDataProvider's) has no row id: id stays empty
+                    try
                     {
-                        // The id is read from the "__LL__ID" field of the table currently being
-                        // printed, so it reflects the row that is current at the moment of
-                        // evaluation.
-                        // a table without that field (a DbCommandSetDataProvider's) has no row id: id stays empty
-                        try
-                        {
-                            id = this.Core.LlGetFieldContents(this.Core.LlPrintDbGetCurrentTable() + ".__LL__ID", false);
-                        }
-                        catch (LL_Parameter_Exception)
-                        {
-                        }
-                        lastId = id;  // 缓存ID用于同表达式的下一次求解
+                        id = this.Core.LlGetFieldContents(this.Core.LlPrintDbGetCurrentTable() + ".__LL__ID", false);
                     }
+                    catch (LL_Parameter_Exception)
+                    {
+                    }
+                    lastId = id;  // 缓存ID用于同表达式的下一次求解
                 }
 
                 return new ExecuteNativeAggregateFunctionArguments(this.GetNativeAggregateFunctionByName(args.FunctionName), tableName, filter, this.Core.LlExprGetUsedVars(args.Parameter1.ToString(), true), forceTotalRow, tableLoaderFilter, tableLoaderFilterValues, (string)args.Parameter1, (string)args.Parameter2, id);

@@ -69,6 +69,12 @@ namespace evrilix.ListLabel24.Tests
 				target.Regions.Clear();
 				Assert.Equal(new[] { "Standard" }, target.Regions.Cast<Region>().Select(r => r.Name));
 				Assert.Equal(1, target.GetObject("Regions").ItemCount);
+				using (var ll3 = new ListLabel())
+				using (ProjectList empty = Create(ll3))
+				{
+					empty.Regions.AddNew().Name = "First";
+					Assert.Equal(new[] { "First" }, empty.Regions.Cast<Region>().Select(r => r.Name));
+				}
 
 				// layers from a template are not copied
 				source.Layers.AddNew().Name = "Front";
@@ -116,9 +122,6 @@ namespace evrilix.ListLabel24.Tests
 					Activator.CreateInstance(typed.GetType(), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { switched }, null);
 					Assert.Equal(typed.GetType(), CallHelper("SafeChartEngineCast", switched).GetType());
 
-					// the type cast knows no R-script code
-					if (type == LlChartType.Rscript)
-						continue;
 					Assert.Equal(type, CallHelper("SafeChartTypeCast", written));
 					Assert.Equal(type, CallHelper("SafeChartTypeCast", switched));
 				}

@@ -214,7 +214,24 @@ namespace evrilix.ListLabel24.Tests
 			DataSet data = TestData.CustomersWithOrders();
 			data.Tables["Orders"].Columns.Add("__LL__ID", typeof(string), "OrderID");   // the row id a native aggregate call carries
 			var provider = new SummingProvider(data);
-			string text = PrintOrders(provider, null, null, "Orders.OrderID", "NativeSum(Orders.Total, 'Orders.Total > 10')");
+			var laterIds = new List<string>();
+			string text = PrintOrders(provider, null, ll =>
+			{
+				// after a print of a table without row ids (Customers), the next one carries its rows' ids again
+				string customers = Path.Combine(ll.ExportOptions[LlExportOption.ExportPath], "customers.lst");
+				using (var project = new ProjectList(ll))
+				{
+					project.Create(customers);
+					SubItemTable table = project.Objects.AddNewReportContainer().SubItems.AddNewTable();
+					table.TableId = "Customers";
+					table.Lines.Data.AddNew().Fields.AddNewText().Contents = "NativeSum(Orders.Total, 'Orders.Total > 10')";
+					project.Save();
+				}
+				ll.Print(LlProject.List, customers, false, LlPrintMode.Export);
+				int calls = provider.Calls.Count;
+				ll.Print(LlProject.List, Path.Combine(ll.ExportOptions[LlExportOption.ExportPath], "orders.lst"), false, LlPrintMode.Export);
+				laterIds.AddRange(provider.Calls.Skip(calls).Select(c => c.CurrentId));
+			}, "Orders.OrderID", "NativeSum(Orders.Total, 'Orders.Total > 10')");
 			Assert.Equal("10\t111.5\n11\t111.5\n20\t111.5\n", text);
 			ExecuteNativeAggregateFunctionArguments call = provider.Calls[0];
 			Assert.Equal(NativeAggregateFunction.Sum, call.Function);
@@ -224,7 +241,8 @@ namespace evrilix.ListLabel24.Tests
 			Assert.Equal(new object[] { 10.0 }, call.FilterParameters);
 			Assert.Equal(new[] { "Orders.Total" }, call.UsedVariables);
 			Assert.Equal("Orders.Total > 10", call.Parameter2);
-			Assert.Equal(new[] { "10", "11", "20" }, provider.Calls.Select(c => c.CurrentId));
+			Assert.Equal(new[] { "10", "11", "20" }, provider.Calls.Take(3).Select(c => c.CurrentId));
+			Assert.Equal(new[] { "10", "11", "20" }, laterIds);
 		}
 
 		[Fact]

@@ -61,6 +61,25 @@ namespace evrilix.ListLabel24.Tests
 		internal static SubItemTable FirstTable(ProjectList project) => (SubItemTable)((ObjectReportContainer)project.Objects[0]).SubItems[0];
 
 		[Fact]
+		public void AnEmptyMasterTableEndsTheJobItStartedSoTheNextPrintRuns()
+		{
+			string folder = TestData.NewFolder();
+			DataSet data = TestData.CustomersWithOrders();
+			data.Tables["Orders"].Rows.Clear();
+			data.Tables["Customers"].Rows.Clear();
+			using (var ll = TestData.Exporting(data, folder))
+			{
+				ll.DataMember = "Customers";
+				ll.AutoMasterMode = LlAutoMasterMode.AsVariables;
+				Assert.Throws<LL_NoData_Exception>(() => ll.Print(LlProject.List, Path.Combine(folder, "report.lst"), false, LlPrintMode.Export));
+				data.Tables["Customers"].Rows.Add(1, "Alpha");
+				data.Tables["Orders"].Rows.Add(10, 1, 99.5);
+				ll.Print(LlProject.List, Path.Combine(folder, "report.lst"), false, LlPrintMode.Export);
+			}
+			Assert.Equal("OrderID\tCustomerID\tTotal\n10\t1\t99.5\n", File.ReadAllText(Path.Combine(folder, "out.txt")));
+		}
+
+		[Fact]
 		public void TheSortOrderOfTheProjectsTableSortsItsRows()
 		{
 			string text = ExportEdited(TestData.CustomersWithOrders().Tables["Customers"], project => FirstTable(project).SortOrderId = "Name DESC");

@@ -95,8 +95,16 @@ namespace evrilix.ListLabel24.Tests
 				var stream = new MemoryStream();
 				ll.Export(new ExportConfiguration(LlExportTarget.ExportTxt, stream, new MemoryStream(File.ReadAllBytes(project))));
 				Assert.Equal(File.ReadAllText(Path.Combine(folder, "result.txt")), new StreamReader(stream).ReadToEnd());
+
+				// a failed export leaves its options to no later print
+				Assert.ThrowsAny<ListLabelException>(() => ll.Export(new ExportConfiguration(LlExportTarget.ExportTxt, Path.Combine(folder, "none", "result.txt"), project)));
+				ll.ExportOptions.Add(LlExportOption.ExportTarget, "TXT");
+				ll.ExportOptions.Add(LlExportOption.ExportPath, folder);
+				ll.ExportOptions.Add(LlExportOption.ExportFile, "printed.txt");
+				ll.Print(LlProject.List, project, false, LlPrintMode.Export);
 			}
 			Assert.Equal(Lines("CustomerID\tName", "1\tAlpha", "2\tBeta"), File.ReadAllText(Path.Combine(folder, "result.txt")));
+			Assert.Equal(File.ReadAllText(Path.Combine(folder, "result.txt")), File.ReadAllText(Path.Combine(folder, "printed.txt")));
 		}
 
 		[Fact]

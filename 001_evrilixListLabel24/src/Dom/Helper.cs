@@ -345,17 +345,21 @@ namespace evrilix.ListLabel24.Dom
                         }
                         break;
                     }
+
+                case "9":
+                    {
+                        return LlChartType.Rscript;
+                    }
             }
-            // Reached for any unmapped code, including ChartType "9" and "-1", which
+            // Reached for any unmapped code, including ChartType "-1", which
             // AdjustChartDefinitionSettings does write. Callers must expect an exception for
-            // those.
+            // it.
             throw new System.NotImplementedException();
         }
 
         /// <summary>
         /// Wraps the chart engine in the subclass matching its stored codes, following the same
-        /// decision tree as SafeChartTypeCast. It also handles ChartType "9", which
-        /// SafeChartTypeCast does not.
+        /// decision tree as SafeChartTypeCast.
         /// </summary>
         public static PropertyChartEngineBase SafeChartEngineCast(PropertyChartEngineBase input)
         {

@@ -16,11 +16,11 @@ namespace evrilix.ListLabel24.Dom
 
         /// <summary>
         /// An index at or past Count is clamped to Count - 1, so even appending inserts before the
-        /// current last region. With an empty collection this yields index -1.
+        /// current last region. An empty collection gets its first region at index 0.
         /// </summary>
         protected void Initialize(CollectionRegions regionCollection, int index)
         {
-            if (index >= regionCollection.Count)
+            if (index >= regionCollection.Count && regionCollection.Count > 0)
             {
                 index = regionCollection.Count - 1;
             }
