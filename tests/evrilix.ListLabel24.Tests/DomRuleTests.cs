@@ -209,5 +209,18 @@ namespace evrilix.ListLabel24.Tests
 				entries.Add(field.GetType().Name);
 			return entries.ToArray();
 		}
+
+		[Fact]
+		public void ANumberParameterWithoutDefaultAndAChoicesFieldWithoutTableBecomeReportParameters()
+		{
+			using (var ll = new ListLabel())
+			using (ProjectList project = Create(ll))
+			{
+				new DataProviders.DatasourceParameterDomBuilder().CreateReportParametersForDatasourceParameters(new[] {
+					new DataProviders.DatasourceParameter { Name = "Limit", Format = DataProviders.DatasourceParameterType.Number },
+					new DataProviders.DatasourceParameter { Name = "City", DefaultValue = "Oslo", ChoicesField = "City" } }, project, false);
+				Assert.Equal("|", project.ReportParameters[0].DefaultValues.Data + "|" + project.ReportParameters[1].Source.TableId);
+			}
+		}
 	}
 }

@@ -128,6 +128,24 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 		}
 
 		[Fact]
+		public void AParameterOfTwoCommandsIsListedOnceAndValuesBeforeAnyBindingChangeNothing()
+		{
+			using (var provider = new DbCommandSetDataProvider())
+			{
+				IParameterBinder binder = ((ISupportsParameters)provider).ParameterBinder;
+				binder.UpdateParameterValues(new Dictionary<string, object> { { "Country", "FR" } });
+				foreach (string table in new[] { "customers", "others" })
+				{
+					var command = Sql("SELECT name FROM ll24_sql.customers WHERE country = @country");
+					command.Parameters.AddWithValue("country", "{{Country=DE}}");
+					provider.AddCommand(command, table);
+					((IDataProvider)provider).GetTable(table);
+				}
+				Assert.Equal("Country", binder.GetParameters().Single().Name);
+			}
+		}
+
+		[Fact]
 		public void TheDatabaseComputesNativeAggregatesOfATableAndOfAParentsChildren()
 		{
 			using (var provider = Shop())
@@ -283,6 +301,10 @@ INSERT INTO ll24_sql.orders VALUES (10, 1, 99.5), (11, 1, 12), (20, 2, 7.25), (3
 				Assert.Throws<LL_BadDatabaseStructure_Exception>(() => provider.AddCommand(Sql("SELECT * FROM ll24_sql.\"orders;\""), "orders"));
 				provider.AddRelation("customers2suppliers", "customers", "suppliers", "customerid", "customerid");
 				Assert.Equal("customerid\tname\tcountry\n1\tAlpha\tDE\n2\tBeta\tFR\n3\tgamma\tDE\n", Export(provider));
+				// no pattern: no validation
+				provider.RegExForTableName = null;
+				provider.AddCommand(Sql("SELECT * FROM ll24_sql.orders"), "orders");
+				provider.AddRelation("customers2orders", "customers", "orders", "customerid", "customer id;");
 			}
 		}
 

@@ -114,8 +114,8 @@ namespace evrilix.ListLabel24.DataProviders
 				reportParam.Source.SourceType = Dom.LlDomSourceType.Database;
 				reportParam.AllowMultipleValues = datasourceParameter.MultiSelect ? "True" : "False";
 				// ChoicesField is "Table.Field" optionally with relation suffixes; the table id is
-				// everything before the first dot.
-				reportParam.Source.TableId = datasourceParameter.ChoicesField.Substring(0, datasourceParameter.ChoicesField.IndexOf('.'));
+				// everything before the first dot (none for a field without a dot).
+				reportParam.Source.TableId = datasourceParameter.ChoicesField.Substring(0, Math.Max(0, datasourceParameter.ChoicesField.IndexOf('.')));
 				reportParam.Source.Field = datasourceParameter.ChoicesField;
 			}
 			else
@@ -134,6 +134,9 @@ namespace evrilix.ListLabel24.DataProviders
 					return "\"" + (input ?? string.Empty).Replace("\"", "\" + '\"' + \"") + "\"";
 				case DatasourceParameterType.Number:
 					{
+						// A missing value gives an empty formula, as a missing text gives an empty text.
+						if (input == null)
+							return string.Empty;
 						double numbercheck;
 						// Invariant culture keeps "1.5" valid whatever the machine locale; the
 						// input is returned unchanged as the formula.

@@ -414,10 +414,10 @@ namespace evrilix.ListLabel24.DataProviders
             Logger.Info(LogCategory.DataProvider, "AddRelation('{0}': [{1}].{2}.{3} <-> [{4}].{5}.{6})",
                 relationName, parentTableSchema, parentTableName, parentColumnName, childTableSchema, childTableName, childColumnName);
 
-            if (!DisableIdentifierValidation)
+            if (!DisableIdentifierValidation && RegExForTableName != null)
             {
                 // Every table and column name, and each schema that is not null, must match
-                // RegExForTableName before the relation is stored.
+                // RegExForTableName (unless it is null) before the relation is stored.
                 Regex patternChecker = new Regex(this.RegExForTableName, RegexOptions.CultureInvariant);
                 // Validate physical tablename, column names and schemata
                 if (!patternChecker.IsMatch(parentTableName) || !patternChecker.IsMatch(childTableName) || !patternChecker.IsMatch(parentColumnName) || !patternChecker.IsMatch(childColumnName)
@@ -492,18 +492,22 @@ namespace evrilix.ListLabel24.DataProviders
                 if (table.TableName == tableName)
                 {
                     // Command parameters are handed to the binder once per table name, on first
-                    // request rather than in AddCommand. CommandMap always has an entry here,
-                    // because AddCommand adds to both collections.
-                    if (!_tablesWithResolvedParameters.Contains(tableName))
+                    // request rather than in AddCommand, under a lock as GetTable may run on
+                    // several threads. CommandMap always has an entry here, because AddCommand
+                    // adds to both collections.
+                    lock (_tablesWithResolvedParameters)
                     {
-                        // the parameters of the command will not have been processed by LL because they were part of the command, not the provider
-                        // so we need to do it on first access of the table
-                        var tableCommand = CommandMap[tableName];
+                        if (!_tablesWithResolvedParameters.Contains(tableName))
+                        {
+                            // the parameters of the command will not have been processed by LL because they were part of the command, not the provider
+                            // so we need to do it on first access of the table
+                            var tableCommand = CommandMap[tableName];
 
-                        // the base command was saved in the CommandMap, so this will actually work
-                        BuildDatasourceParametersForCommandParameters(tableCommand);
-                        
-                        _tablesWithResolvedParameters.Add(tableName);
+                            // the base command was saved in the CommandMap, so this will actually work
+                            BuildDatasourceParametersForCommandParameters(tableCommand);
+                            
+                            _tablesWithResolvedParameters.Add(tableName);
+                        }
                     }
                     // Each caller gets a clone, so the master instance in _tables is never handed
                     // out.
@@ -832,7 +836,7 @@ namespace evrilix.ListLabel24.DataProviders
         /// </summary>
         private void ExtractSchemaAndName(string fromToken, string identifierPattern, ref string physicalTableName, ref string physicalSchema)
         {
-            bool validateIdentifiers = !DisableIdentifierValidation;
+            bool validateIdentifiers = !DisableIdentifierValidation && RegExForTableName != null;
 
             // query is like this:
             // SELECT * FROM any_schema.table identifier ...
@@ -898,8 +902,8 @@ namespace evrilix.ListLabel24.DataProviders
                 }
             }
 
-            // Validation runs unless DisableIdentifierValidation is set or the names could not be
-            // extracted. An empty or null name or schema is not checked.
+            // Validation runs unless DisableIdentifierValidation is set, RegExForTableName is null
+            // or the names could not be extracted. An empty or null name or schema is not checked.
             if (validateIdentifiers)
             {
                 Regex patternChecker = new Regex(this.RegExForTableName, RegexOptions.CultureInvariant);

@@ -95,9 +95,9 @@ namespace evrilix.ListLabel24.DataProviders
 			{
 				if (_managedParameters == null)
 					_managedParameters = new List<DatasourceParameter>();
-				// A parameter used by two properties is added twice here, so GetParameters can
-				// return duplicate names.
-				_managedParameters.Add(param);
+				// A parameter used by two properties, or twice in one, is listed once.
+				if (!_parameterToDependentProperties.ContainsKey(param.Name))
+					_managedParameters.Add(param);
 
 				List<ParameterBinding> boundPropertiesForParameter;
 				if (!_parameterToDependentProperties.TryGetValue(param.Name, out boundPropertiesForParameter))
@@ -170,9 +170,8 @@ namespace evrilix.ListLabel24.DataProviders
 			foreach (var kvp in changedParameters)
 			{
 				List<ParameterBinding> boundProperties;
-				// Also throws when nothing has been bound, since the index dictionary is still
-				// null.
-				if (_parameterToDependentProperties.TryGetValue(kvp.Key, out boundProperties))
+				// Nothing has been bound while the index dictionary is still null.
+				if (_parameterToDependentProperties != null && _parameterToDependentProperties.TryGetValue(kvp.Key, out boundProperties))
 				{
 					foreach (var bp in boundProperties)
 					{

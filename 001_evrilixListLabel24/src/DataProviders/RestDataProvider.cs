@@ -74,7 +74,7 @@ namespace evrilix.ListLabel24.DataProviders
       if ( _initialized )
         return;
 
-      var webClient = new TimeoutWebClient( ConnectionTimeout ) { Headers = Headers, Encoding = Encoding.UTF8 };
+      using var webClient = new TimeoutWebClient( ConnectionTimeout ) { Headers = Headers, Encoding = Encoding.UTF8 };
 
       // Credentials are only attached when a username is given; a null username counts as empty
       // here.

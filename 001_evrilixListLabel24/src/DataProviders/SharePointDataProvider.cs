@@ -204,7 +204,7 @@ namespace evrilix.ListLabel24.DataProviders
 		internal string SendRestRequest(string request, SharePointResponseType responseType)
 		{
 			// The timeout is given in seconds, per single request.
-			TimeoutWebClient wc = new TimeoutWebClient(ConnectionTimeout);
+			using TimeoutWebClient wc = new TimeoutWebClient(ConnectionTimeout);
 			if (responseType == SharePointResponseType.Json)
 			{
 				wc.Headers.Add("accept", "application/json;odata=verbose");
