@@ -150,7 +150,7 @@ namespace evrilix.ListLabel24.DataProviders
         /// <summary>
         /// Object members become columns named with a dot path, e.g. {"a":{"b":1}} gives "a.b". A
         /// non-object value becomes a single column named by the provider's ArrayValueName under
-        /// the current prefix.
+        /// the current prefix; an array gives no column.
         /// </summary>
         private IEnumerable<ITableColumn> GetColumnsFromJsonData(JsonData data, string prefix = "")
         {
@@ -159,7 +159,11 @@ namespace evrilix.ListLabel24.DataProviders
 
             if (data == null || !data.IsObject)
             {
-                columns.Add(ColumnFromJsonData(actualPrefix + _provider.ArrayValueName, data));
+                var column = ColumnFromJsonData(actualPrefix + _provider.ArrayValueName, data);
+                if (column != null)
+                {
+                    columns.Add(column);
+                }
                 return columns.AsReadOnly();
             }
 
