@@ -16,10 +16,9 @@ namespace evrilix.ListLabel24.Web
 		private string _reportName;
 
 		/// <summary>
-		/// Static and reassigned on every Render call, so concurrent renders for different
-		/// application roots share the last written value.
+		/// The route prefix of this render, set by Render for the request it renders.
 		/// </summary>
-		internal static string BaseUrl { get; private set; }
+		internal string BaseUrl { get; private set; }
 
 		public Html5ViewerRenderer(string reportName, Html5ViewerOptions viewerOptions)
 		{
@@ -309,6 +308,7 @@ namespace evrilix.ListLabel24.Web
 			if (sr != null)
 			{
 				value = sr.ReadToEnd();
+				sr.Dispose();
 			}
 			return value;
 		}

@@ -193,6 +193,16 @@ namespace evrilix.ListLabel24.Tests
 		}
 
 		[Fact]
+		public void RequestsOfOneSessionAtOnceKeepEachOthersObjects()
+		{
+			string id = (string)StartDesigner()["Instance"];
+			string[] answers;
+			using (var http = new HttpClient(new HttpClientHandler { MaxConnectionsPerServer = 32 }))
+				answers = System.Threading.Tasks.Task.WhenAll(Enumerable.Range(0, 200).Select(i => http.GetStringAsync(_baseUrl + "WebDesigner/WebDesigner/GetDatasourcePreparationData/" + id + "/_"))).Result;
+			Assert.All(answers, answer => Assert.Equal(HttpStatusCode.OK, Get("WebDesigner/WebDesigner/GetSchemaRowAndSortDescription/" + id + "/" + JObject.Parse(answer)["t"][0]["TG"]).Status));
+		}
+
+		[Fact]
 		public void TheDesignerCountsAsStartedOnceItReportedSuccess()
 		{
 			string handler = "WebDesignerHandler/WebDesignerHandler/";
@@ -213,6 +223,7 @@ namespace evrilix.ListLabel24.Tests
 				tableGuid = ((SerializableClientTable)provider.Tables[0]).TableGuid;
 			var schema = Get("WebDesigner/WebDesigner/GetSchemaRowAndSortDescription/" + config["Instance"] + "/" + tableGuid);
 			Assert.Equal(HttpStatusCode.BadRequest, schema.Status);
+			Assert.DoesNotContain("GetSchemaRowAndSortDescription", schema.Body);
 		}
 
 		[Fact]
@@ -259,7 +270,10 @@ namespace evrilix.ListLabel24.Tests
 		public void ColumnTypesAndValuesKeepTheirTypesAcrossTheWire()
 		{
 			var table = new DataTable("All");
-			object[] values = { "text", (short)-2, 3, 4L, 5.5, new DateTime(2024, 2, 29, 13, 14, 15), new byte[] { 1, 2 }, true, 6.25m, Guid.NewGuid(), (byte)7, 8.5f, TimeSpan.FromMinutes(90), IPAddress.Parse("10.1.2.3"), 'x' };
+			// a type that no assembly name loads, only the loaded assemblies know it
+			Type emitted = System.Reflection.Emit.AssemblyBuilder.DefineDynamicAssembly(new System.Reflection.AssemblyName("Emitted"), System.Reflection.Emit.AssemblyBuilderAccess.Run)
+				.DefineDynamicModule("Emitted").DefineType("Emitted.Point", System.Reflection.TypeAttributes.Public).CreateType();
+			object[] values = { "text", (short)-2, 3, 4L, 5.5, new DateTime(2024, 2, 29, 13, 14, 15), new byte[] { 1, 2 }, true, 6.25m, Guid.NewGuid(), (byte)7, 8.5f, TimeSpan.FromMinutes(90), IPAddress.Parse("10.1.2.3"), 'x', Activator.CreateInstance(emitted) };
 			foreach (object value in values)
 				table.Columns.Add("C" + table.Columns.Count, value.GetType());
 			table.Rows.Add(values);
@@ -286,21 +300,25 @@ namespace evrilix.ListLabel24.Tests
 					if (response.StatusCode != HttpStatusCode.OK)
 						return response.StatusCode.ToString();
 					var info = JObject.Parse(Uri.UnescapeDataString(response.Content.ReadAsStringAsync().Result.Substring(WebDesignerConfig.WEBDESIGNER_CUSTOM_PROTOCOL.Length)));
-					return (WebDesignerAuthenticationModes)(int)info["AuthMode"] + " " + string.Join(";", (info["CookiesToSet"] ?? new JArray()).Select(c => c["CookieName"] + "=" + c["CookieValue"]));
+					return (WebDesignerAuthenticationModes)(int)info["AuthMode"] + " " + string.Join(";", (info["CookiesToSet"] ?? new JArray()).Select(c => c["CookieName"] + "=" + c["CookieValue"] + " " + c["CookiePath"]));
 				}
 			};
 			try
 			{
 				WebDesignerConfig.AuthenticationMode = WebDesignerAuthenticationModes.Automatic;
 				Assert.Equal("InternalServerError", Get("StartDesigner").Status.ToString());
-				Assert.Equal("Forms .AspNetCore.Cookies=f1", launch("ann", ".AspNetCore.Cookies=f1"));
+				Assert.Equal("Forms .AspNetCore.Cookies=f1 /", launch("ann", ".AspNetCore.Cookies=f1"));
 				Assert.Equal("Windows ", launch("windows", null));
 				WebDesignerConfig.AuthenticationMode = WebDesignerAuthenticationModes.AspNetIdentityOrOWIN;
-				Assert.Equal("AspNetIdentityOrOWIN .AspNetCore.ApplicationCookie=a1", launch("ann", ".AspNetCore.ApplicationCookie=a1"));
+				Assert.Equal("AspNetIdentityOrOWIN .AspNetCore.ApplicationCookie=a1 /", launch("ann", ".AspNetCore.ApplicationCookie=a1"));
+				// the session cookie reaches the designer's routes, not only the launching page
+				WebDesignerConfig.EnableSessionState = true;
+				Assert.Equal("AspNetIdentityOrOWIN .AspNetCore.ApplicationCookie=a1 /;ASP.NET_SessionId=s1 /", launch("ann", ".AspNetCore.ApplicationCookie=a1; ASP.NET_SessionId=s1"));
 			}
 			finally
 			{
 				WebDesignerConfig.AuthenticationMode = WebDesignerAuthenticationModes.None;
+				WebDesignerConfig.EnableSessionState = false;
 			}
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -150,6 +151,9 @@ namespace evrilix.ListLabel24.Tests
 			page = ViewerPage(o => { }, LlLanguage.GERMAN);
 			Assert.Contains("llLanguageFormat='DD.MM.YYYY',llLanguage='de';", page);
 			Assert.Contains("routePrefix='/app/Html5Viewer'", page);
+			// pages rendered at the same time keep their own route prefix
+			var pages = System.Threading.Tasks.Task.WhenAll(Enumerable.Range(0, 100).Select(i => Http.GetStringAsync(i % 2 == 0 ? _hosts.ExampleUrl : _hosts.ViewerUrl + "app/"))).GetAwaiter().GetResult();
+			Assert.All(Enumerable.Range(0, 100), i => Assert.Contains(i % 2 == 0 ? "routePrefix='/Html5Viewer'" : "routePrefix='/app/Html5Viewer'", pages[i]));
 
 			// without a ListLabel from the handler there is no viewer instance
 			_hosts.Options = () => new Html5ViewerOptions();

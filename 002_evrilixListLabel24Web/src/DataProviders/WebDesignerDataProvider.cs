@@ -555,6 +555,7 @@ namespace evrilix.ListLabel24.Web.DataProviders
 
             _count = count;
             _tableName = tableName;
+            _schemaRow = schemaRow;
             _sortDescriptions = sortDescriptions;
         }
         #endregion // constructors

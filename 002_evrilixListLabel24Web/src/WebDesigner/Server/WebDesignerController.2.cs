@@ -27,8 +27,9 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
     public class WebDesignerController : ControllerBase
     {
         private IMemoryCache _cache;
-        private object _locker = new object();
-        private object _locker2 = new object();
+        // Static: a controller is made for each request, and all requests of a session share its list.
+        private static object _locker = new object();
+        private static object _locker2 = new object();
 
         public WebDesignerController(IMemoryCache memoryCache)
         {
@@ -190,21 +191,25 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         /// <summary>
         /// Adds obj to the session's object list under objectId. The list is created and stored on
         /// first use. Later adds change the list object already in the cache, so they need no new
-        /// Set. Ids are not checked for duplicates; a lookup returns the first match.
+        /// Set. Ids are not checked for duplicates; a lookup returns the first match. Every use of
+        /// the list holds _locker2.
         /// </summary>
         private void AddObjectToCache(string requestId, string objectId, object obj)
         {
             var cacheObj = new LlCacheObject(objectId, obj);
 
-            var cacheList = GetObjectByIdFromCache<List<LlCacheObject>>(requestId);
-
-            if (cacheList == null)
+            lock (_locker2)
             {
-                cacheList = new List<LlCacheObject>();
-                AddObjectListToCache(requestId, cacheList);
-            }
+                var cacheList = GetObjectByIdFromCache<List<LlCacheObject>>(requestId);
 
-            cacheList.Add(cacheObj);
+                if (cacheList == null)
+                {
+                    cacheList = new List<LlCacheObject>();
+                    AddObjectListToCache(requestId, cacheList);
+                }
+
+                cacheList.Add(cacheObj);
+            }
         }
 
         /// <summary>
@@ -267,14 +272,17 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
                 // NullReferenceException.
                 var cacheList = GetObjectByIdFromCache<List<LlCacheObject>>(requestId);
 
-                foreach (LlCacheObject lco in cacheList)
+                lock (_locker2)
                 {
-                    if (lco.ObjectID == objectId)
+                    foreach (LlCacheObject lco in cacheList)
                     {
-                        // The break is needed: removing an item while the foreach keeps going
-                        // would throw on the next MoveNext.
-                        retVal = cacheList.Remove(lco);
-                        break;
+                        if (lco.ObjectID == objectId)
+                        {
+                            // The break is needed: removing an item while the foreach keeps going
+                            // would throw on the next MoveNext.
+                            retVal = cacheList.Remove(lco);
+                            break;
+                        }
                     }
                 }
 
@@ -579,12 +587,15 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             // wins.
             List<LlCacheObject> cacheList = GetObjectByIdFromCache<List<LlCacheObject>>(requestId);
 
-            foreach (LlCacheObject lco in cacheList)
+            lock (_locker2)
             {
-                if ((lco.StoredObject is SerializableServerTable) && (lco.StoredObject as SerializableServerTable).TableName == relWrapper.ParentTableName)
+                foreach (LlCacheObject lco in cacheList)
                 {
-                    parentTable = lco.StoredObject as SerializableServerTable;
-                    break;
+                    if ((lco.StoredObject is SerializableServerTable) && (lco.StoredObject as SerializableServerTable).TableName == relWrapper.ParentTableName)
+                    {
+                        parentTable = lco.StoredObject as SerializableServerTable;
+                        break;
+                    }
                 }
             }
 
@@ -594,12 +605,15 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             {
                 // When the row is not in the given table, the whole session list is searched for a
                 // cached row with that guid, such as a parent row stored by an earlier call.
-                foreach (LlCacheObject lco in cacheList)
+                lock (_locker2)
                 {
-                    if ((lco.StoredObject is SerializableServerTableRow) && (lco.StoredObject as SerializableServerTableRow).rowGuid == id)
+                    foreach (LlCacheObject lco in cacheList)
                     {
-                        thistablerow = lco.StoredObject as SerializableServerTableRow;
-                        break;
+                        if ((lco.StoredObject is SerializableServerTableRow) && (lco.StoredObject as SerializableServerTableRow).rowGuid == id)
+                        {
+                            thistablerow = lco.StoredObject as SerializableServerTableRow;
+                            break;
+                        }
                     }
                 }
                 if (thistablerow == null)
@@ -847,11 +861,14 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
 
             if (cacheList == null) return true;
 
-            foreach (LlCacheObject lco in cacheList)
+            lock (_locker2)
             {
-                if (lco.StoredObject is IDisposable)
+                foreach (LlCacheObject lco in cacheList)
                 {
-                    (lco.StoredObject as IDisposable).Dispose();
+                    if (lco.StoredObject is IDisposable)
+                    {
+                        (lco.StoredObject as IDisposable).Dispose();
+                    }
                 }
             }
 

@@ -237,18 +237,20 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
   }
 
   /// <summary>
-  /// An Exception filter used to return additional debugging information for any not handled exception thrown in the Webdesigner core.
+  /// An Exception filter that logs any not handled exception thrown in the Webdesigner core and answers it with a JSON error.
   /// </summary>
   internal class WebDesignerControllerErrorHandlingAttribute : ExceptionFilterAttribute
   {
     /// <summary>
-    /// Globally handles exceptions within the Webdesigner and return a special JSON response.
+    /// Globally handles exceptions within the Webdesigner and return a special JSON response with a
+    /// generic message; the exception itself goes to the log.
     /// </summary>
     /// <param name="context">The exception context object.</param>
     public override void OnException(ExceptionContext context)
     {
+      WebDesignerConfig.Logger.Error(LogCategory.Webdesigner, "[WebDesigner] Error while handling a request: {0}", context.Exception);
       context.HttpContext.Response.StatusCode = 400;
-      context.Result = new JsonResult(new { error = new { context.Exception.Message, context.Exception.StackTrace } });
+      context.Result = new JsonResult(new { error = new { Message = "The Web Designer request could not be handled." } });
     }
   }
 }

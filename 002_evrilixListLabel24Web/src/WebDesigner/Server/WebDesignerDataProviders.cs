@@ -73,7 +73,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
 
       bool hasMoreRows = false;
 
-      if (!this._enumeratorFinished)
+      if (!this._enumeratorFinished && this._enumerator != null)
       {
         for (int i = 0; i < rowsToReturn; i++)
         {

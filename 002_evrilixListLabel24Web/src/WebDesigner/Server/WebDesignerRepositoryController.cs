@@ -229,8 +229,9 @@ public class WebDesignerRepositoryController : ControllerBase, ISupportsLogger
         {
             Logger.Info(LogCategory.RepositoryDesigner, "RepositoryController: LoadItemContent(ClientInstance: {0}, RepoItem: '{1}')", id, repoItemID);
             // The callback runs only when the response body is written, after this method has
-            // returned and the 200 status is fixed. Errors in LoadItem can therefore only be
-            // logged. The outer catch covers building the response, not loading the item.
+            // returned. Errors in LoadItem are logged and thrown on, so the response fails
+            // instead of ending as a success. The outer catch covers building the response, not
+            // loading the item.
             var result = new PushStreamContent((responseStream, httpContent, streamContext) =>
             {
                 try {
@@ -239,6 +240,7 @@ public class WebDesignerRepositoryController : ControllerBase, ISupportsLogger
                 catch (Exception e)
                 {
                     Logger.Error(LogCategory.RepositoryDesigner, "RepositoryController: LoadItemContent(ClientInstance: {0}, RepoItem: '{1}'): Error while loading item: {2}", id, repoItemID, e);
+                    throw;
                 }
                 finally
                 {

@@ -86,14 +86,19 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
                     type = typeof(System.Net.IPAddress);
                     break;
                 case SupportedType.Unknown:
-                    // WriteJson sends other types by assembly-qualified name. A plain name is
-                    // searched in every loaded assembly in load order, taking the first match, so
-                    // such a type must already be loaded to be found.
+                    // WriteJson sends other types by assembly-qualified name. When that name does
+                    // not load, the name without its assembly part is searched in every loaded
+                    // assembly in load order, taking the first match, so such a type must already
+                    // be loaded to be found.
                     type = Type.GetType(value.ToString());
+                    string typeName = value.ToString();
+                    int assemblyPart = typeName.IndexOf(',', typeName.LastIndexOf(']') + 1);
+                    if (assemblyPart > 0)
+                        typeName = typeName.Substring(0, assemblyPart);
                     foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
                     {
                         Type t = null;
-                        if (type == null && (t = a.GetType(value.ToString())) != null)
+                        if (type == null && (t = a.GetType(typeName)) != null)
                         {
                             type = t;
                             break;

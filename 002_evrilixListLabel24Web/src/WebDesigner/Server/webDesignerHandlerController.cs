@@ -165,7 +165,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
                     {
                         CookieName = sessionCookieName,
                         CookieValue = sessionCookieValue,
-                        CookiePath = httpContext.Request.Path.ToString()
+                        CookiePath = httpContext.Request.GetApplicationPath()
                     });
                 }
             }
