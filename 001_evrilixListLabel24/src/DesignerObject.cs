@@ -8,9 +8,9 @@ namespace evrilix.ListLabel24
     using System.Diagnostics;
     using System.Drawing;
     using System.Drawing.Imaging;
+    using System.Linq;
     using System.Reflection;
     using System.Runtime;
-    using System.Linq;
     using System.Runtime.InteropServices;
     using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
