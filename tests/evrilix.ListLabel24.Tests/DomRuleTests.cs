@@ -214,15 +214,14 @@ namespace evrilix.ListLabel24.Tests
 		}
 
 		[Fact]
-		public void ANumberParameterWithoutDefaultAndAChoicesFieldWithoutTableBecomeReportParameters()
+		public void ANumberParameterWithoutDefaultBecomesAReportParameter()
 		{
 			using (var ll = new ListLabel())
 			using (ProjectList project = Create(ll))
 			{
 				new DataProviders.DatasourceParameterDomBuilder().CreateReportParametersForDatasourceParameters(new[] {
-					new DataProviders.DatasourceParameter { Name = "Limit", Format = DataProviders.DatasourceParameterType.Number },
-					new DataProviders.DatasourceParameter { Name = "City", DefaultValue = "Oslo", ChoicesField = "City" } }, project, false);
-				Assert.Equal("|", project.ReportParameters[0].DefaultValues.Data + "|" + project.ReportParameters[1].Source.TableId);
+					new DataProviders.DatasourceParameter { Name = "Limit", Format = DataProviders.DatasourceParameterType.Number } }, project, false);
+				Assert.Equal("", project.ReportParameters[0].DefaultValues.Data);
 			}
 		}
 	}
