@@ -35,20 +35,26 @@ namespace evrilix.ListLabel24.Tests
 			{
 				ll.DataMember = "Orders";
 				setUp?.Invoke(ll);
-				using (var project = new ProjectList(ll))
-				{
-					project.Create(file);
-					SubItemTable table = project.Objects.AddNewReportContainer().SubItems.AddNewTable();
-					table.TableId = "Orders";
-					TableLineData data = table.Lines.Data.AddNew();
-					foreach (string field in fields)
-						data.Fields.AddNewText().Contents = field;
-					project.Save();
-				}
+				SaveList(ll, file, "Orders", fields);
 				ll.Print(LlProject.List, file, false, LlPrintMode.Export);
 				printed?.Invoke(ll);
 			}
 			return File.ReadAllText(Path.Combine(folder, "out.txt"));
+		}
+
+		/// <summary>Saves a list over the table whose data line shows the given field expressions.</summary>
+		private static void SaveList(ListLabel ll, string file, string tableId, params string[] fields)
+		{
+			using (var project = new ProjectList(ll))
+			{
+				project.Create(file);
+				SubItemTable table = project.Objects.AddNewReportContainer().SubItems.AddNewTable();
+				table.TableId = tableId;
+				TableLineData data = table.Lines.Data.AddNew();
+				foreach (string field in fields)
+					data.Fields.AddNewText().Contents = field;
+				project.Save();
+			}
 		}
 
 		[Fact]
@@ -219,14 +225,7 @@ namespace evrilix.ListLabel24.Tests
 			{
 				// after a print of a table without row ids (Customers), the next one carries its rows' ids again
 				string customers = Path.Combine(ll.ExportOptions[LlExportOption.ExportPath], "customers.lst");
-				using (var project = new ProjectList(ll))
-				{
-					project.Create(customers);
-					SubItemTable table = project.Objects.AddNewReportContainer().SubItems.AddNewTable();
-					table.TableId = "Customers";
-					table.Lines.Data.AddNew().Fields.AddNewText().Contents = "NativeSum(Orders.Total, 'Orders.Total > 10')";
-					project.Save();
-				}
+				SaveList(ll, customers, "Customers", "NativeSum(Orders.Total, 'Orders.Total > 10')");
 				ll.Print(LlProject.List, customers, false, LlPrintMode.Export);
 				int calls = provider.Calls.Count;
 				ll.Print(LlProject.List, Path.Combine(ll.ExportOptions[LlExportOption.ExportPath], "orders.lst"), false, LlPrintMode.Export);
