@@ -13,7 +13,7 @@ namespace evrilix.ListLabel24.Web
 		}
 
 		/// <summary>"scheme://host[:port]/", with the application's path base before the last slash when includeApplicationPath is set.</summary>
-		internal static string GetServerAdress(HttpContext httpContext, bool includeApplicationPath)
+		internal static string GetServerAddress(HttpContext httpContext, bool includeApplicationPath)
 		{
 			var request = httpContext.Request;
 			string address = request.Scheme + "://" + request.Host.Value;

@@ -28,8 +28,8 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
     {
         private IMemoryCache _cache;
         // Static: a controller is made for each request, and all requests of a session share its list.
-        private static object _locker = new object();
-        private static object _locker2 = new object();
+        private static object _removeLock = new object();
+        private static object _objectListLock = new object();
 
         public WebDesignerController(IMemoryCache memoryCache)
         {
@@ -192,13 +192,13 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         /// Adds obj to the session's object list under objectId. The list is created and stored on
         /// first use. Later adds change the list object already in the cache, so they need no new
         /// Set. Ids are not checked for duplicates; a lookup returns the first match. Every use of
-        /// the list holds _locker2.
+        /// the list holds _objectListLock.
         /// </summary>
         private void AddObjectToCache(string requestId, string objectId, object obj)
         {
             var cacheObj = new LlCacheObject(objectId, obj);
 
-            lock (_locker2)
+            lock (_objectListLock)
             {
                 var cacheList = GetObjectByIdFromCache<List<LlCacheObject>>(requestId);
 
@@ -223,7 +223,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         {
             object cacheList;
 
-            lock (_locker2)
+            lock (_objectListLock)
             {
                 cacheList = DefaultCache.Get(requestId + "_webdesignerprovider_objects");
 
@@ -251,7 +251,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         /// </summary>
         private void AddObjectListToCache(string requestId, List<LlCacheObject> objectList)
         {
-            lock (_locker2)
+            lock (_objectListLock)
             {
                 _ = DefaultCache.Set(requestId + "_webdesignerprovider_objects", objectList, new MemoryCacheEntryOptions()
                     .SetSlidingExpiration(TimeSpan.FromMinutes(60))
@@ -260,19 +260,19 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         }
 
         /// <summary>
-        /// The lock order here is _locker first, then _locker2 inside the helpers. Any new code
+        /// The lock order here is _removeLock first, then _objectListLock inside the helpers. Any new code
         /// that takes both should keep this order.
         /// </summary>
         private bool RemoveObjectByIdFromCache(string requestId, string objectId)
         {
             bool retVal = false;
-            lock (_locker)
+            lock (_removeLock)
             {
                 // This assumes the session list exists. With no list, the foreach throws
                 // NullReferenceException.
                 var cacheList = GetObjectByIdFromCache<List<LlCacheObject>>(requestId);
 
-                lock (_locker2)
+                lock (_objectListLock)
                 {
                     foreach (LlCacheObject lco in cacheList)
                     {
@@ -587,7 +587,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             // wins.
             List<LlCacheObject> cacheList = GetObjectByIdFromCache<List<LlCacheObject>>(requestId);
 
-            lock (_locker2)
+            lock (_objectListLock)
             {
                 foreach (LlCacheObject lco in cacheList)
                 {
@@ -605,7 +605,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             {
                 // When the row is not in the given table, the whole session list is searched for a
                 // cached row with that guid, such as a parent row stored by an earlier call.
-                lock (_locker2)
+                lock (_objectListLock)
                 {
                     foreach (LlCacheObject lco in cacheList)
                     {
@@ -861,7 +861,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
 
             if (cacheList == null) return true;
 
-            lock (_locker2)
+            lock (_objectListLock)
             {
                 foreach (LlCacheObject lco in cacheList)
                 {

@@ -57,8 +57,8 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             var launchInfo = new WebDesignerLaunchInfo()
             {
                 Language = (int)language,
-                GetConfigFileUrl = WebHelper.GetServerAdress(httpContext, true) + WebDesignerConfig.WebDesignerHandlerRoutePrefix + "/WebDesignerHandler/GetClientConfig/" + designerInstanceID,
-                GetFileUrl = WebHelper.GetServerAdress(httpContext, true) + WebDesignerConfig.WebDesignerHandlerRoutePrefix + "/WebDesignerHandler/GetFile/" + designerInstanceID + "?fileName={0}"
+                GetConfigFileUrl = WebHelper.GetServerAddress(httpContext, true) + WebDesignerConfig.WebDesignerHandlerRoutePrefix + "/WebDesignerHandler/GetClientConfig/" + designerInstanceID,
+                GetFileUrl = WebHelper.GetServerAddress(httpContext, true) + WebDesignerConfig.WebDesignerHandlerRoutePrefix + "/WebDesignerHandler/GetFile/" + designerInstanceID + "?fileName={0}"
             };
 
             IncludeAuthAndSessionCookiesInLauncherInfo(launchInfo, httpContext);
@@ -180,7 +180,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
 
         // Store the GUIDs of clients which signaled successful loading of the designer, so the server
         // program can ask it and act accordingly.
-        private static readonly List<Tuple<string, DateTime>> _clientReciepts = new List<Tuple<string, DateTime>>();
+        private static readonly List<Tuple<string, DateTime>> _clientReceipts = new List<Tuple<string, DateTime>>();
 
 
         /// <summary>
@@ -301,12 +301,12 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             if ((_clientManager.GetClientInstance(id, User) != null))
             {
                 // discard expired entries
-                lock (_clientReciepts)
+                lock (_clientReceipts)
                 {
                     // Expired receipts are pruned only here, on the next success signal. Each
                     // receipt lives 30 seconds from the time it was recorded.
-                    _clientReciepts.RemoveAll(entry => entry.Item2 <= DateTime.UtcNow);
-                    _clientReciepts.Add(new Tuple<string, DateTime>(id, DateTime.UtcNow.AddSeconds(30)));
+                    _clientReceipts.RemoveAll(entry => entry.Item2 <= DateTime.UtcNow);
+                    _clientReceipts.Add(new Tuple<string, DateTime>(id, DateTime.UtcNow.AddSeconds(30)));
                 }
             }
 
@@ -317,10 +317,10 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         [HttpGet, TraceInWebDesignerLog]
         public HttpResponseMessage CheckDesignerIsStarted(string id)
         {
-            lock (_clientReciepts)
+            lock (_clientReceipts)
             {
                 // Expired entries count as not started. The result is the text "True" or "False".
-                bool isStarted = _clientReciepts.Find(entry => entry.Item1 == id && entry.Item2 > DateTime.UtcNow) != null;
+                bool isStarted = _clientReceipts.Find(entry => entry.Item1 == id && entry.Item2 > DateTime.UtcNow) != null;
                 return new HttpResponseMessage
                 {
                     Content = new StringContent(isStarted.ToString(), Encoding.UTF8, "text/plain"),

@@ -29,19 +29,19 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             var value = reader.Value;
-            SupportedType llVar;
+            SupportedType supportedType;
             try
             {
                 // An integer that matches no listed case falls through to the default and becomes
                 // String.
-                llVar = (SupportedType)(Convert.ToInt32(value));
+                supportedType = (SupportedType)(Convert.ToInt32(value));
             }
             catch (FormatException)
             {
-                llVar = SupportedType.Unknown;
+                supportedType = SupportedType.Unknown;
             }
             Type type = null;
-            switch (llVar)
+            switch (supportedType)
             {
                 case SupportedType.StringType:
                     type = Type.GetType("System.String");
