@@ -182,7 +182,7 @@ namespace evrilix.ListLabel24.Web.DataProviders
                             .Select<SerializableBaseTableRelation, ITableRelation>(relation =>
                         {
                             if (relation.IsCrossProviderRelation)
-                                return (ITableRelation)new RemoteCrossDataproviderRelation(this, relation);
+                                return new RemoteCrossDataproviderRelation(this, relation);
                             return relation;
                         })
                         .ToList();

@@ -71,7 +71,7 @@ public class SerializableClientEnumerator : IEnumerator<SerializableBaseRow>
                     var response = _table.Client.Get("DisposeEnumerator", _table.Client.DesignerInstanceID.ToString(), _table.TableGuid);
                     if (response.Success)
                     {
-                        var result = response.ReadFromJson<string>();
+                        response.ReadFromJson<string>();
                         // It's OK
                     }
                     else

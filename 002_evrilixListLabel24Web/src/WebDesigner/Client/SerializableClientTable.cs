@@ -100,8 +100,7 @@ public class SerializableClientTable : SerializableBaseTable,
     /// </summary>
     private void GetSchemaRowAndSortDescription()
     {
-        SelratecHttpResponse response = null;
-        response = _client.Get(_client.ConnectionIp, _client.ControllerName, "GetSchemaRowAndSortDescription",
+        SelratecHttpResponse response = _client.Get(_client.ConnectionIp, _client.ControllerName, "GetSchemaRowAndSortDescription",
             _client.DesignerInstanceID.ToString(), TableGuid);
         if (!response.Success)
             throw new ListLabelException(response.Result.ToString());
@@ -287,9 +286,8 @@ public class SerializableClientTable : SerializableBaseTable,
         }
         else
         {
-            SelratecHttpResponse response = null;
             var list = new List<string> { sortDescription };
-            response = _client.PostAsJson(list.AsReadOnly(), _client.ConnectionIp, _client.ControllerName, "ApplySort",
+            SelratecHttpResponse response = _client.PostAsJson(list.AsReadOnly(), _client.ConnectionIp, _client.ControllerName, "ApplySort",
                 _client.DesignerInstanceID.ToString(), TableGuid);
             if (!response.Success)
                 throw new ListLabelException(response.Result.ToString());
@@ -411,7 +409,7 @@ public class SerializableClientTable : SerializableBaseTable,
     {
         // Option numbers of 1000 and above skip this check and are always sent; NeedsRefresh
         // relies on that.
-        if (!SupportsTableOptions && (int)option < 1000)
+        if (!SupportsTableOptions && option < TableOption.INTERNAL_TABLE_OPTION_FIRST)
             return false;
 
         // small optimization: we use some specific values as async "table operations"
@@ -443,7 +441,7 @@ public class SerializableClientTable : SerializableBaseTable,
 
     public bool GetOption(TableOption option, ref object value)
     {
-        if (!SupportsTableOptions && (int)option < 1000)
+        if (!SupportsTableOptions && option < TableOption.INTERNAL_TABLE_OPTION_FIRST)
             return false;
 
         // The query reuses the set-parameter type to send the current value. The option number
@@ -475,13 +473,13 @@ public class SerializableClientTable : SerializableBaseTable,
         {
             get
             {
-                object value = (bool)false;
+                object value = false;
                 // Routed through the table option mechanism. When the server does not handle the
                 // option, the getter reports false, and the setter discards whether it was
                 // accepted.
-                return GetOption((TableOption)1000, ref value) ? (bool) value : false;
+                return GetOption(TableOption.INTERNAL_TABLE_OPTION_SERVERTABLE_NEED_REFRESH, ref value) ? (bool) value : false;
             }
-            set => SetOption((TableOption)1000, value);
+            set => SetOption(TableOption.INTERNAL_TABLE_OPTION_SERVERTABLE_NEED_REFRESH, value);
         }
 
         #endregion

@@ -560,12 +560,10 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             table.DataProviderGuid = parenttable.DataProviderGuid;
             AddObjectToCache(requestId, table.TableGuid, table);
 
-            HttpResponseMessage httpResponseMessage = new HttpResponseMessage(HttpStatusCode.OK)
+            return new HttpResponseMessage(HttpStatusCode.OK)
             {
                 Content = new StringContent(JsonConvert.SerializeObject(table))
             };
-
-            return httpResponseMessage;
         }
 
         [TraceInWebDesignerLog]
@@ -739,7 +737,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             var table = GetObjectByIdFromCache<SerializableServerTable>(requestId, id);
             if (table != null)
             {
-                ((ICanHandleUsedIdentifiers)table).SetUsedIdentifiers(collection);
+                table.SetUsedIdentifiers(collection);
             }
             return new HttpResponseMessage(HttpStatusCode.OK);
         }
@@ -768,7 +766,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             var table = GetObjectByIdFromCache<SerializableServerTable>(requestId, id);
             if (table != null)
             {
-                ((IAdvancedFiltering)table).ApplyAdvancedFilter(filter, param);
+                table.ApplyAdvancedFilter(filter, param);
             }
 
             return new HttpResponseMessage(HttpStatusCode.OK);

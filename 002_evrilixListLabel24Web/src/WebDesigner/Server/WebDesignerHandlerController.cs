@@ -62,7 +62,7 @@ namespace evrilix.ListLabel24.Web.WebDesigner.Server
             };
 
             IncludeAuthAndSessionCookiesInLauncherInfo(launchInfo, httpContext);
-            string url = "webdesigner24://" + launchInfo.SerializeAsUriComponent();
+            string url = WebDesignerConfig.WEBDESIGNER_CUSTOM_PROTOCOL + launchInfo.SerializeAsUriComponent();
             // The whole link, scheme prefix included, is passed as a command line argument, so
             // anything over 2047 chars is rejected before it reaches the browser. Adding fields or
             // cookies to the launch info counts against this limit.
