@@ -97,10 +97,10 @@ namespace evrilix.ListLabel24.PublicApi
 
 		private bool IsUsedByOtherKey(TKey key, TValue value)
 		{
-			EqualityComparer<TValue> values = EqualityComparer<TValue>.Default;
+			EqualityComparer<TValue> valueComparer = EqualityComparer<TValue>.Default;
 			foreach (KeyValuePair<TKey, TValue> pair in _items)
 			{
-				if (!_items.Comparer.Equals(pair.Key, key) && values.Equals(pair.Value, value))
+				if (!_items.Comparer.Equals(pair.Key, key) && valueComparer.Equals(pair.Value, value))
 				{
 					_logger.Warn(LogCategory.Net, "'{0}' is not stored for '{1}': it is already the value of '{2}'.", value, key, pair.Key);
 					return true;
