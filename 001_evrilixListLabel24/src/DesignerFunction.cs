@@ -195,7 +195,7 @@ namespace evrilix.ListLabel24
 		private string GetParameterTypeText(LlParamType type)
 		{
 			// The table is rebuilt and the texts are reloaded from the job on every call.
-			var item = new DictionaryBuilder<LlParamType, string>()
+			var typeTexts = new DictionaryBuilder<LlParamType, string>()
 				.Add(LlParamType.All, LlCore.LoadString(_hJob, 33031))
 				.Add(LlParamType.Double, LlCore.LoadString(_hJob, 10100))
 				.Add(LlParamType.Date, LlCore.LoadString(_hJob, 10101))
@@ -208,7 +208,7 @@ namespace evrilix.ListLabel24
 			// A type that has every bit of All is shown as the single All text instead of a list
 			// of the individual types.
 			if ((type & LlParamType.All) == LlParamType.All)
-				return item[LlParamType.All];
+				return typeTexts[LlParamType.All];
 
 			var ret = new List<string>();
 
@@ -217,7 +217,7 @@ namespace evrilix.ListLabel24
 			foreach (LlParamType paramType in Enum.GetValues(typeof(LlParamType)))
 			{
 				if ((type & paramType) == paramType)
-					ret.Add(item[paramType]);
+					ret.Add(typeTexts[paramType]);
 			}
 
 			if (ret.Count == 0)
