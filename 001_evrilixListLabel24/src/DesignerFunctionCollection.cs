@@ -121,7 +121,7 @@ namespace evrilix.ListLabel24
 			#region Implementation (data)
 
 			private IEnumerator baseEnumerator;
-			private IEnumerable temp;
+			private IEnumerable collection;
 
 			#endregion
 
@@ -132,8 +132,8 @@ namespace evrilix.ListLabel24
 			{
 				// The cast picks CollectionBase's enumerator. Calling the typed GetEnumerator here
 				// would create a new wrapper each time and recurse without end.
-				this.temp = (IEnumerable)(mappings);
-				this.baseEnumerator = temp.GetEnumerator();
+				this.collection = (IEnumerable)(mappings);
+				this.baseEnumerator = collection.GetEnumerator();
 			}
 
 			#endregion
