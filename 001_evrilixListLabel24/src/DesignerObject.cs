@@ -26,7 +26,7 @@ namespace evrilix.ListLabel24
         private const int E_NOTIMPL = unchecked((int)0x80004001);
         private const int E_FAIL = unchecked((int)0x80004005);
 
-        private const int LlOptionUnits = 4;
+        private const int LlOptionUnits = (int)LlOption.Units;
         private const int LlOptionPreviewMagnification = 16;
 
         private const int FirstPrintDestination = 2;
