@@ -50,7 +50,7 @@ namespace evrilix.ListLabel24.DataProviders
         public string ArrayValueName { get; } = "Value";
 
         /// <summary>Whether <paramref name="data"/> is an object that becomes columns of its row: flattening is on and it holds no arrays at any depth.</summary>
-        internal bool IsFlattableR(JsonData data)
+        internal bool IsFlattable(JsonData data)
         {
             if (!FlattenStructure || data == null || !data.IsObject)
                 return false;
@@ -59,7 +59,7 @@ namespace evrilix.ListLabel24.DataProviders
                 var value = (JsonData)member.Value;
                 if (value == null)
                     continue;
-                if (value.IsArray || (value.IsObject && !IsFlattableR(value)))
+                if (value.IsArray || (value.IsObject && !IsFlattable(value)))
                     return false;
             }
             return true;
@@ -68,7 +68,7 @@ namespace evrilix.ListLabel24.DataProviders
         /// <summary>Whether a member value forms a child table of its row.</summary>
         private bool IsTableMember(JsonData value)
         {
-            return value != null && (value.IsArray || (value.IsObject && !IsFlattableR(value)));
+            return value != null && (value.IsArray || (value.IsObject && !IsFlattable(value)));
         }
 
         internal override void CollectTables()

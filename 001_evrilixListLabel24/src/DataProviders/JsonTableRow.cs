@@ -171,7 +171,7 @@ namespace evrilix.ListLabel24.DataProviders
             {
                 // Nested objects are expanded only when the provider allows it; otherwise they
                 // fall through to ColumnFromJsonData, which returns null, and no column is added.
-                if (data[key] != null && data[key].IsObject && _provider.IsFlattableR(data[key]))
+                if (data[key] != null && data[key].IsObject && _provider.IsFlattable(data[key]))
                 {
                     // we found an object within the outer object, so flatten it out
                     foreach (KeyValuePair<string, JsonData> innerKeyValuePair in (System.Collections.IEnumerable)data[key])
