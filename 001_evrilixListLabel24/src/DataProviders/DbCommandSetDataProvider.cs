@@ -867,16 +867,16 @@ namespace evrilix.ListLabel24.DataProviders
                 {
                     // do not wrap the table name into quotes here, it will be wrapped by the query generator as needed
                     // This catches cases where a non-standard notation was used, such as bracket notation
-                    var csv = fromToken.Split('.');
+                    var nameParts = fromToken.Split('.');
                     // One part is the table, and two parts are schema and table. Three or more
                     // parts, such as db.dbo.Orders, leave the names as passed in and switch
                     // validation off.
-                    if (csv.Length == 1)
-                        physicalTableName = csv[0];
-                    else if (csv.Length == 2)
+                    if (nameParts.Length == 1)
+                        physicalTableName = nameParts[0];
+                    else if (nameParts.Length == 2)
                     {
-                        physicalSchema = csv[0];
-                        physicalTableName = csv[1];
+                        physicalSchema = nameParts[0];
+                        physicalTableName = nameParts[1];
                     }
                     else
                     {
@@ -946,12 +946,12 @@ namespace evrilix.ListLabel24.DataProviders
                 }
                 else
                 {
-                    string x = "SQL parsing (RegexTokenizer) failed with errors: ";
+                    string errorMessage = "SQL parsing (RegexTokenizer) failed with errors: ";
                     foreach (var error in regexTokenizer.ParseErrors)
                     {
-                        x += error + ". ";
+                        errorMessage += error + ". ";
                     }
-                    throw new LL_BadDatabaseStructure_Exception(x);
+                    throw new LL_BadDatabaseStructure_Exception(errorMessage);
                 }
             }
             catch (ListLabelException)
@@ -1008,24 +1008,24 @@ namespace evrilix.ListLabel24.DataProviders
                 // if the user hasn't manually overridden the parameter marker, do the same thing as before
                 if (string.IsNullOrEmpty(parameterMarkerFormat))
                 {
-                    // Bug fix #691 - try and get the DbProviderSchema description from open connection.
+                    // Try and get the DbProviderSchema description from open connection.
                     // With the schema description, pass the ParameterMarkerFormat to the commands collection.
                     if (command.GetType() == typeof(SqlCommand)) // SQL Server ADO.NET Connection
                     {
                         // SqlCommand gets "@{0}" without opening the connection.
                         ParameterFormatMap.Add(command.Connection.GetType(), "@{0}");
                     }
-                    else if (command.Connection is DbConnection odbc)
+                    else if (command.Connection is DbConnection connection)
                     {
                         // The schema can only be read from an open connection.
-                        DbCommandSetDataProviderHelper.SafeOpen(odbc);
-                        var dataSource = odbc.GetSchema("DataSourceInformation");
+                        DbCommandSetDataProviderHelper.SafeOpen(connection);
+                        var dataSource = connection.GetSchema("DataSourceInformation");
                         DataProviderHelper.LogDataTableStructure(Logger, dataSource);
 
                         // In-memory connections stay open; any other connection is closed after
                         // the schema read.
-                        if (!IsInMemoryDatabase(odbc))
-                            odbc.Close();
+                        if (!IsInMemoryDatabase(connection))
+                            connection.Close();
 
                         // The format is taken verbatim from the first row.
                         var parameterMarker = dataSource.Rows[0]["ParameterMarkerFormat"].ToString();
