@@ -49,14 +49,14 @@ public class CollectionCrosstabCellBases : DomCollectionBase
     public class CrosstabCellBaseEnumerator : IEnumerator
     {
         private IEnumerator baseEnumerator;
-        private IEnumerable temp;
+        private IEnumerable collection;
         private EnumCrosstabCellType cellType;
 
         internal CrosstabCellBaseEnumerator(CollectionCrosstabCellBases
-            mappings, EnumCrosstabCellType type)
+            cells, EnumCrosstabCellType type)
         {
-            temp = mappings;
-            baseEnumerator = temp.GetEnumerator();
+            collection = cells;
+            baseEnumerator = collection.GetEnumerator();
             cellType = type;
         }
 
@@ -156,21 +156,21 @@ public class CollectionCrosstabCellBases : DomCollectionBase
         {
             var item = (DomItem)iter.Current;
             var variable = ListLabelCodeDomHelper.GetObjectName(item, ref objectNames, true);
-            CodeVariableDeclarationStatement code1;
-            code1 = new CodeVariableDeclarationStatement(new CodeTypeReference(item.GetType()),
+            CodeVariableDeclarationStatement declaration;
+            declaration = new CodeVariableDeclarationStatement(new CodeTypeReference(item.GetType()),
                 variable);
-            method.Statements.Add(code1);
+            method.Statements.Add(declaration);
 
             // The index is emitted as a literal snippet and must match the position of the cell in
             // this collection.
-            CodeExpression[] codeExpValue = { new CodeSnippetExpression(i.ToString()) };
-            CodeIndexerExpression code2 = new CodeIndexerExpression(
-                new CodeVariableReferenceExpression(prefix), codeExpValue);
+            CodeExpression[] indexArguments = { new CodeSnippetExpression(i.ToString()) };
+            CodeIndexerExpression indexer = new CodeIndexerExpression(
+                new CodeVariableReferenceExpression(prefix), indexArguments);
 
-            CodeCastExpression code3 =
-                new CodeCastExpression(item.GetType(), code2);
-            CodeSnippetExpression code4 = new CodeSnippetExpression(code1.Name);
-            ListLabelCodeDomHelper.WriteValue(method, code4, code3);
+            CodeCastExpression cast =
+                new CodeCastExpression(item.GetType(), indexer);
+            CodeSnippetExpression target = new CodeSnippetExpression(declaration.Name);
+            ListLabelCodeDomHelper.WriteValue(method, target, cast);
             i++;
 
             item?.GenerateCode(method, variable, objectNames);

@@ -110,8 +110,8 @@ public class CollectionDrillDownLinks : DomCollectionBase
         {
             // A base wrapper is created only to read the type, then replaced by the matching
             // class.
-            var base_node = new DrillDownLinkBase(DomItem[i]);
-            if (base_node.DrillDownType == "0")
+            var baseLink = new DrillDownLinkBase(DomItem[i]);
+            if (baseLink.DrillDownType == "0")
                 Insert(i, new DrillDownLink(DomItem[i]));
             else
                 Insert(i, new DrillDownLinkForParameterizedSubreport(DomItem[i]));

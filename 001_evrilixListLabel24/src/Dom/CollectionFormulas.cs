@@ -60,9 +60,9 @@ public class CollectionFormulas : DomCollectionBase
     {
         for (int i = Count - 1; i >= 0; i--)
         {
-            CodeExpression[] codeVariable = { new CodePrimitiveExpression(this[i]) };
+            CodeExpression[] arguments = { new CodePrimitiveExpression(this[i]) };
             CodeMethodInvokeExpression codeMethod = new CodeMethodInvokeExpression(
-                new CodeTypeReferenceExpression(prefix), "Add", codeVariable);
+                new CodeTypeReferenceExpression(prefix), "Add", arguments);
             method.Statements.Add(codeMethod);
         }
     }
@@ -82,16 +82,16 @@ public class CollectionFormulas : DomCollectionBase
         // As adding a formula always inserts it at position 0 of the formula collection
 
         Clear();
-        var sourceSimple = source as CollectionFormulas;
+        var sourceFormulas = source as CollectionFormulas;
         // Iterating backwards combined with insertion at index 0 reproduces the source order.
         // Example: source [a, b, c] adds c, then b, then a, which gives [a, b, c].
-        for (int i = sourceSimple.Count - 1; i >= 0; i--)
+        for (int i = sourceFormulas.Count - 1; i >= 0; i--)
         {
             // A formula that raises an expression error is skipped and the rest are still copied,
             // so the copy can end up shorter than the source.
             try
             {
-                Add(sourceSimple[i]);
+                Add(sourceFormulas[i]);
             }
             catch (LL_Expression_Exception)
             {

@@ -98,7 +98,7 @@ public class CollectionLayers : DomCollectionBase
             throw new LL_InvalidOperation_Exception("CopyFrom can only be used with equal types.");
         }
 
-        var sourceSimple = source as CollectionLayers;
+        var sourceLayers = source as CollectionLayers;
         if (Count != 0)
         {
             Clear();
@@ -109,7 +109,7 @@ public class CollectionLayers : DomCollectionBase
         int newItemIndex = 0;
         for (int i = 0; i < source.Count; i++)
         {
-            if (sourceSimple[i].FromTemplate != "True")
+            if (sourceLayers[i].FromTemplate != "True")
             {
                 // Nodes are created first so that InitializeList can wrap all of them before the
                 // properties are copied.
@@ -125,7 +125,7 @@ public class CollectionLayers : DomCollectionBase
         newItemIndex = 0;
         for (int i = 0; i < source.Count; i++)
         {
-            if (sourceSimple[i].FromTemplate != "True")
+            if (sourceLayers[i].FromTemplate != "True")
             {
                 GetItem(newItemIndex).CopyFrom(source.GetItem(i));
                 newItemIndex++;

@@ -155,19 +155,19 @@ public class CollectionRegions : DomCollectionBase
         var iter = GetEnumerator();
         while (iter.MoveNext())
         {
-            var item = (Region)iter.Current;
+            var item = iter.Current;
             variable = ListLabelCodeDomHelper.GetObjectName(item, ref objectNames, true);
             CodeExpressionCollection valueList = null;
 
-            CodeVariableDeclarationStatement aNewVariable = null;
+            CodeVariableDeclarationStatement declaration = null;
             // When DeclareVariables returns null, no declaration statement is added, but the item
             // still generates its own code.
-            aNewVariable = ListLabelCodeDomHelper.DeclareVariables(item.GetType().ToString(),
+            declaration = ListLabelCodeDomHelper.DeclareVariables(item.GetType().ToString(),
                 variable, prefix, valueList);
 
-            if (aNewVariable != null)
+            if (declaration != null)
             {
-                method.Statements.Add(aNewVariable);
+                method.Statements.Add(declaration);
             }
 
             item?.GenerateCode(method, variable, objectNames);
