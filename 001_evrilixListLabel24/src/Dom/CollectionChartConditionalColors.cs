@@ -48,8 +48,7 @@ public class CollectionChartConditionalColors : DomCollectionBase
         for (int i = 0; i < count; i++)
         {
             // Every stored child is wrapped in stored order.
-            var item = new PropertyChartConditionalColor(DomItem[i]);
-            Insert(i, item);
+            Insert(i, new PropertyChartConditionalColor(DomItem[i]));
         }
     }
 }

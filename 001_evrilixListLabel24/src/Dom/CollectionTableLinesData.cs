@@ -36,8 +36,7 @@ public class CollectionTableLinesData : CollectionTableLinesTBase<TableLineData>
         int count = DomItem.ItemCount;
         for (int i = 0; i < count; i++)
         {
-            var item = new TableLineData(DomItem[i]);
-            Insert(i, item);
+            Insert(i, new TableLineData(DomItem[i]));
         }
     }
     #endregion

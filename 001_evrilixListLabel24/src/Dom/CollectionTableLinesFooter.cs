@@ -36,8 +36,7 @@ public class CollectionTableLinesFooter : CollectionTableLinesTBase<TableLineFoo
         int count = DomItem.ItemCount;
         for (int i = 0; i < count; i++)
         {
-            TableLineFooter dd = new TableLineFooter(DomItem[i]);
-            Insert(i, dd);
+            Insert(i, new TableLineFooter(DomItem[i]));
         }
     }
     #endregion

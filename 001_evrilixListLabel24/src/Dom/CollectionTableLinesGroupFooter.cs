@@ -36,8 +36,7 @@ public class CollectionTableLinesGroupFooter : CollectionTableLinesTBase<TableLi
         int count = DomItem.ItemCount;
         for (int i = 0; i < count; i++)
         {
-            var item = new TableLineGroupFooter(DomItem[i]);
-            Insert(i, item);
+            Insert(i, new TableLineGroupFooter(DomItem[i]));
         }
     }
     #endregion

@@ -36,8 +36,7 @@ public class CollectionTableLinesGroupHeader : CollectionTableLinesTBase<TableLi
         int count = DomItem.ItemCount;
         for (int i = 0; i < count; i++)
         {
-            var item = new TableLineGroupHeader(DomItem[i]);
-            Insert(i, item);
+            Insert(i, new TableLineGroupHeader(DomItem[i]));
         }
     }
     #endregion

@@ -36,8 +36,7 @@ public class CollectionTableLinesHeader : CollectionTableLinesTBase<TableLineHea
         int count = DomItem.ItemCount;
         for (int i = 0; i < count; i++)
         {
-            var item = new TableLineHeader(DomItem[i]);
-            Insert(i, item);
+            Insert(i, new TableLineHeader(DomItem[i]));
         }
     }
     #endregion
