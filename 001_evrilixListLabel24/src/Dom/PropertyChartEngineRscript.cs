@@ -85,7 +85,7 @@ namespace evrilix.ListLabel24.Dom
 			{
 				try
 				{
-					SetProperty("RScriptEnableRealtimePreview", ((bool)value) ? "True" : "False");
+					SetProperty("RScriptEnableRealtimePreview", value ? "True" : "False");
 				}
 				catch (LL_UnknownProperty_Exception)
 				{}

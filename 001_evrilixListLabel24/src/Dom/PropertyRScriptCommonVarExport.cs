@@ -35,7 +35,7 @@ namespace evrilix.ListLabel24.Dom
                 {
                     // A set on an unknown property is dropped without any error, so a later read
                     // returns false and not the value that was written.
-                    SetProperty("RScriptCommonChartColors", ((bool)value) ? "True" : "False");
+                    SetProperty("RScriptCommonChartColors", value ? "True" : "False");
                 }
                 catch (LL_UnknownProperty_Exception)
                 { }
@@ -58,7 +58,7 @@ namespace evrilix.ListLabel24.Dom
             {
                 try
                 {
-                    SetProperty("RScriptCommonExtents", ((bool)value) ? "True" : "False");
+                    SetProperty("RScriptCommonExtents", value ? "True" : "False");
                 }
                 catch (LL_UnknownProperty_Exception)
                 { }
@@ -81,7 +81,7 @@ namespace evrilix.ListLabel24.Dom
             {
                 try
                 {
-                    SetProperty("RScriptCommonNamedColors", ((bool)value) ? "True" : "False");
+                    SetProperty("RScriptCommonNamedColors", value ? "True" : "False");
                 }
                 catch (LL_UnknownProperty_Exception)
                 { }
@@ -104,7 +104,7 @@ namespace evrilix.ListLabel24.Dom
             {
                 try
                 {
-                    SetProperty("RScriptCommonSchemeColors", ((bool)value) ? "True" : "False");
+                    SetProperty("RScriptCommonSchemeColors", value ? "True" : "False");
                 }
                 catch (LL_UnknownProperty_Exception)
                 { }

@@ -67,7 +67,7 @@ namespace evrilix.ListLabel24.Dom
             {
                 try
                 {
-                    SetProperty("Enabled", ((bool)value) ? "True" : "False");
+                    SetProperty("Enabled", value ? "True" : "False");
                 }
                 catch (LL_UnknownProperty_Exception)
                 { }
@@ -138,7 +138,7 @@ namespace evrilix.ListLabel24.Dom
             {
                 try
                 {
-                    SetProperty("PrefixType", ((bool)value) ? "True" : "False");
+                    SetProperty("PrefixType", value ? "True" : "False");
                 }
                 catch (LL_UnknownProperty_Exception)
                 { }

@@ -65,7 +65,7 @@ namespace evrilix.ListLabel24.Dom
 			}
             set
 			{
-				SetProperty("Locked", ((bool)value) ? "True" : "False");
+				SetProperty("Locked", value ? "True" : "False");
 			}
         }
 
