@@ -193,9 +193,7 @@ namespace evrilix.ListLabel24.Dom
         {
             get
             {
-                var value = CurrentContentsAsObject;
-
-                return value?.ToString();
+                return CurrentContentsAsObject?.ToString();
             }
             set
             {
