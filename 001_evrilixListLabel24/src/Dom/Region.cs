@@ -99,7 +99,7 @@ namespace evrilix.ListLabel24.Dom
             }
         }
 
-        public new string Condition
+        public string Condition
         {
             get
             {
@@ -203,7 +203,7 @@ namespace evrilix.ListLabel24.Dom
             }
         }
 
-        public new string Name
+        public string Name
         {
             get
             {

@@ -52,7 +52,7 @@ namespace evrilix.ListLabel24.Dom
             }
         }
 
-        public new string Condition
+        public string Condition
         {
             get
             {
