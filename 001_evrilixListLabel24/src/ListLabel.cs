@@ -169,7 +169,7 @@ namespace evrilix.ListLabel24
 
 			try
 			{
-				IEnumerator<ITableRow> RowsSub = null;
+				IEnumerator<ITableRow> masterRows = null;
 
 				bool MasterAsVariables = AutoMasterMode == LlAutoMasterMode.AsVariables;
 				int currentRow = 0;
@@ -253,16 +253,16 @@ namespace evrilix.ListLabel24
 						if (printMode != LlPrintMode.PreviewControl)
 						{
 							// make sure LL considers changed print destination
-							isPreview = Core.LlPrintGetOption(LlPrintOption.Dialog_Destination) == 2;
+							isPreview = Core.LlPrintGetOption(LlPrintOption.Dialog_Destination) == (int)LlPrintDialogDestination.Preview;
 						}
 					}
 				}
 				string actualPrinterName;
-				string defaultPrinterName;
+				string printerPort;
 				string actualDialogTitle;
 				actualPrinterName = string.Empty;
-				defaultPrinterName = string.Empty;
-				Core.LlPrintGetPrinterInfo(ref actualPrinterName, ref defaultPrinterName);
+				printerPort = string.Empty;
+				Core.LlPrintGetPrinterInfo(ref actualPrinterName, ref printerPort);
 				if (string.IsNullOrEmpty(dialogTitle))
 				{
 					actualDialogTitle = actualPrinterName;
@@ -274,19 +274,19 @@ namespace evrilix.ListLabel24
 
 				if (MasterAsVariables)
 				{
-					RowsSub = currentTable.Rows.GetEnumerator();
+					masterRows = currentTable.Rows.GetEnumerator();
 					// Master-as-variables needs at least one master row; an empty table ends the
 					// job it started with a no-data error.
-					if (RowsSub.MoveNext())
+					if (masterRows.MoveNext())
 					{
-						using (var currentRowWrapper = new DisposableTableRow(RowsSub.Current))
+						using (var currentRowWrapper = new DisposableTableRow(masterRows.Current))
 						{
 							DefineData(dataSource, currentRowWrapper, 0);
 						}
 					}
 					else
 					{
-						RowsSub.Dispose();
+						masterRows.Dispose();
 						Core.LlPrintAbort();
 						throw new LL_NoData_Exception("Database contains no data or is not accessible.");
 					}
@@ -339,7 +339,7 @@ namespace evrilix.ListLabel24
 									// variables are defined again and LlPrint is called before the
 									// fields are retried, otherwise the retry would run against a
 									// stale page.
-									while (lresult == -998)
+									while (lresult == LlErrorCode.RepeatData)
 									{
 										// preview reset page req.
 										OnAutoDefineNewPage(new AutoDefineNewPageEventArgs(false));
@@ -347,7 +347,7 @@ namespace evrilix.ListLabel24
 										lresult = Core.LlPrintFields();
 									}
 									lresult = Core.LlPrintFieldsEnd();
-									while (lresult == -998)
+									while (lresult == LlErrorCode.RepeatData)
 									{
 										// preview reset page req.
 										OnAutoDefineNewPage(new AutoDefineNewPageEventArgs(false));
@@ -368,7 +368,7 @@ namespace evrilix.ListLabel24
 										// table is read whole from the provider.
 										if (MasterAsVariables && !string.IsNullOrEmpty(Core.LlPrintDbGetCurrentTableRelation()))
 										{
-											using (var currentRowWrapper = new DisposableTableRow(RowsSub.Current))
+											using (var currentRowWrapper = new DisposableTableRow(masterRows.Current))
 											{
 												// The child table is taken before the row wrapper is
 												// disposed; the relation name must be known to the
@@ -420,7 +420,7 @@ namespace evrilix.ListLabel24
 									// progress then comes from the master loop below.
 									lresult = PrintInterfaceTable(dataSource, detailRows, detailTable.Table, firstPage, rootTableNo, actualDialogTitle, boxType);
 								}
-							} while (lresult == -996);
+							} while (lresult == LlErrorCode.TableChange);
 						}
 					}
 					finally
@@ -431,7 +431,7 @@ namespace evrilix.ListLabel24
 					if (MasterAsVariables)
 					{
 						currentRow++;
-						if (RowsSub.MoveNext())
+						if (masterRows.MoveNext())
 						{
 							if (allowProgressPercent)
 							{
@@ -447,7 +447,7 @@ namespace evrilix.ListLabel24
 							// Values in static variables aren't reset so do it manually
 							Core.LlPrintResetProjectState();
 
-							using (var currentRowWrapper = new DisposableTableRow(RowsSub.Current))
+							using (var currentRowWrapper = new DisposableTableRow(masterRows.Current))
 							{
 								DefineData(dataSource, currentRowWrapper, 0);
 							}
@@ -490,9 +490,9 @@ namespace evrilix.ListLabel24
 					}
 				}
 				Core.LlPrintEnd(0);
-				if (RowsSub != null)
+				if (masterRows != null)
 				{
-					RowsSub.Dispose();
+					masterRows.Dispose();
 				}
 				// After printing, preview to the user
 				if (string.IsNullOrEmpty(previewFileName))
@@ -622,7 +622,7 @@ namespace evrilix.ListLabel24
 
 						OnAutoDefineNewLine(new AutoDefineNewLineEventArgs(false));
 						retVal = Core.LlPrintFields();
-						while (retVal == -998)
+						while (retVal == LlErrorCode.RepeatData)
 						{
 							// preview reset page req.
 							OnAutoDefineNewPage(new AutoDefineNewPageEventArgs(false));
@@ -647,12 +647,12 @@ namespace evrilix.ListLabel24
 
 						// -996 after a line means a nested table or a static table has to be
 						// processed before the next row of this table.
-						while (retVal == -996)
+						while (retVal == LlErrorCode.TableChange)
 						{
 							if (Core.LlPrintDbGetCurrentTable() == "LLStaticTable")
 							{
 								retVal = Core.LlPrintFields();
-								while (retVal == -998)
+								while (retVal == LlErrorCode.RepeatData)
 								{
 									// preview reset page req.
 									OnAutoDefineNewPage(new AutoDefineNewPageEventArgs(false));
@@ -660,7 +660,7 @@ namespace evrilix.ListLabel24
 									retVal = Core.LlPrintFields();
 								}
 								retVal = Core.LlPrintFieldsEnd();
-								while (retVal == -998)
+								while (retVal == LlErrorCode.RepeatData)
 								{
 									// preview reset page req.
 									OnAutoDefineNewPage(new AutoDefineNewPageEventArgs(false));
@@ -673,7 +673,7 @@ namespace evrilix.ListLabel24
 								ITableRelation relation = dataSource.GetRelation(Core.LlPrintDbGetCurrentTableRelation());
 								if (relation == null)
 								{
-									LLException.CheckReturn(-55);
+									LLException.CheckReturn(LlErrorCode.BadDatabaseStructure);
 								}
 								IEnumerator<ITableRow> subRowsEnumerator = null;
 								DisposableTable childTable = null;
@@ -720,7 +720,7 @@ namespace evrilix.ListLabel24
 										// No child data: the nested table is closed at once so the
 										// engine can continue with the parent.
 										retVal = Core.LlPrintFieldsEnd();
-										while (retVal == -998)
+										while (retVal == LlErrorCode.RepeatData)
 										{
 											// preview reset page req.
 											OnAutoDefineNewPage(new AutoDefineNewPageEventArgs(false));
@@ -744,7 +744,7 @@ namespace evrilix.ListLabel24
 				}
 
 				retVal = Core.LlPrintFieldsEnd();
-				while (retVal == -998)
+				while (retVal == LlErrorCode.RepeatData)
 				{
 					// preview reset page req.
 					OnAutoDefineNewPage(new AutoDefineNewPageEventArgs(false));
