@@ -122,7 +122,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                     var progressArgs = new NotifyProgressEventArgs(ref statusText, (int)((double)currentTable / totalTables * 100), NotifyProgressEventType.DataInitialization);
                     this.OnNotifyProgress(progressArgs);
 
-                    // Sparse matrix (XDKO): we only have to declare tables that are actually used in the print job, not the ones that ReportServer automatically adds!
+                    // Sparse matrix: we only have to declare tables that are actually used in the print job, not the ones that ReportServer automatically adds!
                     if (this.CheckUsedIdentifiers && !string.IsNullOrEmpty(this.Core.FileNamePendingPrint) && !tablesFromExistingPrintjobs.Contains(currentDataSourceTable.TableName))
                     {
                         currentTable++;
@@ -136,10 +136,10 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                         continue;
                     }
 
-                    var define2 = new AutoDefineDataItemEventArgs(currentDataSourceTable.TableName, currentDataSourceTable.TableName);
-                    this.OnAutoDefineTable(define2);
+                    var tableArgs = new AutoDefineDataItemEventArgs(currentDataSourceTable.TableName, currentDataSourceTable.TableName);
+                    this.OnAutoDefineTable(tableArgs);
 
-                    if (define2.Suppress)
+                    if (tableArgs.Suppress)
                     {
                         this.Core.SuppressedTables.Add(currentDataSourceTable.TableName);
                         currentTable++;
@@ -251,15 +251,15 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                             continue;
                         }
 
-                        var define2 = new AutoDefineDataItemEventArgs(string.Empty, dataSourceRelation.RelationName);
-                        this.OnAutoDefineTableRelation(define2);
+                        var relationArgs = new AutoDefineDataItemEventArgs(string.Empty, dataSourceRelation.RelationName);
+                        this.OnAutoDefineTableRelation(relationArgs);
 
-                        if (define2.Suppress)
+                        if (relationArgs.Suppress)
                         {
                             continue;
                         }
 
-                        // HACK: We were mixing display and tech names AND the side for the overall relation properties so some macros might not have been able to resolve a TableRelation - now we propagate correct conditions to LL (Merge 2.2 2014-01-23)
+                        // HACK: We were mixing display and tech names AND the side for the overall relation properties so some macros might not have been able to resolve a TableRelation - now we propagate correct conditions to LL
                         string childTableColumn = dataSourceRelation.ChildTableName + "." + dataSourceRelation.ChildColumnName.Replace("\t", "\t" + dataSourceRelation.ChildTableName + ".");
                         string parentTableColumn = dataSourceRelation.ParentTableName + "." + dataSourceRelation.ParentColumnName.Replace("\t", "\t" + dataSourceRelation.ParentTableName + ".");
 
@@ -289,9 +289,9 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                 }
 
                 // define a table
-                var define2 = new AutoDefineDataItemEventArgs(this.DataMember, this.DataMember);
-                this.OnAutoDefineTable(define2);
-                if (define2.Suppress)
+                var tableArgs = new AutoDefineDataItemEventArgs(this.DataMember, this.DataMember);
+                this.OnAutoDefineTable(tableArgs);
+                if (tableArgs.Suppress)
                 {
                     return;
                 }
@@ -414,7 +414,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
             string[] sortOrderParts = sortOrder.Split('|');
             bool sortOrderByCriteria = sortOrderParts.GetUpperBound(0) > 0;
             string columnName = sortOrderParts[0];
-            string origSortOrderName = string.Empty;
+            string plainColumnName = string.Empty;
             string defaultSortByCriteria = sortOrderByCriteria ? sortOrderParts[1] : sortOrderParts[0];
 
             // Translations are only registered when no project is pending print, that is, when
@@ -427,15 +427,15 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                     // Strip the direction marker from the column part so the translation is keyed
                     // by the plain name: "Price [+]" loses 4 characters to give "Price", and
                     // "Price ASC" also loses 4 characters to give "Price".
-                    origSortOrderName = columnName.EndsWith(" [+]") ? columnName.Remove(columnName.Length - " [+]".Length) : columnName.Remove(columnName.Length - " ASC".Length);
-                    this.GetAndAddSortOrderTranslation(table, origSortOrderName, defaultSortByCriteria, " [+]");
+                    plainColumnName = columnName.EndsWith(" [+]") ? columnName.Remove(columnName.Length - " [+]".Length) : columnName.Remove(columnName.Length - " ASC".Length);
+                    this.GetAndAddSortOrderTranslation(table, plainColumnName, defaultSortByCriteria, " [+]");
                 }
                 else if (defaultSortByCriteria.EndsWith(" DESC"))
                 {
                     // Same as the ascending case with the descending markers: "Price [-]" loses 4
                     // characters and "Price DESC" loses 5, both giving "Price".
-                    origSortOrderName = columnName.EndsWith(" [-]") ? columnName.Remove(columnName.Length - " [-]".Length) : columnName.Remove(columnName.Length - " DESC".Length);
-                    this.GetAndAddSortOrderTranslation(table, origSortOrderName, defaultSortByCriteria, " [-]");
+                    plainColumnName = columnName.EndsWith(" [-]") ? columnName.Remove(columnName.Length - " [-]".Length) : columnName.Remove(columnName.Length - " DESC".Length);
+                    this.GetAndAddSortOrderTranslation(table, plainColumnName, defaultSortByCriteria, " [-]");
                 }
                 else if (sortOrderByCriteria)
                 {
@@ -464,7 +464,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
     private void GetAndAddSortOrderTranslationForLCID(int LCID, ITable table, string columnName, string origSortOrderName, string orderTypeSuffix)
     {
         // In this case, the translations will be applied at the end-users machine but we cannot know the language name (tech) since his data source is not available to us anyway
-        string translationName = ((IQueryableTranslationList)Dictionary.Identifiers).GetItemDisplayName(table.TableName + "." + columnName, false, LCID);
+        string translationName = Dictionary.Identifiers.GetItemDisplayName(table.TableName + "." + columnName, false, LCID);
         if (!string.IsNullOrEmpty(translationName))
         {
             string tableTranslation = Dictionary.Tables.GetItemDisplayName(table.TableName, true, LCID);
@@ -473,40 +473,40 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
         else
         {
             // Without a qualified translation, the bare column name is translated instead.
-            translationName = ((IQueryableTranslationList)Dictionary.Identifiers).GetItemDisplayName(columnName, true, LCID);
+            translationName = Dictionary.Identifiers.GetItemDisplayName(columnName, true, LCID);
         }
 
         this.Core.LlLocAddDictionaryEntry(LCID, origSortOrderName, translationName + orderTypeSuffix, LlDictionaryType.SortOrder);
     }
 
-    protected virtual void DefineRelationIfNotExisting(ITableRelation dr)
+    protected virtual void DefineRelationIfNotExisting(ITableRelation relation)
     {
         // A relation is added only once, keyed by relation name; a suppressed relation is not
         // recorded and may be offered again.
-        if (!this.Core.PassedRelations.Contains(dr.RelationName))
+        if (!this.Core.PassedRelations.Contains(relation.RelationName))
         {
-            var define2 = new AutoDefineDataItemEventArgs(string.Empty, dr.RelationName);
-            this.OnAutoDefineTableRelation(define2);
+            var define = new AutoDefineDataItemEventArgs(string.Empty, relation.RelationName);
+            this.OnAutoDefineTableRelation(define);
 
-            if (!define2.Suppress)
+            if (!define.Suppress)
             {
-                string childTableColumn = dr.ChildTableName + "." + dr.ChildColumnName.Replace("\t", "\t" + dr.ChildTableName + ".");
-                string parentTableColumn = dr.ParentTableName + "." + dr.ParentColumnName.Replace("\t", "\t" + dr.ParentTableName + ".");
+                string childTableColumn = relation.ChildTableName + "." + relation.ChildColumnName.Replace("\t", "\t" + relation.ChildTableName + ".");
+                string parentTableColumn = relation.ParentTableName + "." + relation.ParentColumnName.Replace("\t", "\t" + relation.ParentTableName + ".");
                 try
                 {
                     this.Core.LlDbAddTableRelation(
-                            dr.ChildTableName,
-                            dr.ParentTableName,
-                            dr.RelationName,
+                            relation.ChildTableName,
+                            relation.ParentTableName,
+                            relation.RelationName,
                             childTableColumn,
                             parentTableColumn);
                 }
                 catch (LL_Parameter_Exception)
                 {
-                    throw new ListLabelInvalidRelationException(dr.RelationName);
+                    throw new ListLabelInvalidRelationException(relation.RelationName);
                 }
 
-                this.Core.PassedRelations.Add(dr.RelationName);
+                this.Core.PassedRelations.Add(relation.RelationName);
             }
         }
     }
@@ -567,7 +567,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
             return;
         }
 
-        // if report was made of particular table (XDKO)
+        // if report was made of particular table
         if (this.CheckUsedIdentifiers && this.Core.GetUsedTables() != null && !this.Core.GetUsedTables().Contains(tableName) && this.Core.GetUsedTables() != null && !this.Core.GetUsedTables().Contains(this.Core.LlUtilsIDFromOrgID(
             tableName)))
         {
@@ -600,7 +600,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
         this.Core.LlDbAddTable(tableName, tableOptions);
         if (table == null)
         {
-            LLException.CheckReturn(-55); // shouldn't occour since tables are always created...
+            LLException.CheckReturn(LlErrorCode.BadDatabaseStructure); // shouldn't occour since tables are always created...
         }
 
         // add schema fields/variables (and delay the actual data loading if requested during the first page loop)
@@ -734,7 +734,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                 {
                     foreach (var relation in this._relationsOfCurrentProvider)
                     {
-                        // xUQw, Merge 2.2 2014-01-23, we have no parent path yet on root request!
+                        // we have no parent path yet on root request!
                         if (parentPath != null && parentPath.Length >= recursionLevel && relation.RelationName != parentPath[recursionLevel])
                         {
                             continue;
@@ -774,7 +774,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                         // build relation line
                         if (string.IsNullOrEmpty(prefix))
                         {
-                            // xUQW - we have to add originals when we pass combos like "\t"
+                            // we have to add originals when we pass combos like "\t"
                             if (baseName.Contains("\t"))
                             {
                                 string originalRelationNameChildTableColumn = relation.ChildTableName + "." + relation.ChildColumnName;
@@ -799,7 +799,7 @@ partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObje
                             {
                                 string keyPrefix = prefix + relation.ChildTableName + "." + relation.ChildColumnName + "@" + relation.ParentTableName + "." + relation.ParentColumnName;
 
-                                // xUQW - we have to add originals when we pass combos like "\t"
+                                // we have to add originals when we pass combos like "\t"
                                 if (keyPrefix.Contains("\t"))
                                 {
                                     string originalRelationNameChildTableColumn = relation.ChildTableName + "." + relation.ChildColumnName;
