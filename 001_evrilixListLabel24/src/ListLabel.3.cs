@@ -409,7 +409,7 @@ namespace evrilix.ListLabel24
                         Core.LlXSetParameter(LlExtensionType.Export, exportFormat, "Export.ShowResult", cfg.ShowResult);
 
                     Core.LlXSetParameter(LlExtensionType.Export, exportFormat, "Export.Quiet", "1");
-                    Core.LlSetOption((int)LlOption.PreviewHideSuccessMessage, 1);
+                    Core.LlSetOption(LlOption.PreviewHideSuccessMessage, 1);
                 }
 
                 // The export format is set only when a job option supplies one. Otherwise the
@@ -441,8 +441,8 @@ namespace evrilix.ListLabel24
 
                 // start box printout
                 string printerName = "";
-                string papername = "";
-                Core.LlPrintGetPrinterInfo(ref printerName, ref papername);
+                string printerPort = "";
+                Core.LlPrintGetPrinterInfo(ref printerName, ref printerPort);
                 string useprintername;
                 if (String.IsNullOrEmpty(dialogTitle))
                     useprintername = printerName;
@@ -737,7 +737,7 @@ namespace evrilix.ListLabel24
             OnAutoDefineNewPage(new AutoDefineNewPageEventArgs(true));
 
             // Bit 0x8000 is cleared from the project type before it is passed to the designer.
-            projectType &= (LlProject)~0x8000;
+            projectType &= ~LlProject.FileAlsoNew;
 
             object oldpreview = null;
             // The designer preview is redirected to the built-in preview control, and designer
@@ -862,9 +862,9 @@ namespace evrilix.ListLabel24
             bool suppressDialog = false;
             if (Core.Options is DesignerPrintJobOptions)
             {
-                var x = Core.Options as DesignerPrintJobOptions;
-                exportFormat = x.FixedExportFormat;
-                suppressDialog = x.SuppressDialog;
+                var designerJobOptions = Core.Options as DesignerPrintJobOptions;
+                exportFormat = designerJobOptions.FixedExportFormat;
+                suppressDialog = designerJobOptions.SuppressDialog;
             }
             else if (Core.Options is TriggeredPrintJobOptions)
             {
@@ -879,7 +879,7 @@ namespace evrilix.ListLabel24
                     Core.LlXSetParameter(LlExtensionType.Export, exportFormat, "Export.ShowResult", cfg.ShowResult);
 
                 Core.LlXSetParameter(LlExtensionType.Export, exportFormat, "Export.Quiet", "1");
-                Core.LlSetOption((int)LlOption.PreviewHideSuccessMessage, 1);
+                Core.LlSetOption(LlOption.PreviewHideSuccessMessage, 1);
             }
 
             if (!String.IsNullOrEmpty(exportFormat))
@@ -901,8 +901,8 @@ namespace evrilix.ListLabel24
 
             // start box printout
             string printerName = "";
-            string papername = "";
-            Core.LlPrintGetPrinterInfo(ref printerName, ref papername);
+            string printerPort = "";
+            Core.LlPrintGetPrinterInfo(ref printerName, ref printerPort);
             string useprintername;
             if (String.IsNullOrEmpty(dialogTitle))
                 useprintername = printerName;
