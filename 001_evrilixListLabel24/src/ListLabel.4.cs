@@ -722,7 +722,7 @@ namespace evrilix.ListLabel24
         {
             // The shift runs before the mask, so sign bits carried in from a negative value are
             // cut off. For example, 0x12345678 gives 0x1234.
-            return (int)(Value >> 16) & 0xffff;
+            return (Value >> 16) & 0xffff;
         }
 
         static int GetLOWORD(int Value)
@@ -741,7 +741,7 @@ namespace evrilix.ListLabel24
         {
             // Only the low four bits of the flag are compared, so any higher bits set on
             // projectFlag do not affect the match.
-            return (projectFlag & (LlProject)0x0f) == projectFlagToCheck;
+            return (projectFlag & LlProject.ListProjectTypeMask) == projectFlagToCheck;
         }
 
         private void PassReportParametersToDatasource(ReportParametersCollectedEventArgs eventData, ISupportsParameters datasource)
