@@ -1272,16 +1272,16 @@ namespace evrilix.ListLabel24
         protected virtual void SimplePrint(object userData, LlProject projectType, string projectFile, bool showFileSelect, LlPrintMode printMode, LlBoxType boxType,
             System.IntPtr windowHandle, string dialogTitle, bool showPrintOptions, string tempPath)
         {
-            bool isPrinting = false;
+            bool isPageFull = false;
             bool oldIncPreview = this.IncrementalPreview;
             bool resetProjectState = false;
             int progressPercent = 0;
             bool isLastRecord = false;
             // Starts from the requested print mode. The options dialog below may replace it.
-            bool labelPreview = printMode == LlPrintMode.Preview;
+            bool showPreview = printMode == LlPrintMode.Preview;
             bool isLabel = (projectType & LlProject.ListProjectTypeMask) == LlProject.Label ||
                 (projectType & LlProject.ListProjectTypeMask) == LlProject.Card;
-            int tempCopies = 0;
+            int recordCount = 0;
 
             #region change project type according to old design
             // Normalizing to the bare sub-type drops every flag bit, so the extension switch below
@@ -1373,7 +1373,7 @@ namespace evrilix.ListLabel24
             }
             Core.LlPrintWithBoxStart(projectType, projectFile, printMode, llPrintWithBoxStartBoxType, windowHandle, dialogTitle);
 
-            int tempPrtOption = 1;
+            int labelCopies = 1;
             #region export.target message overring
             // Thrown only in web apps on the path without ExportPrintJobOptions, when exporting
             // with neither ExportOptions entries nor a DefinePrintOptions handler that could
@@ -1393,13 +1393,13 @@ namespace evrilix.ListLabel24
             }
             // The preview file name is read while the job is open and used after LlPrintEnd to
             // find the result to display.
-            string oldPreview = (string)Core.LlGetOptionString(LlOptionString.PreviewFileName);
-            // For labels and cards the requested copy count is kept in tempPrtOption and the job
-            // prints a single copy. The loop below then prints each record tempPrtOption times.
+            string previewFile = Core.LlGetOptionString(LlOptionString.PreviewFileName);
+            // For labels and cards the requested copy count is kept in labelCopies and the job
+            // prints a single copy. The loop below then prints each record labelCopies times.
             // Example: Copies 3 gives job copies 1 and three LlPrint rounds per record.
             if (isLabel)
             {
-                tempPrtOption = Core.LlPrintGetOption(LlPrintOption.Copies);
+                labelCopies = Core.LlPrintGetOption(LlPrintOption.Copies);
                 if (!showPrintOptions)
                 {
                     Core.LlPrintSetOption(LlPrintOption.Copies, 1);
@@ -1412,7 +1412,7 @@ namespace evrilix.ListLabel24
                 {
                     // The saved count is put back before the options dialog, so the user edits the
                     // original copy count and not the 1 set above.
-                    Core.LlPrintSetOption(LlPrintOption.Copies, tempPrtOption);
+                    Core.LlPrintSetOption(LlPrintOption.Copies, labelCopies);
                 }
                 else
                 {
@@ -1424,7 +1424,7 @@ namespace evrilix.ListLabel24
                 // a preview at the end. In PreviewControl mode the initial value is kept.
                 if (printMode != LlPrintMode.PreviewControl)
                 {
-                    labelPreview = Core.LlPrintGetOption(LlPrintOption.Dialog_Destination) == 2;
+                    showPreview = Core.LlPrintGetOption(LlPrintOption.Dialog_Destination) == (int)LlPrintDialogDestination.Preview;
                 }
 
                 if (isLabel)
@@ -1434,12 +1434,12 @@ namespace evrilix.ListLabel24
                     // and each record is printed once.
                     if (!UseHardwareCopiesForLabels)
                     {
-                        tempPrtOption = Core.LlPrintGetOption(LlPrintOption.Copies);
+                        labelCopies = Core.LlPrintGetOption(LlPrintOption.Copies);
                         Core.LlPrintSetOption(LlPrintOption.Copies, 1);
                     }
                     else
                     {
-                        tempPrtOption = 1;
+                        labelCopies = 1;
                     }
                 }
                 else
@@ -1452,14 +1452,14 @@ namespace evrilix.ListLabel24
                 }
             }
 
-            string mText = string.Empty;
             string printerName = string.Empty;
+            string printerPort = string.Empty;
             // The printer info text becomes the first progress box text.
-            Core.LlPrintGetPrinterInfo(ref mText, ref printerName);
-            string orgText = mText;
+            Core.LlPrintGetPrinterInfo(ref printerName, ref printerPort);
+            string orgText = printerName;
 
             // we print to screen, so we have to fix up temp path
-            if (labelPreview || printMode == LlPrintMode.PreviewControl)
+            if (showPreview || printMode == LlPrintMode.PreviewControl)
             {
                 // Screen output goes to tempPath when the result is previewed.
                 Core.LlPreviewSetTempPath(tempPath);
@@ -1476,7 +1476,7 @@ namespace evrilix.ListLabel24
                     elementArgs = new DefineElementsEventArgs(userData, false, progressPercent, isLastRecord, false);
                     OnDefineVariables(elementArgs);
 
-                    tempCopies++;
+                    recordCount++;
 
                     progressPercent = elementArgs.ProgressPercent;
                     isLastRecord = elementArgs.IsLastRecord;
@@ -1496,9 +1496,9 @@ namespace evrilix.ListLabel24
                     }
                     Core.LlPrintSetBoxText(orgText, progressPercent);
 
-                    // Outputs the record once per copy; with tempPrtOption 3 the record is printed
+                    // Outputs the record once per copy; with labelCopies 3 the record is printed
                     // three times.
-                    for (int i = tempPrtOption; i > 0; i--)
+                    for (int i = labelCopies; i > 0; i--)
                     {
                         // LlPrint is called again until it returns true; a call that keeps
                         // returning false blocks here.
@@ -1515,7 +1515,7 @@ namespace evrilix.ListLabel24
                 // Runs while records remain, or for one more page when the last record is waiting
                 // for a repeat. Example: the final record overflows the page, so repeatRecord and
                 // isLastRecord are both true and one more pass opens a page to print it.
-                while ((repeatRecord && isLastRecord && !isPrinting) || (!isLastRecord && !isPrinting))
+                while ((repeatRecord && isLastRecord && !isPageFull) || (!isLastRecord && !isPageFull))
                 {
                     elementArgs = new DefineElementsEventArgs(userData, false, progressPercent, isLastRecord, false);
                     OnDefineVariables(elementArgs);
@@ -1523,7 +1523,7 @@ namespace evrilix.ListLabel24
                     progressPercent = elementArgs.ProgressPercent;
                     isLastRecord = elementArgs.IsLastRecord;
 
-                    isPrinting = false;
+                    isPageFull = false;
 
                     try
                     {
@@ -1556,7 +1556,7 @@ namespace evrilix.ListLabel24
                     // record does not fit. In the second case control goes back to the outer loop,
                     // which starts a new page with fresh variables before the same record is tried
                     // again.
-                    while ((repeatRecord && isLastRecord && !isPrinting) || (!isLastRecord && !isPrinting))
+                    while ((repeatRecord && isLastRecord && !isPageFull) || (!isLastRecord && !isPageFull))
                     {
                         // On a repeat pass DefineFields is not raised again. The fields still hold
                         // the record that did not fit, so that record is printed on the new page
@@ -1566,7 +1566,7 @@ namespace evrilix.ListLabel24
                             elementArgs = new DefineElementsEventArgs(userData, false, progressPercent, isLastRecord, resetProjectState);
                             OnDefineFields(elementArgs);
 
-                            tempCopies++;
+                            recordCount++;
 
                             progressPercent = elementArgs.ProgressPercent;
                             isLastRecord = elementArgs.IsLastRecord;
@@ -1586,10 +1586,10 @@ namespace evrilix.ListLabel24
                         }
                         Core.LlPrintSetBoxText(orgText, progressPercent);
 
-                        // isPrinting is true only when LlPrintFields returns NeedData. It is
+                        // isPageFull is true only when LlPrintFields returns NeedData. It is
                         // cleared again before the inner loop is left, so the outer condition does
                         // not stop on it.
-                        isPrinting = Core.LlPrintFields() == (int)LlPrintFieldsReturnCode.NeedData;
+                        isPageFull = Core.LlPrintFields() == (int)LlPrintFieldsReturnCode.NeedData;
                         if (!repeatRecord)
                         {
                             try
@@ -1606,11 +1606,11 @@ namespace evrilix.ListLabel24
                                 // continue
                             }
                         }
-                        if (isPrinting == true)
+                        if (isPageFull == true)
                         {
                             // page is full: start a new page and print the same record again
                             repeatRecord = true;
-                            isPrinting = false;
+                            isPageFull = false;
                             break;
                         }
                         repeatRecord = false;
@@ -1650,20 +1650,20 @@ namespace evrilix.ListLabel24
             // With no preview name configured, the project path with extension .ll is used. With a
             // temp path only the file name is kept. Example: C:\rep\a.lst with temp path C:\tmp
             // gives C:\tmp\a.ll.
-            if (string.IsNullOrEmpty(oldPreview))
+            if (string.IsNullOrEmpty(previewFile))
             {
-                oldPreview = Path.ChangeExtension(projectFile, ".ll");
+                previewFile = Path.ChangeExtension(projectFile, ".ll");
             }
             if (!String.IsNullOrEmpty(tempPath))
             {
-                string filename = Path.GetFileName(oldPreview);
-                oldPreview = Path.Combine(tempPath, filename);
+                string filename = Path.GetFileName(previewFile);
+                previewFile = Path.Combine(tempPath, filename);
             }
-            if (labelPreview == true)
+            if (showPreview == true)
             {
                 // The preview files are deleted as soon as the display call returns.
-                Core.LlPreviewDisplay(oldPreview, string.Empty, windowHandle);
-                Core.LlPreviewDeleteFiles(oldPreview, string.Empty);
+                Core.LlPreviewDisplay(previewFile, string.Empty, windowHandle);
+                Core.LlPreviewDeleteFiles(previewFile, string.Empty);
             }
             if (printMode == LlPrintMode.PreviewControl && PreviewControl == null) // restore value
             {
