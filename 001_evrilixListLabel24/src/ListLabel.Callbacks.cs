@@ -51,28 +51,28 @@ namespace evrilix.ListLabel24
                 case LlMessage.NtfyPageExported:
                     if (PageExported != null)
                     {
-                        LlNtfyPageExported pageExportFinishedStruct = (LlNtfyPageExported)Marshal.PtrToStructure(lParam, typeof(LlNtfyPageExported));
-                        PageExportedEventArgs pageExportFinishedEventArgs =
-                            new PageExportedEventArgs(pageExportFinishedStruct);
-                        PageExported(this, pageExportFinishedEventArgs);
+                        LlNtfyPageExported pageExportedStruct = (LlNtfyPageExported)Marshal.PtrToStructure(lParam, typeof(LlNtfyPageExported));
+                        PageExportedEventArgs pageExportedEventArgs =
+                            new PageExportedEventArgs(pageExportedStruct);
+                        PageExported(this, pageExportedEventArgs);
                     }
                     break;
                 case LlMessage.NtfyReportparametersCollected:
                     if (ReportParametersCollected != null)
                     {
-                        LlNtfyReportparametersCollected projectStruct = (LlNtfyReportparametersCollected)Marshal.PtrToStructure(lParam, typeof(LlNtfyReportparametersCollected));
+                        LlNtfyReportparametersCollected parametersStruct = (LlNtfyReportparametersCollected)Marshal.PtrToStructure(lParam, typeof(LlNtfyReportparametersCollected));
 
                         // A missing parameter stream is reported to the engine with result 3
                         // before any event args are built, so handlers never receive args without
                         // contents.
-                        if (projectStruct.streamRPContents == IntPtr.Zero)
+                        if (parametersStruct.streamRPContents == IntPtr.Zero)
                         {
                             // Error   
                             return new IntPtr(3);
                         }
 
                         ReportParametersCollectedEventArgs reportParametersEventArgs =
-                            new ReportParametersCollectedEventArgs(projectStruct, this);
+                            new ReportParametersCollectedEventArgs(parametersStruct, this);
                         ReportParametersCollected(this, reportParametersEventArgs);
                         return new IntPtr((int)reportParametersEventArgs.ReturnType);
                     }
@@ -86,18 +86,18 @@ namespace evrilix.ListLabel24
                     if (ReportParametersCollectionFinished != null || (parameterizedProvider != null
                         && parameterizedProvider.IsParametrized && parameterizedProvider.ParameterBinder.HasBindings))
                     {
-                        LlNtfyReportparametersCollected projectStruct = (LlNtfyReportparametersCollected)Marshal.PtrToStructure(lParam, typeof(LlNtfyReportparametersCollected));
+                        LlNtfyReportparametersCollected parametersStruct = (LlNtfyReportparametersCollected)Marshal.PtrToStructure(lParam, typeof(LlNtfyReportparametersCollected));
 
                         // Same guard as for the collected-parameters notification: a null stream
                         // yields result 3.
-                        if (projectStruct.streamRPContents == IntPtr.Zero)
+                        if (parametersStruct.streamRPContents == IntPtr.Zero)
                         {
                             // Error   
                             return new IntPtr(3);
                         }
 
                         ReportParametersCollectedEventArgs reportParametersEventArgs =
-                            new ReportParametersCollectedEventArgs(projectStruct, this);
+                            new ReportParametersCollectedEventArgs(parametersStruct, this);
 
                         // Host handlers run before the parameters are passed to the data source,
                         // so a handler can change the collected values first.
@@ -521,15 +521,15 @@ namespace evrilix.ListLabel24
 
                             var args = new object[] { nvArg1.Object, nvArg2.Object, nvArg3.Object, nvArg4.Object };
 
-                            var llobj = nvName.Object;
-                            if (llobj is int index)
-                                llobj = index + _translatedValueOffset;
+                            var nameObject = nvName.Object;
+                            if (nameObject is int index)
+                                nameObject = index + _translatedValueOffset;
                             // The name is passed by ref, so the provider may rewrite it. It is
                             // written back to the native variant together with the result. Only
                             // the name and result wrappers are disposed here; the argument
                             // wrappers are only read.
-                            nvResult.Object = advProvider.TranslateFilterSyntax((LlExpressionPart)exprStruct.Part, ref llobj, exprStruct.ArgumentCount, args);
-                            nvName.Object = llobj;
+                            nvResult.Object = advProvider.TranslateFilterSyntax((LlExpressionPart)exprStruct.Part, ref nameObject, exprStruct.ArgumentCount, args);
+                            nvName.Object = nameObject;
 
                             nvName.Dispose();
                             nvResult.Dispose();
@@ -654,9 +654,9 @@ namespace evrilix.ListLabel24
                 case LlMessage.NtfyBeforeProjectImport:
                     if (BeforeProjectImport != null)
                     {
-                        LlNtfyHostImport projectStruct = (LlNtfyHostImport)Marshal.PtrToStructure(lParam, typeof(LlNtfyHostImport));
+                        LlNtfyHostImport importStruct = (LlNtfyHostImport)Marshal.PtrToStructure(lParam, typeof(LlNtfyHostImport));
 
-                        BeforeProjectImportEventArgs eargs = new BeforeProjectImportEventArgs(projectStruct);
+                        BeforeProjectImportEventArgs eargs = new BeforeProjectImportEventArgs(importStruct);
 
                         BeforeProjectImport(this, eargs);
 
@@ -669,10 +669,10 @@ namespace evrilix.ListLabel24
                         // Use callback data
                         else if (!string.IsNullOrEmpty(eargs.FilepathForImport))
                         {
-                            Marshal.GetNativeVariantForObject(eargs.FilepathForImport, projectStruct.ItemPath);
+                            Marshal.GetNativeVariantForObject(eargs.FilepathForImport, importStruct.ItemPath);
                             // ItemPath is updated in the managed copy of the struct, so the whole
                             // struct is copied back to lParam for the engine to read the new path.
-                            Marshal.StructureToPtr(projectStruct, lParam, false);
+                            Marshal.StructureToPtr(importStruct, lParam, false);
                             return new IntPtr(1);
                         }
                         // Defaults
