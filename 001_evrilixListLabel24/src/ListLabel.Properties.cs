@@ -169,7 +169,7 @@ namespace evrilix.ListLabel24
 
                 // A handle other than -1 means a job is open. Only then is the old job closed and
                 // the snapshot written back; the snapshot is still taken either way.
-                bool memoryLeak = this.Core.Handle != -1;
+                bool hasOpenJob = this.Core.Handle != -1;
 
                 // Properties not copied here, such as the representation codes, PreviewRectangle,
                 // DebugLogFilePath, Debug and ForceSingleThread, are not carried across the reopen
@@ -178,7 +178,7 @@ namespace evrilix.ListLabel24
                 string licInfo = this.LicensingInfo;
                 string password = this.ProjectPassword;
                 bool help = this.HelpAvailable;
-                bool autoMultpage = this.AutoMultipage;
+                bool autoMultipage = this.AutoMultipage;
                 bool spaceOpt = this.SpaceOptimization;
                 bool varsCaseSensitive = this.VarsCaseSensitive;
                 bool xlatVarNames = this.XlatVarNames;
@@ -215,7 +215,7 @@ namespace evrilix.ListLabel24
 
                 // The callback is detached before the job is closed so that no notification is
                 // delivered against a job that is being torn down.
-                if (memoryLeak)
+                if (hasOpenJob)
                 {
                     if (this.EnableCallbacks)
                     {
@@ -237,7 +237,7 @@ namespace evrilix.ListLabel24
                 this.Fields.Clear();
                 this.ChartFields.Clear();
 
-                if (memoryLeak)
+                if (hasOpenJob)
                 {
                     // Restore Properties within the reinstantiated DLL.
                     this.LicensingInfo = licInfo;
@@ -245,7 +245,7 @@ namespace evrilix.ListLabel24
                     // fields, which is why their setters keep those fields up to date.
                     this.ProjectPassword = password;
                     this.HelpAvailable = help;
-                    this.AutoMultipage = autoMultpage;
+                    this.AutoMultipage = autoMultipage;
                     this.SpaceOptimization = spaceOpt;
                     this.VarsCaseSensitive = varsCaseSensitive;
                     this.XlatVarNames = xlatVarNames;
@@ -340,7 +340,7 @@ namespace evrilix.ListLabel24
             // getter can differ from what was assigned.
             set
             {
-                // #24993 Logging without activated logging is not allowed
+                // Logging without activated logging is not allowed
                 if (value.HasFlag(LlDebug.PrinterInfo) || value.HasFlag(LlDebug.LogToFile))
                 {
                     this._debug = value | LlDebug.Enabled;
