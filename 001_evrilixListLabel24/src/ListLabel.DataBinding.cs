@@ -350,8 +350,8 @@ namespace evrilix.ListLabel24
 			string reportId = e.ProjectFileName;
 			if (e.Function == 2)
 			{
-				lock (drillDownWorker)
-					drillDownWorker.Remove(e.JobId);
+				lock (drillDownWorkers)
+					drillDownWorkers.Remove(e.JobId);
 				TriggeredPrintJobInfos.Remove(reportId);
 				e.ReturnValue = 1;
 				return;
@@ -385,8 +385,8 @@ namespace evrilix.ListLabel24
 			options.AttachInfo = e.AttachInfo;
 
 			var worker = new ListLabelDrilldownWorker(this, options);
-			lock (drillDownWorker)
-				drillDownWorker[e.JobId] = worker;
+			lock (drillDownWorkers)
+				drillDownWorkers[e.JobId] = worker;
 			worker.Run();
 			e.ReturnValue = 1;
 		}

@@ -19,7 +19,7 @@ namespace evrilix.ListLabel24
 
     public partial class ListLabel : Component, IDesignerFunctionEnumeration, IDesignerObjectEnumeration
     {
-        private static Dictionary<int, ListLabelDrilldownWorker> drillDownWorker = new Dictionary<int, ListLabelDrilldownWorker>();
+        private static Dictionary<int, ListLabelDrilldownWorker> drillDownWorkers = new Dictionary<int, ListLabelDrilldownWorker>();
 
         internal delegate void DrillDownJobFinishedDelegate(int jobId);
 
@@ -165,76 +165,76 @@ namespace evrilix.ListLabel24
                     return;
             }
 
-            DesignerFunction ll24Function = new DesignerFunction();
-            ll24Function.GroupName = LoadString(Strings.IDS_NATIVESQLAGGREGATES_GROUPNAME);
-            ll24Function.MinimalParameters = 1;
-            ll24Function.MaximumParameters = 3;
-            ll24Function.FunctionName = functionName;
+            DesignerFunction designerFunction = new DesignerFunction();
+            designerFunction.GroupName = LoadString(Strings.IDS_NATIVESQLAGGREGATES_GROUPNAME);
+            designerFunction.MinimalParameters = 1;
+            designerFunction.MaximumParameters = 3;
+            designerFunction.FunctionName = functionName;
 
-            ll24Function.Parameter1.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_PARAMETER1_DESCRIPTION);
-            ll24Function.Parameter2.Type = LlParamType.String | LlParamType.CanBeNull;
-            ll24Function.Parameter2.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_PARAMETER2_DESCRIPTION);
-            ll24Function.Parameter3.Type = LlParamType.Bool;
-            ll24Function.Parameter3.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_PARAMETER3_DESCRIPTION);
+            designerFunction.Parameter1.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_PARAMETER1_DESCRIPTION);
+            designerFunction.Parameter2.Type = LlParamType.String | LlParamType.CanBeNull;
+            designerFunction.Parameter2.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_PARAMETER2_DESCRIPTION);
+            designerFunction.Parameter3.Type = LlParamType.Bool;
+            designerFunction.Parameter3.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_PARAMETER3_DESCRIPTION);
 
-            ll24Function.ResultType = LlParamType.Double;
+            designerFunction.ResultType = LlParamType.Double;
 
-            ll24Function.EvaluateFunction += new EvaluateFunctionHandler(this.DesignerFunction_EvaluateFunction);
-            ll24Function.CheckFunctionSyntax += designerFunction_CheckFunctionSyntax;
+            designerFunction.EvaluateFunction += new EvaluateFunctionHandler(this.DesignerFunction_EvaluateFunction);
+            designerFunction.CheckFunctionSyntax += designerFunction_CheckFunctionSyntax;
 
             switch (function)
             {
                 case NativeAggregateFunction.Avg:
-                    ll24Function.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_AVG_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
+                    designerFunction.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_AVG_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
                     break;
                 case NativeAggregateFunction.Count:
                     // Count accepts any field type; Min and Max also accept dates; all the others
                     // accept numbers only.
-                    ll24Function.Parameter1.Type = LlParamType.All | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_COUNT_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteAllTypes;
+                    designerFunction.Parameter1.Type = LlParamType.All | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_COUNT_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteAllTypes;
                     break;
                 case NativeAggregateFunction.Max:
-                    ll24Function.Parameter1.Type = LlParamType.Double | LlParamType.DateTime | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_MAX_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteDateNumeric;
+                    designerFunction.Parameter1.Type = LlParamType.Double | LlParamType.DateTime | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_MAX_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteDateNumeric;
                     break;
                 case NativeAggregateFunction.Min:
-                    ll24Function.Parameter1.Type = LlParamType.Double | LlParamType.DateTime | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_MIN_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteDateNumeric;
+                    designerFunction.Parameter1.Type = LlParamType.Double | LlParamType.DateTime | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_MIN_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteDateNumeric;
                     break;
                 case NativeAggregateFunction.Sum:
-                    ll24Function.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_SUM_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
+                    designerFunction.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_SUM_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
                     break;
                 case NativeAggregateFunction.StdDevSamp:
-                    ll24Function.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_STDDEVSAMP_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
+                    designerFunction.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_STDDEVSAMP_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
                     break;
                 case NativeAggregateFunction.StdDevPop:
-                    ll24Function.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_STDDEVPOP_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
+                    designerFunction.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_STDDEVPOP_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
                     break;
                 case NativeAggregateFunction.VarSamp:
-                    ll24Function.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_VARSAMP_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
+                    designerFunction.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_VARSAMP_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
                     break;
                 case NativeAggregateFunction.VarPop:
-                    ll24Function.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
-                    ll24Function.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_VARPOP_DESCRIPTION);
-                    ll24Function.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
+                    designerFunction.Parameter1.Type = LlParamType.Double | LlParamType.CanBeNull;
+                    designerFunction.Description = LoadString(Strings.IDS_NATIVESQLAGGREGATES_VARPOP_DESCRIPTION);
+                    designerFunction.ParameterAutoComplete += designerFunction_ParameterAutoCompleteNumeric;
                     break;
             }
 
             // add function
-            this.DesignerFunctions.Add(ll24Function);
+            this.DesignerFunctions.Add(designerFunction);
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace evrilix.ListLabel24
                     {
                         if (sourceTable == null)
                         {
-                            e.ErrorText = LoadString(Strings.IDS_NATIVESQLAGGREGATES_TABLENOTFOUND_ERROR).Replace("%s", (string)table);
+                            e.ErrorText = LoadString(Strings.IDS_NATIVESQLAGGREGATES_TABLENOTFOUND_ERROR).Replace("%s", table);
                             return;
                         }
 
@@ -494,7 +494,7 @@ namespace evrilix.ListLabel24
                                 if (tableLoaderFilter == null &&
                                      args as CheckFunctionSyntaxEventArgs != null) // only throw exception if Error Context is the expression editor
                                 {
-                                    errorText = this._core.LoadString(33186); // IDS_NATIVESQLAGGREGATES_FUNCTIONNOTSUPPORTED_ERROR
+                                    errorText = this._core.LoadString((int)Strings.IDS_NATIVESQLAGGREGATES_FUNCTIONNOTSUPPORTED_ERROR);
                                 }
                             }
 
