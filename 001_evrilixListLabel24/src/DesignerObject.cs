@@ -733,7 +733,7 @@ namespace evrilix.ListLabel24
         public string TooltipDescription { get; set; }
 
         [DefaultValue(null), Description("Font for the designer object"), Category("Designer")]
-        public new Font Font { get; set; }
+        public Font Font { get; set; }
 
         [Browsable(false)]
         public IDictionary ObjectProperties

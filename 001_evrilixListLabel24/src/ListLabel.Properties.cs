@@ -673,7 +673,7 @@ namespace evrilix.ListLabel24
             }
         }
 
-        /// <summary>Specifies whether the positioning of a left-justified text should be calculated with￼
+        /// <summary>Specifies whether the positioning of a left-justified text should be calculated with
         /// or without consideration of the font&rsquo;s descent.</summary>
         [DefaultValue(true)]
         [Description("When using fonts with extreme descent the descent is added to the line height.")]

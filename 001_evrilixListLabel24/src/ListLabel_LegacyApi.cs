@@ -517,7 +517,7 @@ namespace evrilix.ListLabel24
                 string id = string.Empty;
                 // Only while printing is a row id fetched; otherwise id stays empty. The fetched
                 // id is kept in lastId.
-                if (this.Core.IsPrinting) //对于需要拉取条目信息的请求，只有在打印会话状态下才可以取得ID信息。除此之外的统一返回空的ID。
+                if (this.Core.IsPrinting)
                 {
                     // The id is read from the "__LL__ID" field of the table currently being
                     // printed, so it reflects the row that is current at the moment of
@@ -530,7 +530,7 @@ namespace evrilix.ListLabel24
                     catch (LL_Parameter_Exception)
                     {
                     }
-                    lastId = id;  // 缓存ID用于同表达式的下一次求解
+                    lastId = id;
                 }
 
                 return new ExecuteNativeAggregateFunctionArguments(this.GetNativeAggregateFunctionByName(args.FunctionName), tableName, filter, this.Core.LlExprGetUsedVars(args.Parameter1.ToString(), true), forceTotalRow, tableLoaderFilter, tableLoaderFilterValues, (string)args.Parameter1, (string)args.Parameter2, id);
@@ -868,7 +868,7 @@ namespace evrilix.ListLabel24
         public string GetItemDisplayName(string itemName)  { return this.GetItemDisplayName(itemName, false); }
 
 
-        #region IEnumerable メンバ
+        #region IEnumerable members
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {

@@ -82,7 +82,7 @@ namespace evrilix.ListLabel24.DataProviders
 
         /// <summary>
         /// A regular expression that allows to validate table identifiers for common error and to be protected from SQL injection.<br/>
-        /// If this property is set to null, the above mentioned pro­cess­ings are skipped; Be aware that this suppresses the check that ensures 
+        /// If this property is set to null, the above mentioned processings are skipped; Be aware that this suppresses the check that ensures 
         /// that the data provider only uses allowed columns and tables without remembering it when using query caching (MinimalSelect).
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]

@@ -35,7 +35,7 @@ namespace evrilix.ListLabel24.Dom
             Initialize(layerCollection, index);
         }
 
-        public new string Condition
+        public string Condition
         {
             get
             {
